@@ -1,0 +1,7 @@
+using System;
+
+[System.Serializable]
+public class UserUfoReward : ItemWithCount
+{
+	public int index;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class JewelryOrderCostConfiguration : ItemWithCount
+{
+    public int order_id;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class JewelryOrderRewardConfiguration : ItemWithCount
+{
+    public int order_id;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class OrderRandomRewardConfiguration : ItemWithCount
+{
+    public int prob;
+    public int user_level;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class RoomCostConfiguration : ItemWithCount 
+{
+    public int room_id;
+}

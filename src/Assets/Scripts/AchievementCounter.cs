@@ -1,0 +1,101 @@
+using System;
+
+[Serializable]
+public class AchievementCounter
+{
+    StateHolder<AchievementCount> _counts;
+
+    public AchievementCounter(StateHolder<AchievementCount> counts)
+    {
+        _counts = counts;
+    }
+
+    #region Game actions
+
+    public void IncrementAchievement(int achievementType, int count)
+    {
+        GameManager gm = GameManager.instance;
+        if (gm.atFriendsFarm) { return; }
+
+        bool have = _counts.dict.ContainsKey(achievementType);
+
+        int finalCount = have ? 
+            _counts.dict[achievementType].count + count 
+            : count;
+        SetNewCount(achievementType, finalCount);
+    }
+
+    #endregion
+
+    #region Achievement actions
+    
+    public int GetCount(int achievementType)
+    {
+        if (_counts.dict.ContainsKey(achievementType))
+        {
+            return _counts.dict[achievementType].count;
+        }
+
+        return 0;
+    }
+
+    // changes only if new count is higher
+    public void SetCount(int achievementType, int count)
+    {
+        GameManager gm = GameManager.instance;
+        if (gm.atFriendsFarm) { return; }
+
+        bool have = _counts.dict.ContainsKey(achievementType);
+
+        if (!have || count > _counts.dict[achievementType].count)
+        {
+            SetNewCount(achievementType, count);
+        }
+    }
+
+    #endregion
+
+    #region Helpers
+
+    void SetNewCount(int achievementType, int count)
+    {
+        bool have = _counts.dict.ContainsKey(achievementType);
+        int previousCount = 0;
+
+        if (have)
+        {
+            previousCount = _counts.dict[achievementType].count;
+            _counts.dict[achievementType].count = count;
+        }
+        else
+        {
+            AchievementCount achievementCount = new AchievementCount
+            {
+                id = achievementType, 
+                achievementType = achievementType, 
+                count = count
+            };
+            _counts.add(achievementCount);
+        }
+
+        GameManager.instance.achievementManager.CheckCompletion(achievementType, previousCount, count);
+    }
+
+    #endregion
+
+    public void SetCalculatableCounts()
+    {
+        GameManager gm = GameManager.instance;
+        if (gm.atFriendsFarm) { return; }
+
+        int friendsOnFarm = GameConfiguration.GetBuilding(gm.gameState.GetBuildingsByType(6)[0].building_id).specific_1;
+        gm.gameState.achievementCounter.SetCount(20, friendsOnFarm);
+        gm.gameState.achievementCounter.SetCount(2, gm.gameState.GetBuildingCountWithType(3));
+        gm.gameState.achievementCounter.SetCount(11, gm.gameState.GetBuildingCountWithType(1));
+        // number of users friends
+        gm.gameState.achievementCounter.SetCount(13, gm.userFriends.Count); 
+        // number of logged in days
+        gm.gameState.achievementCounter.SetCount(14, gm.gameState.CurrentDailyDay);
+        gm.gameState.achievementCounter.SetCount(25, OrdersGenerator.GetUnlockedRegions(false).Count);
+    }
+}

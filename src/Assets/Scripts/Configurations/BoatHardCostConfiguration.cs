@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[System.Serializable]
+public class BoatHardCostConfiguration: ItemWithCount {
+	public int boat_count;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[System.Serializable]
+public class BuildingFinalizeRewardConfiguration: ItemWithCount {
+	public int building_id;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AnimalCollideCatcher : MonoBehaviour
+{
+    public Animal animal;
+}

@@ -1,0 +1,71 @@
+using SmartLocalization;
+using UnityEngine;
+
+public class Tutorial_17 : TutorialBase
+{
+    public Tutorial_17()
+    {
+        Name = TUTORIAL_DOCK;
+    }
+
+    public override bool Start()
+    {
+        if (!HasCompletedTutorial("Tutorial_16"))
+        {
+            return false;
+        }
+
+        // Разрешаем этот туториал только на 5м уровне
+        if (GetCurrentLevelOnGui() < 5)
+        {
+            return false;
+        }
+
+        GameManager.instance.TutorialEngine.HasWorkingTutorials = true;
+        DisableManualMapScrool();
+        DisableManualZoom();
+
+        if (GameManager.instance.GUI.AnyWindowIsVisible())
+        {
+            return false;
+        }
+
+        int speaker = 1;
+        int face = 1;
+        int pointer = -1;
+        var lines = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, string>>();
+        lines.Add(new System.Collections.Generic.KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial21_dialogue1_1")));
+        lines.Add(new System.Collections.Generic.KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial21_dialogue1_2")));
+        ShowDialog(speaker, face, pointer, lines);
+
+        if (!DialogIsClosed())
+        {
+            return false;
+        }
+
+        ShowComix3(2);
+
+        if (!GameManager.instance.GUI.IsComix3Closed())
+        {
+            return false;
+        }
+
+        speaker = 3;
+        face = 1;
+        pointer = -1;
+        lines = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, string>>();
+        lines.Add(new System.Collections.Generic.KeyValuePair<int, string>(2, LanguageManager.Instance.GetTextValue("tutorial21_dialogue2_1")));
+        lines.Add(new System.Collections.Generic.KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial21_dialogue2_2")));
+        ShowDialog(speaker, face, pointer, lines);
+
+        if (!DialogIsClosed())
+        {
+            return false;
+        }
+
+        RemoveArrow();
+        GameManager.instance.GUI.HideAllPanels();
+        GameManager.instance.GUI.HideTutorialPopup();
+        return true;
+    }
+}

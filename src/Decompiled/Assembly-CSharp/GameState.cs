@@ -1,0 +1,1559 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+[Serializable]
+public class GameState
+{
+	public const string SAVE_NAME = "gameState.save";
+
+	public bool isLoaded;
+
+	[NonSerialized]
+	public bool isCorrupted;
+
+	[NonSerialized]
+	public bool isEmpty;
+
+	public StateHolder<UserItem> itemsHolder;
+
+	public StateHolder<UserBuilding> buildingsHolder;
+
+	public StateHolder<UserOrder> ordersHolder;
+
+	public StateHolder<UserOrderCost> orderCostsHolder;
+
+	public StateHolder<UserOrderResult> orderResultsHolder;
+
+	public StateHolder<UserSeed> seedsHolder;
+
+	public StateHolder<UserAnimal> animalsHolder;
+
+	public StateHolder<UserBoat> boatsHolder;
+
+	public StateHolder<UserBoatCost> boatCostsHolder;
+
+	public StateHolder<UserBoatReward> boatRewardsHolder;
+
+	public StateHolder<UserExtension> extensionsHolder;
+
+	public StateHolder<UserTree> treesHolder;
+
+	public StateHolder<UserMineReward> mineRewardHolder;
+
+	public StateHolder<UserAction> actionsHolder;
+
+	public StateHolder<UserHeroQuest> heroQuests;
+
+	public StateHolder<UserHeroRewards> heroRewards;
+
+	public StateHolder<UserChest> heroChests;
+
+	public StateHolder<UserRoom> roomsHolder;
+
+	public StateHolder<UserEvent> userEvents;
+
+	public StateHolder<UserCollectionReward> collectionRewards;
+
+	public StateHolder<UserAchievement> userAchievements;
+
+	public StateHolder<AchievementCount> achievementsCounts;
+
+	public StateHolder<UserSubscription> userSubscriptions;
+
+	public StateHolder<UserNotification> userNotifications;
+
+	public SystemInfoContainer systemInfo;
+
+	public int startTime;
+
+	public int lastGeneratedOrderId;
+
+	public int lastStartOrderId;
+
+	public int CurrentDailyDay;
+
+	public int DaysInGame;
+
+	public int LastGeneratedBoatId;
+
+	public int BoatsWithoutExtensionMaterials;
+
+	public float PaySum;
+
+	public int PayCount;
+
+	public bool FacebookIdIsSet;
+
+	public bool FacebookIdEverSet;
+
+	public bool LotteryPayed;
+
+	public int RateMeCanceledTimes;
+
+	public bool RateMeDontShow;
+
+	public int AdsDailyCount;
+
+	public int AdsHourlyCount;
+
+	public int OrdersCompleteCount;
+
+	public int OrdersCanceledCount;
+
+	public int BoatsSendCount;
+
+	public int OrdersFromLevelUp;
+
+	public bool TutorialNeighbourHelped;
+
+	public bool TutorialNeighbourRewardTaken;
+
+	public int UFOsSent;
+
+	public int UFOsSkipped;
+
+	public int SessionNum;
+
+	public int FirstSession;
+
+	public int buyForAdCount;
+
+	public long firstBuyForAdTime;
+
+	public int chestsForAdCount;
+
+	public int specialOfferGenerateTime;
+
+	public List<ItemPackConfiguration> specialOffers;
+
+	public List<int> boughtSpecialOffers;
+
+	public int craftForAdCount;
+
+	public long craftForAdTime;
+
+	public AchievementCounter achievementCounter;
+
+	public bool specialOfferShown;
+
+	public int typhoonTimer = -1;
+
+	public List<int> completedHeroOrders = new List<int>();
+
+	public List<UserBoatCost> LastBoatCost = new List<UserBoatCost>();
+
+	public List<string> CompletedTutorials = new List<string>();
+
+	public List<string> RememberedTutorialsSteps = new List<string>();
+
+	public int LastSessionStart = -1;
+
+	public int NextDailyBonusAt = -1;
+
+	public bool SoundsEnabled = true;
+
+	public bool MusicEnabled = true;
+
+	public int BoughtBoats = 1;
+
+	public List<int> UnwatchedBuildingGroupTypes = new List<int>();
+
+	public int LastChestDay = -1;
+
+	public int LastOpenedChestDay = -1;
+
+	public int LastChestTime = -1;
+
+	public List<ItemWithCount> LotteryChests = new List<ItemWithCount>();
+
+	public int RateMeLastTime = -1;
+
+	public int AdsLastDay = -1;
+
+	public int AdsLastHour = -1;
+
+	public List<int> CanceledOrderItems = new List<int>();
+
+	public int adVideoNumber = 1;
+
+	[NonSerialized]
+	public StateHolder<UserItem> myItemsHolder;
+
+	public static bool newGame = true;
+
+	public int WarehouseMaxCapacity
+	{
+		get
+		{
+			return GameConfiguration.GetBuilding(GetBuildingsByType(6)[0].building_id).specific_1;
+		}
+	}
+
+	public GameState(string encodedState = "")
+	{
+		if (encodedState != string.Empty)
+		{
+			isEmpty = false;
+			try
+			{
+				GameState gameState = DataSaver.DeserializeData<GameState>(encodedState);
+				FillGameState(gameState);
+				isCorrupted = false;
+				return;
+			}
+			catch
+			{
+				isCorrupted = true;
+				Debug.Log("SAVE CORRUPTED");
+			}
+		}
+		isEmpty = true;
+		FillGameState(null);
+	}
+
+	public int getUserLevel(int userExp = -1, bool meVisitingFriend = false)
+	{
+		int num = ((userExp != -1) ? userExp : getItemCount(1, meVisitingFriend));
+		int result = 1;
+		for (int i = 1; i < GameConfiguration.levels.dict.Count; i++)
+		{
+			if (num >= GameConfiguration.levels.dict[i].exp)
+			{
+				result = i;
+				continue;
+			}
+			break;
+		}
+		return result;
+	}
+
+	public int getItemCount(int itemId, bool meVisitingFriend = false)
+	{
+		UserItem value;
+		if (meVisitingFriend)
+		{
+			GameManager.instance.myGameStateAtFriend.itemsHolder.dict.TryGetValue(itemId, out value);
+		}
+		else
+		{
+			itemsHolder.dict.TryGetValue(itemId, out value);
+		}
+		return (value != null) ? value.item_count : 0;
+	}
+
+	public int GetItemCountWithType(int itemType)
+	{
+		int num = 0;
+		foreach (UserItem item in itemsHolder.list)
+		{
+			if (item.Configuration.item_type == itemType)
+			{
+				num += item.item_count;
+			}
+		}
+		return num;
+	}
+
+	public bool heroExists(int itemId)
+	{
+		UserItem value;
+		itemsHolder.dict.TryGetValue(itemId, out value);
+		return !(value == null);
+	}
+
+	public int getWarehouseCount()
+	{
+		int num = 0;
+		foreach (UserItem item in itemsHolder.list)
+		{
+			if (item.item_id > 100)
+			{
+				num += item.item_count;
+			}
+		}
+		return num;
+	}
+
+	public void addWarehouse(int itemId, int count, bool meVisitingFriend = false)
+	{
+		UserItem value;
+		if (meVisitingFriend)
+		{
+			GameManager.instance.myGameStateAtFriend.itemsHolder.dict.TryGetValue(itemId, out value);
+		}
+		else
+		{
+			itemsHolder.dict.TryGetValue(itemId, out value);
+		}
+		if (value != null)
+		{
+			if (ItemConfiguration.IsHeroReputation(itemId))
+			{
+				int num = Mathf.FloorToInt((float)value.item_count / 100f);
+				int num2 = Mathf.FloorToInt((float)(value.item_count + count) / 100f);
+				if (num2 > num)
+				{
+					value.item_count = num2 * 100;
+					int num3 = HeroConfiguration.HeroReputationToHeroId(itemId);
+					if (num3 == 1 && num == 0)
+					{
+						heroRewards.add(new UserHeroRewards
+						{
+							hero_id = num3,
+							hero_reward_type = 1,
+							is_taken = 0
+						});
+					}
+					else
+					{
+						UserHeroRewards userHeroRewards = HeroRewardGenerator.GenerateReward(AllLettersTaken(num3), false);
+						if (userHeroRewards.hero_reward_type == 1)
+						{
+							heroRewards.add(new UserHeroRewards
+							{
+								hero_id = num3,
+								hero_reward_type = 1,
+								is_taken = 0
+							});
+						}
+						else
+						{
+							heroRewards.add(new UserHeroRewards
+							{
+								hero_id = num3,
+								hero_reward_type = 2,
+								item_id = userHeroRewards.item_id,
+								item_count = userHeroRewards.item_count,
+								is_taken = 0
+							});
+						}
+					}
+					AnalyticsProcessor.TrackHeroLevelUp(HeroConfiguration.HeroReputationToHeroId(itemId), num2);
+				}
+				else
+				{
+					value.item_count += count;
+				}
+			}
+			else
+			{
+				value.item_count += count;
+			}
+		}
+		else
+		{
+			UserItem userItem = new UserItem(itemId, count);
+			if (meVisitingFriend)
+			{
+				GameManager.instance.myGameStateAtFriend.itemsHolder.add(userItem);
+			}
+			else
+			{
+				itemsHolder.add(userItem);
+			}
+		}
+		if (itemId == 2)
+		{
+			SoundPlayer.instance.PlayMoney();
+		}
+		EventManager.TriggerEvent("EventManager.ItemCountChanged." + itemId);
+		EventManager.TriggerEvent("EventManager.ItemCountChanged");
+		ItemConfiguration item = GameConfiguration.GetItem(itemId);
+		EventManager.TriggerEvent("EventManager.ItemCountChangedtype" + item.item_type);
+		GameManager.instance.TutorialEngine.Process();
+	}
+
+	private void AddAllLetters(int heroId, int itemId)
+	{
+		int lettersCount = GetLettersCount(heroId);
+		int rewardStingsCount = GameConfiguration.GetRewardStingsCount(heroId);
+		int num = Math.Abs(GetLettersCount(heroId) - GameConfiguration.GetRewardStingsCount(heroId));
+		for (int i = 0; i < num - 1; i++)
+		{
+			heroRewards.add(new UserHeroRewards
+			{
+				hero_id = HeroConfiguration.HeroReputationToHeroId(itemId),
+				hero_reward_type = 1,
+				is_taken = 0
+			});
+		}
+	}
+
+	public void decreaseWarehouse(int itemId, int count, bool meVisitingFriend = false)
+	{
+		UserItem value;
+		if (meVisitingFriend)
+		{
+			GameManager.instance.myGameStateAtFriend.itemsHolder.dict.TryGetValue(itemId, out value);
+		}
+		else
+		{
+			itemsHolder.dict.TryGetValue(itemId, out value);
+		}
+		if (value.item_id == itemId && value.item_count >= count)
+		{
+			value.item_count -= count;
+			EventManager.TriggerEvent("EventManager.ItemCountDecreased." + itemId);
+			EventManager.TriggerEvent("EventManager.ItemCountDecreased");
+			EventManager.TriggerEvent("EventManager.ItemCountChanged." + itemId);
+			EventManager.TriggerEvent("EventManager.ItemCountChanged");
+		}
+	}
+
+	public bool HasItems(Dictionary<int, int> items, bool meVisitingFriend = false)
+	{
+		foreach (KeyValuePair<int, int> item in items)
+		{
+			if (getItemCount(item.Key, meVisitingFriend) < item.Value)
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	public bool HasItems<T>(List<T> items, bool meVisitingFriend = false)
+	{
+		for (int i = 0; i < items.Count; i++)
+		{
+			Type type = items[i].GetType();
+			FieldInfo field = type.GetField("item_id");
+			FieldInfo field2 = type.GetField("item_count");
+			int num = Convert.ToInt32(field.GetValue(items[i]));
+			int num2 = Convert.ToInt32(field2.GetValue(items[i]));
+			if (getItemCount(num, meVisitingFriend) < num2)
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	public void AddItems<T>(List<T> items, string source, int sourceId, bool meVisitingFriend = false)
+	{
+		for (int i = 0; i < items.Count; i++)
+		{
+			Type type = items[i].GetType();
+			FieldInfo field = type.GetField("item_id");
+			FieldInfo field2 = type.GetField("item_count");
+			int num = Convert.ToInt32(field.GetValue(items[i]));
+			int num2 = Convert.ToInt32(field2.GetValue(items[i]));
+			addWarehouse(num, num2, meVisitingFriend);
+			if (source != "Bank" && source != "BuyWindow" && num == 2)
+			{
+				GameManager.instance.gameState.achievementCounter.IncrementAchievement(4, num2);
+			}
+			ItemConfiguration item = GameConfiguration.GetItem(num);
+			if (item.item_type == ItemConfiguration.ITEM_TYPE_COLLECTION)
+			{
+				GameManager.instance.gameState.achievementCounter.IncrementAchievement(24, num2);
+			}
+			AnalyticsProcessor.TrackResourceIncrease(num, num2, source, sourceId);
+		}
+	}
+
+	public void DecreaseItems<T>(List<T> items, string source, string sourceId, bool meVisitingFriend = false)
+	{
+		for (int i = 0; i < items.Count; i++)
+		{
+			Type type = items[i].GetType();
+			FieldInfo field = type.GetField("item_id");
+			FieldInfo field2 = type.GetField("item_count");
+			int num = Convert.ToInt32(field.GetValue(items[i]));
+			int num2 = Convert.ToInt32(field2.GetValue(items[i]));
+			decreaseWarehouse(num, num2, meVisitingFriend);
+			AnalyticsProcessor.TrackResourceDecrease(num, num2, source, sourceId);
+		}
+	}
+
+	public bool CanCollect<T>(List<T> items, bool meVisitingFriend = false)
+	{
+		int num = 0;
+		for (int i = 0; i < items.Count; i++)
+		{
+			Type type = items[i].GetType();
+			FieldInfo field = type.GetField("item_id");
+			FieldInfo field2 = type.GetField("item_count");
+			int num2 = Convert.ToInt32(field.GetValue(items[i]));
+			int num3 = Convert.ToInt32(field2.GetValue(items[i]));
+			if (ItemConfiguration.IsWarehouseItem(num2))
+			{
+				num += num3;
+			}
+		}
+		float num4 = GameConfiguration.GetBuilding(GetBuildingsByType(6)[0].building_id).specific_1;
+		return (float)(num + GetWarehouseItemsCount()) <= num4;
+	}
+
+	public void TryToCollect<T>(List<T> items, string source, int sourceId, Action onCollect, bool addAfterCollect = true, bool meVisitingFriend = false)
+	{
+		if (CanCollect(items, meVisitingFriend))
+		{
+			if (addAfterCollect)
+			{
+				AddItems(items, source, sourceId, meVisitingFriend);
+			}
+			onCollect();
+			return;
+		}
+		AnalyticsProcessor.TrackWarehouseFull();
+		GameManager.instance.GUI.showWindow("FinalizeWindow", null, delegate
+		{
+			GameManager.instance.GUI.GetWindow("FinalizeWindow").GetComponent<FinalizeWindow>().Init(GetBuildingsByType(6)[0], delegate
+			{
+				GetBuildingsByType(6)[0].building_id++;
+				GameManager.instance.location.PlacedBuildings[GetBuildingsByType(6)[0]].UpdateState();
+			});
+		});
+	}
+
+	public void TryToBuy<T>(List<T> items, string source, string sourceId, Action callback, bool decreaseAfterBuy = true, bool meVisitingFriend = false)
+	{
+		if (HasItems(items, meVisitingFriend))
+		{
+			if (decreaseAfterBuy)
+			{
+				DecreaseItems(items, source, sourceId, meVisitingFriend);
+			}
+			callback();
+			return;
+		}
+		List<UserItem> absentItems = GetAbsentItems(items, meVisitingFriend);
+		if (absentItems.Count <= 0)
+		{
+			return;
+		}
+		if (absentItems[0].item_id == 3)
+		{
+			GameManager.instance.GUI.ShowBankWithCrystals();
+			return;
+		}
+		if (absentItems[0].item_id == 8)
+		{
+			int itemCount = getItemCount(8);
+			List<int> levels = new List<int>
+			{
+				itemCount,
+				itemCount + absentItems[0].item_count
+			};
+			GameManager.instance.GUI.ShowEnergyWindow(levels);
+			return;
+		}
+		GameManager.instance.GUI.showWindow("BuyWindow", GetAbsentItems(items, meVisitingFriend), delegate
+		{
+			if (decreaseAfterBuy)
+			{
+				DecreaseItems(items, source, sourceId, meVisitingFriend);
+			}
+			callback();
+		});
+		if (Helpers.GetItemWithCount(items, 2) != null)
+		{
+			AnalyticsProcessor.TrackNotEnoughGold(sourceId);
+		}
+	}
+
+	public List<UserItem> GetAbsentItems<T>(List<T> items, bool meVisitingFriend = false)
+	{
+		List<UserItem> list = new List<UserItem>();
+		for (int i = 0; i < items.Count; i++)
+		{
+			Type type = items[i].GetType();
+			FieldInfo field = type.GetField("item_id");
+			FieldInfo field2 = type.GetField("item_count");
+			int num = Convert.ToInt32(field.GetValue(items[i]));
+			int num2 = Convert.ToInt32(field2.GetValue(items[i]));
+			int num3 = num2 - getItemCount(num, meVisitingFriend);
+			if (num3 > 0)
+			{
+				ItemConfiguration item = GameConfiguration.GetItem(num);
+				if (item.pack_count > 1)
+				{
+					num3 = Mathf.CeilToInt((float)num3 / (float)item.pack_count) * item.pack_count;
+				}
+				list.Add(new UserItem(num, num3));
+			}
+		}
+		return list;
+	}
+
+	public void PickAnyStartingAction()
+	{
+		List<ItemPackConfiguration> list = GameConfiguration.itemPackConfiguration.list.Where((ItemPackConfiguration itemPack) => itemPack.priority > 0 && itemPack.action_type > 0 && itemPack.action_type == 2).ToList();
+		foreach (ItemPackConfiguration item in list)
+		{
+			if (GameConfiguration.CheckActionRestrictions(item))
+			{
+				AddAction(item);
+				break;
+			}
+		}
+	}
+
+	public void AddAction(ItemPackConfiguration itemPackConfiguration)
+	{
+		int currentTime = Helpers.GetCurrentTime();
+		actionsHolder.add(new UserAction
+		{
+			action_id = itemPackConfiguration.id,
+			start_time = currentTime,
+			finish_time = currentTime + itemPackConfiguration.duration,
+			get = 0,
+			new_finish_time = currentTime + itemPackConfiguration.duration + itemPackConfiguration.cooldown,
+			user_level = getUserLevel()
+		});
+	}
+
+	public void SendOrder(UserOrder order, Action onSend)
+	{
+		TryToBuy(order.cost, "Order", order.pattern.ToString(), delegate
+		{
+			List<UserOrderResult> list = order.result.Where((UserOrderResult result) => ItemConfiguration.IsHeroReputation(result.item_id)).ToList();
+			AddItems(list, "Order", order.pattern);
+			if (GameManager.instance.TutorialEngine.IsQuestCompleted("Tutorial_09"))
+			{
+				FlyingIcon.AnimateIcons(list, GameManager.instance.GUI.normalMode.transform);
+			}
+			order.finish = -1;
+			onSend();
+			OrdersCompleteCount++;
+			AnalyticsProcessor.TrackOrderSend(order.pattern, order.index);
+		});
+	}
+
+	public void GetOrderReward(UserOrder order, Transform transform)
+	{
+		if (order.IsNormal && order.start_order_id > lastStartOrderId)
+		{
+			lastStartOrderId = order.start_order_id;
+		}
+		else if (order.IsSpecial || order.IsSuper)
+		{
+			completedHeroOrders.Add(order.start_order_id);
+		}
+		if (order.IsNormal)
+		{
+			CollectionItemGenerator collectionItemGenerator = new CollectionItemGenerator(this, 5);
+			if (collectionItemGenerator.ShouldGenerateItem(getUserLevel(), order.RegionId))
+			{
+				int num = collectionItemGenerator.GenerateItem(order.RegionId);
+				UserOrderResult item = new UserOrderResult
+				{
+					item_id = num,
+					item_count = 1
+				};
+				order.result.Add(item);
+			}
+		}
+		if (HasActiveSubscriptions())
+		{
+			foreach (UserOrderResult item3 in order.result)
+			{
+				if (item3.item_id == 2)
+				{
+					item3.item_count = SubscriptionConfiguration.IncreaseRewardCount(item3.item_count);
+				}
+			}
+		}
+		List<UserOrderResult> list = order.result.Where((UserOrderResult result) => !ItemConfiguration.IsHeroReputation(result.item_id)).ToList();
+		AddItems(list, "Order", order.pattern);
+		FlyingIcon.AnimateIcons(list, transform);
+		int num2 = ordersHolder.list.Count((UserOrder userOrder) => userOrder.IsSuper);
+		ordersHolder.delete(order);
+		OrdersGenerator.CheckCount();
+		if (ordersHolder.list.Count((UserOrder userOrder) => userOrder.IsSuper) > num2)
+		{
+			UserOrder userOrder3 = ordersHolder.list.Where((UserOrder userOrder) => userOrder.IsSuper).ToList().First();
+			UserOrderResult userOrderResult = userOrder3.result.Where((UserOrderResult resultItem) => ItemConfiguration.IsHeroReputation(resultItem.item_id)).ToList().First();
+			int heroId = HeroConfiguration.HeroReputationToHeroId(userOrderResult.item_id);
+			GameManager.instance.GUI.normalMode.superHeroIndicator.AnimateEntrance(heroId, order.result.Count);
+		}
+		GameManager.instance.gameState.achievementCounter.SetCount(25, OrdersGenerator.GetUnlockedRegions(false).Count);
+		GameManager.instance.TutorialEngine.Process();
+	}
+
+	public void CancelOrder(UserOrder order)
+	{
+		int currentTime = Helpers.GetCurrentTime();
+		order.cancel_start_time = currentTime;
+		order.cancel_finish_time = currentTime + LevelConfiguration.getCurrentLevelConfiguration().orders_cancel_time * 60;
+		CanceledOrderItems = new List<int>();
+		foreach (UserOrderCost item in order.cost)
+		{
+			CanceledOrderItems.Add(item.item_id);
+		}
+		OrdersCanceledCount++;
+		AnalyticsProcessor.TrackOrderCanceled(order.pattern, order.index);
+		EventManager.TriggerEvent("EventManager.OrdersUpdated");
+	}
+
+	public void CheckCanceledOrders(Action additionalAction)
+	{
+		int currentTime = Helpers.GetCurrentTime();
+		for (int i = 0; i < ordersHolder.list.Count; i++)
+		{
+			UserOrder userOrder = ordersHolder.list[i];
+			if (userOrder.cancel_finish_time > 0 && currentTime >= userOrder.cancel_finish_time)
+			{
+				ordersHolder.deleteById(userOrder.id);
+				OrdersGenerator.CheckCount();
+				additionalAction();
+				break;
+			}
+		}
+	}
+
+	public List<UserOrder> getOrdersByPattern(int pattern)
+	{
+		List<UserOrder> list = new List<UserOrder>();
+		for (int i = 0; i < ordersHolder.list.Count; i++)
+		{
+			if (ordersHolder.list[i].pattern == pattern)
+			{
+				list.Add(ordersHolder.list[i]);
+			}
+		}
+		return list;
+	}
+
+	public List<UserItem> GetWarehouseItems(int warehouseTabIndex = 1)
+	{
+		List<UserItem> list = new List<UserItem>();
+		for (int i = 0; i < itemsHolder.list.Count; i++)
+		{
+			ItemConfiguration item = GameConfiguration.GetItem(itemsHolder.list[i].item_id);
+			if (!ItemConfiguration.IsWarehouseItem(item.id) || !ItemConfiguration.IsWarehouseType(item.item_type) || itemsHolder.list[i].item_count <= 0)
+			{
+				continue;
+			}
+			switch (warehouseTabIndex)
+			{
+			default:
+				list.Add(itemsHolder.list[i]);
+				break;
+			case 2:
+				if (item.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_PLANT || item.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_TREE)
+				{
+					list.Add(itemsHolder.list[i]);
+				}
+				break;
+			case 4:
+				if (item.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_PLANT && item.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_TREE && item.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_FACTORY && item.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_ANIMAL && item.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_TRASH)
+				{
+					list.Add(itemsHolder.list[i]);
+				}
+				break;
+			case 3:
+				if (item.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_FACTORY || item.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_ANIMAL || item.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_TRASH)
+				{
+					list.Add(itemsHolder.list[i]);
+				}
+				break;
+			}
+		}
+		return list;
+	}
+
+	public void UseMineTool(ItemConfiguration toolConfiguration)
+	{
+		List<int> list = GameConfiguration.GenerateMineRewards(toolConfiguration);
+		foreach (int item in list)
+		{
+			mineRewardHolder.add(new UserMineReward
+			{
+				item_id = item,
+				item_count = 1
+			});
+		}
+	}
+
+	public int GetWarehouseItemsCount()
+	{
+		return itemsHolder.list.Sum((UserItem userItem) => (!ItemConfiguration.IsWarehouseItem(userItem.item_id) || !ItemConfiguration.IsWarehouseType(userItem.Configuration.item_type)) ? 0 : userItem.item_count);
+	}
+
+	public UserSeed getUserSeed(int buildingId)
+	{
+		foreach (UserSeed item in seedsHolder.list)
+		{
+			if (item.userBuildingId == buildingId)
+			{
+				return item;
+			}
+		}
+		return null;
+	}
+
+	public List<UserAnimal> getUserAnimals(int buildingId)
+	{
+		List<UserAnimal> list = new List<UserAnimal>();
+		foreach (UserAnimal item2 in animalsHolder.list)
+		{
+			if (item2.city_building_id == buildingId)
+			{
+				list.Add(item2);
+			}
+		}
+		return list;
+	}
+
+	public List<UserAnimal> getUserAnimalsByType(int animalId)
+	{
+		List<UserAnimal> list = new List<UserAnimal>();
+		foreach (UserAnimal item2 in animalsHolder.list)
+		{
+			if (item2.animal_id == animalId)
+			{
+				list.Add(item2);
+			}
+		}
+		return list;
+	}
+
+	public List<UserBuilding> GetBuildingsByType(int type)
+	{
+		List<UserBuilding> list = new List<UserBuilding>();
+		foreach (UserBuilding item2 in buildingsHolder.list)
+		{
+			if (item2.configuration.type == type)
+			{
+				list.Add(item2);
+			}
+		}
+		return list;
+	}
+
+	public int GetBuildingCountWithType(int buildingType)
+	{
+		int num = 0;
+		foreach (UserBuilding item in buildingsHolder.list)
+		{
+			if (item.configuration.type == buildingType)
+			{
+				num++;
+			}
+		}
+		return num;
+	}
+
+	public List<UserBuilding> GetBuildingsByGroupType(int groupType)
+	{
+		List<UserBuilding> list = new List<UserBuilding>();
+		foreach (UserBuilding item2 in buildingsHolder.list)
+		{
+			if (item2.configuration.group_type == groupType)
+			{
+				list.Add(item2);
+			}
+		}
+		return list;
+	}
+
+	public List<UserBuilding> GetBuildingsBySubType(int subType)
+	{
+		List<UserBuilding> list = new List<UserBuilding>();
+		foreach (UserBuilding item2 in buildingsHolder.list)
+		{
+			if (item2.configuration.sub_type == subType)
+			{
+				list.Add(item2);
+			}
+		}
+		return list;
+	}
+
+	public int GetBuildingStorageCount(int groupType)
+	{
+		int num = 0;
+		foreach (UserBuilding item in buildingsHolder.list)
+		{
+			if (item.configuration.group_type == groupType && item.InStorage)
+			{
+				num++;
+			}
+		}
+		return num;
+	}
+
+	public UserBuilding GetStorageBuilding(int groupType)
+	{
+		foreach (UserBuilding item in buildingsHolder.list)
+		{
+			if (item.configuration.group_type == groupType && item.InStorage)
+			{
+				return item;
+			}
+		}
+		return null;
+	}
+
+	public UserExtension GetUserExtension(int extensionId)
+	{
+		foreach (UserExtension item in extensionsHolder.list)
+		{
+			if (item.extensionId == extensionId)
+			{
+				return item;
+			}
+		}
+		return null;
+	}
+
+	public int GetStartedExtensionsCount()
+	{
+		int num = 0;
+		foreach (UserExtension item in extensionsHolder.list)
+		{
+			if (item.isReady || item.isBuilding || item.needFinalize)
+			{
+				num++;
+			}
+		}
+		return num;
+	}
+
+	public int GetUserExtensionsReadyCount()
+	{
+		int num = 0;
+		foreach (UserExtension item in extensionsHolder.list)
+		{
+			num += (item.isReady ? 1 : 0);
+		}
+		return num;
+	}
+
+	public UserTree GetUserTree(int buildignId)
+	{
+		foreach (UserTree item in treesHolder.list)
+		{
+			if (item.userBuildingId == buildignId)
+			{
+				return item;
+			}
+		}
+		return null;
+	}
+
+	public UserRoom GetUserRoom(int roomId)
+	{
+		UserRoom value;
+		roomsHolder.dict.TryGetValue(roomId, out value);
+		return value;
+	}
+
+	public List<UserItem> GetRoomItems(int roomId)
+	{
+		List<UserItem> list = new List<UserItem>();
+		List<ItemConfiguration> list2 = GameConfiguration.GetRoomItems(roomId);
+		foreach (ItemConfiguration item in list2)
+		{
+			int itemCount = getItemCount(item.id);
+			list.Add(new UserItem(item.id, itemCount));
+		}
+		return list;
+	}
+
+	private void AddAbsentRooms()
+	{
+		foreach (RoomConfiguration item in GameConfiguration.roomConfiguration.list)
+		{
+			if (!roomsHolder.dict.ContainsKey(item.id))
+			{
+				UserRoom userRoom = new UserRoom(item.id);
+				roomsHolder.add(userRoom);
+			}
+		}
+	}
+
+	public List<UserRoom> GetOpenedRoomsForRegion(int regionId)
+	{
+		List<UserRoom> list = new List<UserRoom>();
+		foreach (UserRoom item in roomsHolder.list)
+		{
+			if (item.Configuration.Region == regionId && item.IsOpened)
+			{
+				list.Add(item);
+			}
+		}
+		return list;
+	}
+
+	public bool HasOpenedRoomsWithRegion(int regionId)
+	{
+		foreach (UserRoom item in roomsHolder.list)
+		{
+			if (item.Configuration.Region == regionId && item.IsOpened)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public bool HasActiveEvent
+	{
+		get
+		{
+			return GetCurrentEvent() != null;
+		}
+	}
+
+	public UserEvent GetCurrentEvent()
+	{
+		UserEvent userEvent = null;
+		int num = 0;
+		foreach (UserEvent item in userEvents.list)
+		{
+			if (item.start_time > num)
+			{
+				userEvent = item;
+				num = item.start_time;
+			}
+		}
+		if (userEvent != null)
+		{
+			int currentTime = Helpers.GetCurrentTime();
+			if (userEvent.end_time == -1 || (userEvent.end_time != -1 && currentTime <= userEvent.end_time))
+			{
+				return userEvent;
+			}
+		}
+		return null;
+	}
+
+	public UserUfo GetCurrentUfo(UserEvent userEvent)
+	{
+		int currentTime = Helpers.GetCurrentTime();
+		UserUfo userUfo = null;
+		int num = 0;
+		foreach (UserUfo ufo in userEvent.ufos)
+		{
+			if (currentTime >= ufo.start_time && currentTime <= ufo.cooldown_end_time && ufo.cooldown_end_time > num)
+			{
+				userUfo = ufo;
+				num = ufo.cooldown_end_time;
+			}
+		}
+		return userUfo;
+	}
+
+	public bool HasCollectionReward(int rewardId)
+	{
+		foreach (UserCollectionReward item in collectionRewards.list)
+		{
+			if (item.rewardId == rewardId)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public int MaxCollectionRewardNumber(int roomId)
+	{
+		int num = 0;
+		foreach (UserCollectionReward item in collectionRewards.list)
+		{
+			if (item.Configuration.room_id == roomId && item.Configuration.reward_number > num)
+			{
+				num = item.Configuration.reward_number;
+			}
+		}
+		return num;
+	}
+
+	public void SetRewardTaken(int rewardId)
+	{
+		UserCollectionReward item = new UserCollectionReward(rewardId);
+		collectionRewards.add(item);
+	}
+
+	public UserBuilding AddBuildingToStorage(int buildingId)
+	{
+		BuildingConfiguration building = GameConfiguration.GetBuilding(buildingId);
+		UserBuilding userBuilding = new UserBuilding(building, 0, 0);
+		userBuilding.status = 1;
+		userBuilding.position = 1;
+		buildingsHolder.add(userBuilding);
+		return userBuilding;
+	}
+
+	public UserRoom GetOpenedRoom()
+	{
+		foreach (UserRoom item in roomsHolder.list)
+		{
+			if (item.IsOpened)
+			{
+				return item;
+			}
+		}
+		return null;
+	}
+
+	public int GetOpenRoomCount()
+	{
+		int num = 0;
+		foreach (UserRoom item in roomsHolder.list)
+		{
+			if (item.IsOpened || item.IsEmpty)
+			{
+				num++;
+			}
+		}
+		return num;
+	}
+
+	public UserRoom GetEmptyRoom()
+	{
+		foreach (UserRoom item in roomsHolder.list)
+		{
+			if (item.IsEmpty)
+			{
+				return item;
+			}
+		}
+		return null;
+	}
+
+	public UserOrder GetSuperOrder()
+	{
+		foreach (UserOrder item in ordersHolder.list)
+		{
+			if (item.IsSuper)
+			{
+				return item;
+			}
+		}
+		return null;
+	}
+
+	public int GetReadyOrdersCount(int ignorePattern = 0)
+	{
+		int num = 0;
+		foreach (UserOrder item in ordersHolder.list)
+		{
+			if ((ignorePattern == 0 || item.pattern != ignorePattern) && GameManager.instance.gameState.HasItems(item.cost) && item.finish != -1 && item.cancel_finish_time <= 0)
+			{
+				num++;
+			}
+		}
+		return num;
+	}
+
+	public UserAction GetActiveUserAction()
+	{
+		int currentTime = Helpers.GetCurrentTime();
+		foreach (UserAction item in actionsHolder.list)
+		{
+			if (currentTime < item.finish_time && item.get == 0)
+			{
+				return item;
+			}
+		}
+		return null;
+	}
+
+	public int GetCollectionNotTakenRewards()
+	{
+		int num = 0;
+		foreach (RoomConfiguration item in GameConfiguration.roomConfiguration.list)
+		{
+			int num2 = MaxCollectionRewardNumber(item.id);
+			int collectionCount = GetCollectionCount(item.id);
+			num += collectionCount - num2;
+		}
+		return num;
+	}
+
+	public int GetCollectionCount(int roomId)
+	{
+		int num = 999;
+		List<UserItem> roomItems = GetRoomItems(roomId);
+		if (roomItems.Count == 0)
+		{
+			return 0;
+		}
+		foreach (UserItem item in roomItems)
+		{
+			if (item.item_count < num)
+			{
+				num = item.item_count;
+			}
+		}
+		return num;
+	}
+
+	public bool IsNormal
+	{
+		get
+		{
+			return !isEmpty && !isCorrupted;
+		}
+	}
+
+	public UserSubscription GetSubscription(string subscriptionName)
+	{
+		foreach (UserSubscription item in userSubscriptions.list)
+		{
+			if (item.configuration.stringId == subscriptionName)
+			{
+				return item;
+			}
+		}
+		return null;
+	}
+
+	public UserSubscription GetSubscriptionByGoogleId(string subscriptionGoogleId)
+	{
+		foreach (UserSubscription item in userSubscriptions.list)
+		{
+			if (item.configuration.google_id == subscriptionGoogleId)
+			{
+				return item;
+			}
+		}
+		return null;
+	}
+
+	public UserSubscription GetSubscriptionByAppleId(string subscriptionAppleId)
+	{
+		foreach (UserSubscription item in userSubscriptions.list)
+		{
+			if (item.configuration.apple_id == subscriptionAppleId)
+			{
+				return item;
+			}
+		}
+		return null;
+	}
+
+	public bool SubscriptionIsActive(int subscriptionId)
+	{
+		foreach (UserSubscription item in userSubscriptions.list)
+		{
+			if (item.subscriptionId == subscriptionId && item.isAcitve)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public void ActivateSubscriptionByGoogleId(string subscriptionGoogleId)
+	{
+		Debug.Log("Activate subscription by googleId " + subscriptionGoogleId);
+		SubscriptionConfiguration subscriptionByGoogleId = GameConfiguration.GetSubscriptionByGoogleId(subscriptionGoogleId);
+		if (subscriptionByGoogleId != null)
+		{
+			ActivateSubscription(subscriptionByGoogleId.stringId);
+		}
+	}
+
+	public void ActivateSubscriptionByAppleId(string subscriptionAppleId)
+	{
+		Debug.Log("Activate subscription by appleId " + subscriptionAppleId);
+		SubscriptionConfiguration subscriptionByGoogleId = GameConfiguration.GetSubscriptionByGoogleId(subscriptionAppleId);
+		if (subscriptionByGoogleId != null)
+		{
+			ActivateSubscription(subscriptionByGoogleId.stringId);
+		}
+	}
+
+	public void DeactivateSubscriptionByGoogleId(string subscriptionGoogleId)
+	{
+		foreach (UserSubscription item in userSubscriptions.list)
+		{
+			if (item.configuration.google_id == subscriptionGoogleId)
+			{
+				item.isAcitve = false;
+			}
+		}
+	}
+
+	public void DeactivateSubscriptionByAppleId(string subscriptionAppleId)
+	{
+		foreach (UserSubscription item in userSubscriptions.list)
+		{
+			if (item.configuration.apple_id == subscriptionAppleId)
+			{
+				item.isAcitve = false;
+			}
+		}
+	}
+
+	public void DeactivateAllSubscriptions()
+	{
+		foreach (UserSubscription item in userSubscriptions.list)
+		{
+			item.isAcitve = false;
+		}
+	}
+
+	public void ActivateSubscription(string subscriptionName)
+	{
+		Debug.Log("Activate subscription " + subscriptionName);
+		SubscriptionConfiguration subscriptionByName = GameConfiguration.GetSubscriptionByName(subscriptionName);
+		if (!SubscriptionIsActive(subscriptionByName.id))
+		{
+			bool flag = false;
+			foreach (UserSubscription item in userSubscriptions.list)
+			{
+				if (item.configuration.stringId == subscriptionName)
+				{
+					flag = true;
+					item.isAcitve = true;
+				}
+			}
+			if (!flag)
+			{
+				UserSubscription item2 = new UserSubscription
+				{
+					subscriptionId = subscriptionByName.id,
+					isAcitve = true,
+					startDate = Helpers.GetCurrentTime()
+				};
+				userSubscriptions.add(item2);
+			}
+		}
+	}
+
+	public bool HasActiveSubscriptions()
+	{
+		foreach (UserSubscription item in userSubscriptions.list)
+		{
+			if (item.isAcitve)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public UserSubscription GetActiveSubscription()
+	{
+		foreach (UserSubscription item in userSubscriptions.list)
+		{
+			if (item.isAcitve)
+			{
+				return item;
+			}
+		}
+		return null;
+	}
+
+	public int GetLettersCount(int heroId)
+	{
+		int num = 0;
+		foreach (UserHeroRewards item in heroRewards.list)
+		{
+			if (item.hero_id == heroId && item.hero_reward_type == 1)
+			{
+				num++;
+			}
+		}
+		return num;
+	}
+
+	public UserAchievement GetAchievement(int achievementId)
+	{
+		foreach (UserAchievement item in userAchievements.list)
+		{
+			if (item.achievementId == achievementId)
+			{
+				return item;
+			}
+		}
+		return null;
+	}
+
+	public bool AllLettersTaken(int heroId)
+	{
+		return GetLettersCount(heroId) >= GameConfiguration.GetRewardStingsCount(heroId);
+	}
+
+	private void FillGameState(GameState savedState)
+	{
+		if (savedState != null)
+		{
+			Debug.Log("Load from save");
+			newGame = false;
+			itemsHolder = savedState.itemsHolder ?? new StateHolder<UserItem>(getStartItems());
+			buildingsHolder = savedState.buildingsHolder ?? new StateHolder<UserBuilding>(getStartBuildings());
+			ordersHolder = savedState.ordersHolder ?? new StateHolder<UserOrder>(new List<UserOrder>());
+			seedsHolder = savedState.seedsHolder ?? new StateHolder<UserSeed>(new List<UserSeed>());
+			animalsHolder = savedState.animalsHolder ?? new StateHolder<UserAnimal>(new List<UserAnimal>());
+			boatsHolder = savedState.boatsHolder ?? new StateHolder<UserBoat>(new List<UserBoat>());
+			boatCostsHolder = savedState.boatCostsHolder ?? new StateHolder<UserBoatCost>(new List<UserBoatCost>());
+			boatRewardsHolder = savedState.boatRewardsHolder ?? new StateHolder<UserBoatReward>(new List<UserBoatReward>());
+			extensionsHolder = savedState.extensionsHolder ?? new StateHolder<UserExtension>(new List<UserExtension>());
+			treesHolder = savedState.treesHolder ?? new StateHolder<UserTree>(new List<UserTree>());
+			mineRewardHolder = savedState.mineRewardHolder ?? new StateHolder<UserMineReward>(new List<UserMineReward>());
+			actionsHolder = savedState.actionsHolder ?? new StateHolder<UserAction>(new List<UserAction>());
+			heroQuests = savedState.heroQuests ?? new StateHolder<UserHeroQuest>(new List<UserHeroQuest>());
+			heroRewards = savedState.heroRewards ?? new StateHolder<UserHeroRewards>(new List<UserHeroRewards>());
+			heroChests = savedState.heroChests ?? new StateHolder<UserChest>(new List<UserChest>());
+			roomsHolder = savedState.roomsHolder ?? new StateHolder<UserRoom>(new List<UserRoom>());
+			userEvents = savedState.userEvents ?? new StateHolder<UserEvent>(new List<UserEvent>());
+			collectionRewards = savedState.collectionRewards ?? new StateHolder<UserCollectionReward>(new List<UserCollectionReward>());
+			userAchievements = savedState.userAchievements ?? new StateHolder<UserAchievement>(new List<UserAchievement>());
+			achievementsCounts = savedState.achievementsCounts ?? new StateHolder<AchievementCount>(new List<AchievementCount>());
+			userSubscriptions = savedState.userSubscriptions ?? new StateHolder<UserSubscription>(new List<UserSubscription>());
+			userNotifications = savedState.userNotifications ?? new StateHolder<UserNotification>(new List<UserNotification>());
+			lastGeneratedOrderId = savedState.lastGeneratedOrderId;
+			typhoonTimer = savedState.typhoonTimer;
+			lastStartOrderId = savedState.lastStartOrderId;
+			completedHeroOrders = savedState.completedHeroOrders;
+			LastBoatCost = savedState.LastBoatCost;
+			CompletedTutorials = savedState.CompletedTutorials;
+			RememberedTutorialsSteps = savedState.RememberedTutorialsSteps;
+			LastSessionStart = savedState.LastSessionStart;
+			NextDailyBonusAt = savedState.NextDailyBonusAt;
+			CurrentDailyDay = savedState.CurrentDailyDay;
+			DaysInGame = savedState.DaysInGame;
+			MusicEnabled = savedState.MusicEnabled;
+			SoundsEnabled = savedState.SoundsEnabled;
+			BoughtBoats = savedState.BoughtBoats;
+			LastGeneratedBoatId = savedState.LastGeneratedBoatId;
+			PaySum = savedState.PaySum;
+			PayCount = savedState.PayCount;
+			UnwatchedBuildingGroupTypes = savedState.UnwatchedBuildingGroupTypes;
+			LastChestDay = savedState.LastChestDay;
+			LastOpenedChestDay = savedState.LastOpenedChestDay;
+			LastChestTime = savedState.LastChestTime;
+			FacebookIdIsSet = savedState.FacebookIdIsSet;
+			FacebookIdEverSet = savedState.FacebookIdEverSet;
+			LotteryPayed = savedState.LotteryPayed;
+			LotteryChests = savedState.LotteryChests;
+			RateMeCanceledTimes = savedState.RateMeCanceledTimes;
+			RateMeDontShow = savedState.RateMeDontShow;
+			RateMeLastTime = savedState.RateMeLastTime;
+			AdsLastDay = savedState.AdsLastDay;
+			AdsDailyCount = savedState.AdsDailyCount;
+			AdsLastHour = savedState.AdsLastHour;
+			AdsHourlyCount = savedState.AdsHourlyCount;
+			OrdersCompleteCount = savedState.OrdersCompleteCount;
+			OrdersCanceledCount = savedState.OrdersCanceledCount;
+			BoatsSendCount = savedState.BoatsSendCount;
+			OrdersFromLevelUp = savedState.OrdersFromLevelUp;
+			CanceledOrderItems = savedState.CanceledOrderItems;
+			TutorialNeighbourHelped = savedState.TutorialNeighbourHelped;
+			TutorialNeighbourRewardTaken = savedState.TutorialNeighbourRewardTaken;
+			UFOsSent = savedState.UFOsSent;
+			UFOsSkipped = savedState.UFOsSkipped;
+			SessionNum = savedState.SessionNum;
+			startTime = savedState.startTime;
+			FirstSession = savedState.FirstSession;
+			buyForAdCount = savedState.buyForAdCount;
+			firstBuyForAdTime = savedState.firstBuyForAdTime;
+			chestsForAdCount = savedState.chestsForAdCount;
+			specialOfferGenerateTime = savedState.specialOfferGenerateTime;
+			specialOffers = savedState.specialOffers ?? new List<ItemPackConfiguration>();
+			boughtSpecialOffers = savedState.boughtSpecialOffers ?? new List<int>();
+			craftForAdCount = savedState.craftForAdCount;
+			craftForAdTime = savedState.craftForAdTime;
+			specialOfferShown = savedState.specialOfferShown;
+		}
+		else
+		{
+			Debug.Log("New user");
+			newGame = true;
+			itemsHolder = new StateHolder<UserItem>(getStartItems());
+			buildingsHolder = new StateHolder<UserBuilding>(getStartBuildings());
+			ordersHolder = new StateHolder<UserOrder>(new List<UserOrder>());
+			seedsHolder = new StateHolder<UserSeed>(new List<UserSeed>());
+			animalsHolder = new StateHolder<UserAnimal>(new List<UserAnimal>());
+			boatsHolder = new StateHolder<UserBoat>(new List<UserBoat>());
+			boatCostsHolder = new StateHolder<UserBoatCost>(new List<UserBoatCost>());
+			boatRewardsHolder = new StateHolder<UserBoatReward>(new List<UserBoatReward>());
+			extensionsHolder = new StateHolder<UserExtension>(new List<UserExtension>());
+			treesHolder = new StateHolder<UserTree>(new List<UserTree>());
+			mineRewardHolder = new StateHolder<UserMineReward>(new List<UserMineReward>());
+			actionsHolder = new StateHolder<UserAction>(new List<UserAction>());
+			heroQuests = new StateHolder<UserHeroQuest>(new List<UserHeroQuest>());
+			heroRewards = new StateHolder<UserHeroRewards>(new List<UserHeroRewards>());
+			heroChests = new StateHolder<UserChest>(new List<UserChest>());
+			roomsHolder = new StateHolder<UserRoom>(new List<UserRoom>());
+			userEvents = new StateHolder<UserEvent>(new List<UserEvent>());
+			collectionRewards = new StateHolder<UserCollectionReward>(new List<UserCollectionReward>());
+			userAchievements = new StateHolder<UserAchievement>(new List<UserAchievement>());
+			achievementsCounts = new StateHolder<AchievementCount>(new List<AchievementCount>());
+			userSubscriptions = new StateHolder<UserSubscription>(new List<UserSubscription>());
+			userNotifications = new StateHolder<UserNotification>(new List<UserNotification>());
+			UnwatchedBuildingGroupTypes = new List<int>
+			{
+				1
+			};
+			LastSessionStart = Helpers.GetCurrentTime();
+			NextDailyBonusAt = Helpers.GetCurrentTime();
+			FirstSession = DateTime.Now.Year * 10000 + DateTime.Now.Month * 100 + DateTime.Now.Day;
+			boughtSpecialOffers = new List<int>();
+		}
+		achievementCounter = new AchievementCounter(achievementsCounts);
+	}
+
+	public void DoAfterCreate()
+	{
+		List<UserChest> list = heroChests.list.Where((UserChest chest) => !chest.is_taken && !chest.is_skipped).ToList();
+		int todayUnixTime = Helpers.GetTodayUnixTime();
+		int currentTime = Helpers.GetCurrentTime();
+		if (!GameManager.instance.atFriendsFarm && list.Count == 0 && (todayUnixTime != LastChestDay || (todayUnixTime == LastChestDay && currentTime >= LastChestTime + 86400)))
+		{
+			heroChests.add(FlyingChest.Generate());
+		}
+		AddAbsentRooms();
+		isLoaded = true;
+	}
+
+	private List<UserBuilding> getStartBuildings()
+	{
+		List<UserBuilding> list = new List<UserBuilding>();
+		foreach (StartBuildingConfiguration startBuilding in GameConfiguration.startBuildings.list)
+		{
+			UserBuilding item = new UserBuilding(startBuilding);
+			list.Add(item);
+		}
+		return list;
+	}
+
+	private List<UserItem> getStartItems()
+	{
+		List<UserItem> list = new List<UserItem>();
+		foreach (StartInventoryConfiguration item2 in GameConfiguration.startInventoryConfiguration.list)
+		{
+			UserItem item = new UserItem(item2.item_id, item2.item_count);
+			list.Add(item);
+		}
+		return list;
+	}
+
+	public void saveGameState()
+	{
+		DataSaver.Save(this, SAVE_NAME, false);
+	}
+
+	public void saveToStartBuildings()
+	{
+		List<StartBuildingConfiguration> list = new List<StartBuildingConfiguration>();
+		string text = "{\n\"RECORDS\":[\n";
+		for (int i = 0; i < buildingsHolder.list.Count; i++)
+		{
+			StartBuildingConfiguration item = new StartBuildingConfiguration(buildingsHolder.list[i])
+			{
+				id = i + 1
+			};
+			list.Add(item);
+			text += JsonUtility.ToJson(item, true);
+			text += ((i != buildingsHolder.list.Count - 1) ? ",\n" : "\n");
+		}
+		text += "\n]\n}";
+		DataSaver.saveStartLocation(text);
+	}
+
+	public string GetSerialized()
+	{
+		return DataSaver.SerializeData(this);
+	}
+}

@@ -1,0 +1,36 @@
+using SmartLocalization;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Class which represent button in dungeon shows when dungeon unavailable (before level 8)
+/// </summary>
+public class ElevatorIndicator : MonoBehaviour
+{
+    private Button _button;
+    private Text _label;
+
+	// Use this for initialization
+	void Awake ()
+	{
+	    _button = GetComponent<Button>();
+        _button.onClick.AddListener(OnClick);
+        _label = transform.Find("Hero/HeroTimer").GetComponent<Text>();
+	}
+
+    void Start()
+    {
+        _label.text = string.Format(LanguageManager.Instance.GetTextValue("gui_elevator_coundown"), 8);
+    }
+
+    private void OnClick()
+    {
+        GameManager.instance.GUI.showWindow("TeaserDungeon");
+    }
+
+    public void Check()
+    {
+        var level = GameManager.instance.gameState.getUserLevel(-1, false);
+        gameObject.SetActive(level >= 6 && level<8 && GameManager.instance.gameState.RememberedTutorialsSteps.Contains("Tutorial_22_1"));
+    }
+}

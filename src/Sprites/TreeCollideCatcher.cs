@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TreeCollideCatcher : MonoBehaviour
+{
+    public TreeBuilding tree = null;
+}
