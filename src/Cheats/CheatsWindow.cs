@@ -211,7 +211,7 @@ public class CheatsWindow : Window
     {
         foreach (UserRoom userRoom in GameManager.instance.gameState.roomsHolder.list)
         {
-            userRoom.status = Room.Status.Opened;
+            userRoom.status = UserRoom.STATUS_OPENED;
         }
     }
     
@@ -219,7 +219,7 @@ public class CheatsWindow : Window
     {
         foreach (UserRoom userRoom in GameManager.instance.gameState.roomsHolder.list)
         {
-            userRoom.status = Room.Status.Available;
+            userRoom.status = UserRoom.STATUS_CLOSED;
         }
     }
     

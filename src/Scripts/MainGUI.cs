@@ -29,6 +29,15 @@ public class MainGUI : MonoBehaviour
     public const int MODE_NORMAL = 1;
     public const int MODE_EDIT = 2;
     public const int MODE_STARTMAP_EDIT = 3;
+    public const int GAME_MODE_EDIT = MODE_EDIT;
+    public const int GAME_MODE_CRAFT = MODE_STARTMAP_EDIT;
+
+    public static class GameMode
+    {
+        public const int GAME = MODE_NORMAL;
+        public const int EDIT = MODE_EDIT;
+        public const int MOVE = MODE_STARTMAP_EDIT;
+    }
 
     //для панелей
     public const string BOTTOM_ITEMS_PANEL = "BottomItemsPanel";
@@ -659,7 +668,7 @@ public class MainGUI : MonoBehaviour
     }
 
     // Установить режим приложения
-    public void setMode(int mode, bool fromShop = false)
+    public void setMode(int mode = MODE_NORMAL, bool fromShop = false)
     {
         if (GameManager.instance.atFriendsFarm && mode != MODE_NORMAL)
         {
@@ -747,7 +756,7 @@ public class MainGUI : MonoBehaviour
 
             if (GameManager.instance.gameState.UnwatchedBuildingGroupTypes.Contains((int) ConfigurationGroups.Bedrooms))
             {
-                int numberOfBoughtBedrooms = GameManager.instance.gameState.GetBuildingsBySubType((int)BedroomBuilding.BedroomTypes.Normal).Count + 1;
+                int numberOfBoughtBedrooms = GameManager.instance.gameState.GetBuildingsBySubType(BuildingConfiguration.BUILDING_SUBTYPE_BED).Count + 1;
                 if (numberOfBoughtBedrooms >= LevelConfiguration.getCurrentLevelConfiguration().max_beds)
                 {
                     GameManager.instance.gameState.UnwatchedBuildingGroupTypes.Remove((int)ConfigurationGroups.Bedrooms);
@@ -795,7 +804,7 @@ public class MainGUI : MonoBehaviour
                         delegate()
                         {
                             GameManager.instance.CreateNewBuilding(configuration);
-                            var item = Helpers.GetItemWithCount<BuildingCostConfiguration>(buildingCost, (int)Item.ItemType.GoldCoin);
+                            var item = Helpers.GetItemWithCount<BuildingCostConfiguration>(buildingCost, (int)ItemType.Gold);
                             if (BuildingConfiguration.IsDecoration(configuration.type) && item != null)
                                 GameManager.instance.gameState.achievementCounter.IncrementAchievement((int) AchievementType.Decorations, item.item_count);
                         },
@@ -806,7 +815,7 @@ public class MainGUI : MonoBehaviour
                 {
                     setMode(MODE_NORMAL);
 
-                    if (Helpers.HasItem(buildingCost, (int)Item.ItemType.GoldCoin))
+                    if (Helpers.HasItem(buildingCost, (int)ItemType.Gold))
                         ShowBankWithGold();
                     else
                         ShowBankWithCrystals();
@@ -845,7 +854,7 @@ public class MainGUI : MonoBehaviour
         return IsWindowVisible(windowName) || queued;
     }
 
-    public void QueueWindow(string windowName, object payload, Action action)
+    public void QueueWindow(string windowName, object payload, Action action = null)
     {
         if (AnyWindowIsVisible())
             _windowsQueue.Add(new WindowsQueueElement(windowName, payload, action));
@@ -920,7 +929,7 @@ public class MainGUI : MonoBehaviour
         showWindow(windowName, null, null);
     }
 
-    public void showWindow(string windowName, object payload, Action action)
+    public void showWindow(string windowName, object payload, Action action = null)
     {
         if (windowName == WINDOW_SHOP && FlyingIcon.ExpForNewLevelIsFlying)
         {

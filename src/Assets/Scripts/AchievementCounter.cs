@@ -3,6 +3,8 @@ using System;
 [Serializable]
 public class AchievementCounter
 {
+    public enum AchievementType { decoration = AchievementConfiguration.ACHIEVEMENT_TYPE_DECORATIONS_MONEY }
+
     StateHolder<AchievementCount> _counts;
 
     public AchievementCounter(StateHolder<AchievementCount> counts)

@@ -36,6 +36,11 @@ public class GameManager : MonoBehaviour, IStoreListener {
     private const string DUNGEON_SCENE = "Dungeon";
     private const string MAIN_SCENE = "UserLocation";
 
+    public static class GUIMode {
+        public const int Tutorial = MainGUI.MODE_STARTMAP_EDIT;
+        public const int Construction = MainGUI.MODE_EDIT;
+    }
+
     public MainGUI GUI;
 
     private bool _shortNotificationPlanned = false;

@@ -277,7 +277,7 @@ public class GameState
 		return num;
 	}
 
-	public void addWarehouse(int itemId, int count, bool meVisitingFriend = false)
+	public void addWarehouse(int itemId, int count = 1, bool meVisitingFriend = false)
 	{
 		UserItem value;
 		if (meVisitingFriend)
@@ -432,7 +432,7 @@ public class GameState
 		return true;
 	}
 
-	public void AddItems<T>(List<T> items, string source, int sourceId, bool meVisitingFriend = false)
+	public void AddItems<T>(List<T> items, string source = "Unknown", int sourceId = 0, bool meVisitingFriend = false)
 	{
 		for (int i = 0; i < items.Count; i++)
 		{

@@ -746,7 +746,7 @@ public class BackgroundController : MonoBehaviour {
         var building = _buildingObjects[_buildingObjects.Keys.Min()].GetComponent<Building>();
         var animal = _animalObjects[_animalObjects.Keys.Min()].GetComponent<Animal>();
 
-        if (isEditMode || animal.currentState != BaseAnimal.AnimalState.Eat) {
+        if (isEditMode || animal.currentState != Animal.NORMAL) {
           return building.gameObject;
         } else {
           return animal.gameObject;

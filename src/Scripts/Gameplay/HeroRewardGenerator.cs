@@ -36,7 +36,7 @@ public class HeroRewardGenerator : MonoBehaviour {
 		Dictionary<int, float> probabilities = new Dictionary<int, float>();
 		int i = 0;
 
-		var userLevel = GameManager.instance.gameState.getUserLevel(checkGoldenKey: false);
+		var userLevel = GameManager.instance.gameState.getUserLevel(meVisitingFriend: false);
 		var probabilitiesList = new List<RewardProbability>(userLevel <= 7 ? probabilitiesBefore7Level : probabilitiesAfter7Level);
 
 		if (withoutLetters) {

@@ -32,7 +32,7 @@ public class HouseBuilding : Building {
 	public override void UpdateState() {
 		base.UpdateState ();
 
-		var gameLevel = GameManager.instance.gameState.getUserLevel (checkGoldenKey: false);
+		var gameLevel = GameManager.instance.gameState.getUserLevel (meVisitingFriend: false);
 
 		if (gameLevel < 6) {
 			_building.SetActive (true);

@@ -11,6 +11,10 @@ public class ButtonIndicator : MonoBehaviour {
 	public const int CONTENT_STATE_CHECK = 1;
 	public const int CONTENT_STATE_NUMBER = 2;		
 
+	public enum IndicatorType { Timer = CONTENT_STATE_CHECK, DisappearedOnRead = CONTENT_STATE_NUMBER, TriggeredOnCount = CONTENT_STATE_NUMBER }
+
+	public static class IndicatorState { public const int NEW = CONTENT_STATE_NUMBER; }
+
 	public GameObject backgroundRed;
 	public GameObject backgroundGreen;
 	public GameObject contentAlert;

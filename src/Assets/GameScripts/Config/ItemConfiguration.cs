@@ -12,6 +12,10 @@ public class ItemConfiguration : BaseIdClass
 	public const int ITEM_TICKET = 5;
 	public const int ITEM_BEAUTY = 6;
 	public const int ITEM_ENERGY = 8;
+	public const int ITEM_GOLD = ITEM_MONEY;
+	public const int ITEM_PREMIUM_CURRENCY = ITEM_DIAMONDS;
+	public const int ITEM_VOUCHER = ITEM_TICKET;
+	public const int ITEM_MUD_DOLLAR = ITEM_ENERGY;
 
 	public const int ITEM_MIN_HERO_ID = 10;
 	public const int ITEM_MAX_HERO_ID = 99;

@@ -405,7 +405,7 @@ using UnityEngine.SceneManagement;
 			defaultOrder.pattern = 1;
 			defaultOrder.start_order_id = startOrderId;
 			
-			List<SpecialOrderConfiguration> specialOrders = Helpers.GetAllItemsWithFieldValueFromList<SpecialOrderConfiguration> (GameConfiguration.specialOrderConfiguration.list, "id", startOrderId);
+			List<SpecialOrderConfiguration> startOrderConfigurations = Helpers.GetAllItemsWithFieldValueFromList<SpecialOrderConfiguration> (GameConfiguration.specialOrderConfiguration.list, "id", startOrderId);
 			List<SpecialOrderCostConfiguration> specialOrderCosts = Helpers.GetAllItemsWithFieldValueFromList<SpecialOrderCostConfiguration> (GameConfiguration.specialOrderCostConfiguration.list, "special_order_id", startOrderId);
 			List<SpecialOrderRewardConfiguration> specialOrderResults = Helpers.GetAllItemsWithFieldValueFromList<SpecialOrderRewardConfiguration> (GameConfiguration.specialOrderRewardConfiguration.list, "special_order_id", startOrderId);
 			
@@ -430,7 +430,7 @@ using UnityEngine.SceneManagement;
 				defaultOrder.result.Add (result);
 			}
 
-            var specialOrder = specialOrders[0];
+            var specialOrder = startOrderConfigurations[0];
 
             var heroReputationResult = new UserOrderResult
             {

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using Utilities;
 using UnityEngine.Events;
 
 public class DocksWindow : Window

@@ -6,6 +6,21 @@ using DG.Tweening;
 
 public class Building : MonoBehaviour 
 {
+    public const int DIR_LEFT = 1;
+    public const int DIR_RIGHT = 2;
+    public const int DIR_TOP = 3;
+    public const int DIR_BOT = 4;
+
+    public const int BEDS = BuildingConfiguration.BUILDING_TYPE_PLANT;
+    public const int HERO_HOUSE = BuildingConfiguration.BUILDING_TYPE_FACTORY;
+    public const int SHOP = BuildingConfiguration.BUILDING_TYPE_ANIMALS;
+
+    public enum Type
+    {
+        BED = BuildingConfiguration.BUILDING_TYPE_PLANT,
+        TRUCK = BuildingConfiguration.BUILDING_TYPE_DESK
+    }
+
     public int sizeX;
     public int sizeY;
     public UserBuilding userBuilding;

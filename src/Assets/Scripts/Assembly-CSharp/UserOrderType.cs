@@ -1,0 +1,4 @@
+public enum UserOrderType
+{
+    Typhoon = HeroConfiguration.HERO_TYPHOON
+}

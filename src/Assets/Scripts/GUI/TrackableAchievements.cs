@@ -1,0 +1,4 @@
+public enum TrackableAchievements
+{
+    SUPPLIER = AchievementConfiguration.ACHIEVEMENT_TYPE_ORDERS
+}

@@ -1,0 +1,4 @@
+public enum AchievementsType
+{
+    UFOSENDFULL = AchievementConfiguration.ACHIEVEMENT_TYPE_EVENT
+}

@@ -1,0 +1,4 @@
+public enum TeaserType
+{
+    Mine = TeaserWindow.TEASER_MINE
+}

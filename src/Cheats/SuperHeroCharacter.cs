@@ -1,0 +1,4 @@
+public enum SuperHeroCharacter
+{
+    typhoon = HeroConfiguration.HERO_TYPHOON
+}

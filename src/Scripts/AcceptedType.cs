@@ -1,0 +1,4 @@
+public enum AcceptedType
+{
+    WaitingForAccept = 0
+}

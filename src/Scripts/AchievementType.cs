@@ -1,0 +1,4 @@
+public enum AchievementType
+{
+    Decorations = AchievementConfiguration.ACHIEVEMENT_TYPE_DECORATIONS_MONEY
+}

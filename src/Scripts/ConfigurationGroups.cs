@@ -1,0 +1,4 @@
+public enum ConfigurationGroups
+{
+    Bedrooms = BuildingConfiguration.BUILDING_GROUP_TYPE_BED
+}

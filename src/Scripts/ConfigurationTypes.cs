@@ -1,0 +1,4 @@
+public enum ConfigurationTypes
+{
+    Quest = BuildingConfiguration.BUILDING_TYPE_FACTORY
+}

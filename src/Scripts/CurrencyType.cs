@@ -1,0 +1,5 @@
+public enum CurrencyType
+{
+    gold = ItemConfiguration.ITEM_MONEY,
+    crystal = ItemConfiguration.ITEM_DIAMONDS
+}
