@@ -1,5 +1,6 @@
-// The host's part of the Unity player, headless: the save folder, the game's scenes (the Preloader scene, and
-// "UserLocation": Loader with the GameManager prefab, then the GUI object with MainGUI), frames, then quitting.
+// The host's part of the Unity player, headless: the save folder, the game's scenes (the Preloader scene's Canvas with
+// ServerActions and Preloader; "UserLocation": Loader with the GameManager prefab, then the GUI object with MainGUI),
+// frames, then quitting.
 // Arguments: --data DIR (Application.persistentDataPath), --seconds N (how long to run; default: until Ctrl+C).
 using System;
 using System.Diagnostics;
@@ -38,7 +39,12 @@ public static class Program
 
     public static void RegisterScenes()
     {
-        SceneManager.RegisterScene("Preloader", () => new GameObject("Preloader").AddComponent<Preloader>());
+        SceneManager.RegisterScene("Preloader", () =>
+        {
+            GameObject canvas = new GameObject("Canvas");
+            canvas.AddComponent<ServerActions>();
+            canvas.AddComponent<Preloader>();
+        });
         SceneManager.RegisterScene("UserLocation", BuildUserLocation);
     }
 

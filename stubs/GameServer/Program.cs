@@ -101,8 +101,9 @@ public static class Program
                     answer = data.Answer(parameters);
                 }
 
+                string shown = answer.Replace("\n", " ");
                 Console.WriteLine(requestLine[0] + " " + (parameters.ContainsKey("action") ? parameters["action"] : target) + " -> " +
-                                  (answer.Length > 80 ? answer.Substring(0, 80) + "..." : answer));
+                                  (shown.Length > 80 ? shown.Substring(0, 80) + "..." : shown));
 
                 byte[] bytes = Encoding.UTF8.GetBytes(answer);
                 byte[] header = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Type: text/plain; charset=utf-8\r\nContent-Length: " +

@@ -2,13 +2,14 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Facebook.Unity;
 
-// The Preloader scene's script: server time, configuration and the device's save, then the game scene.
+// The Preloader scene's script (on its "Canvas", beside ServerActions): server time, configuration and the device's save,
+// then the game scene.
 public class Preloader : MonoBehaviour {
 
 	void Start () {
 		FB.Init();
 
-		ServerActions serverActions = gameObject.AddComponent<ServerActions>();
+		ServerActions serverActions = GetComponent<ServerActions>();
 
 		serverActions.GetVersions(handler => {
 			Versions versions = JsonUtility.FromJson<Versions>(handler.text);

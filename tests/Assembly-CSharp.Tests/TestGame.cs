@@ -1,0 +1,76 @@
+// Shared by the tests: the server stand-in in the test process, and a start of the game as the Player does it.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// As in a run, a proxy setting sends the game's requests (ServerActions' own URLs) to the server stand-in. Set when the
+// test assembly loads, before any request fixes the proxy of the engine's HTTP client.
+static class TestServer
+{
+    public static GameServer.GameData Data;
+
+    [ModuleInitializer]
+    internal static void Start()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "superfarm-start-tests", "server");
+        if (Directory.Exists(dir))
+            Directory.Delete(dir, true);
+        Data = new GameServer.GameData(dir, Path.Combine(AppContext.BaseDirectory, "Data", "configuration.json"));
+        TcpListener listener = GameServer.Program.Start(0, Data);
+        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+    }
+
+    public static string Ask(string action, string key = null, string value = null)
+    {
+        var parameters = new Dictionary<string, string> { { "device", DeviceIdentifier.DeviceId }, { "action", action } };
+        if (key != null)
+            parameters[key] = value;
+        return Data.Answer(parameters);
+    }
+}
+
+public static class TestGame
+{
+    public static bool RunUntil(Func<bool> done)
+    {
+        for (int i = 0; i < 1000 && !done(); i++)
+        {
+            EngineLoop.RunFrame(1f / 30f);
+            Thread.Sleep(10);
+        }
+        return done();
+    }
+
+    // The game's objects go (the GameManager and SaveHolder outlive scene loads), as when the program ends.
+    static void Clear()
+    {
+        if (GameManager.instance != null)
+        {
+            GameManager.instance.enabled = false;
+            UnityEngine.Object.Destroy(GameManager.instance.gameObject);
+        }
+        foreach (string name in new[] { "SaveHolder", "Loader", "GUI", "Canvas" })
+            if (GameObject.Find(name) != null)
+                UnityEngine.Object.Destroy(GameObject.Find(name));
+        GameManager.instance = null;
+        EngineLoop.RunFrame(1f / 30f);
+    }
+
+    // A fresh start of the program: the Preloader scene, then "UserLocation" as the Player builds it.
+    public static GameState Boot()
+    {
+        Clear();
+        Player.Program.RegisterScenes();
+        SceneManager.LoadScene("Preloader");
+        Assert.True(RunUntil(() => GameManager.instance != null));
+        return GameManager.instance.gameState;
+    }
+}
