@@ -43,7 +43,7 @@ public class GameplayTests
         {
             List<GeneratorItem> items = GeneratorItem.PrepareFittableItems(priority);
             List<int> expected = GameConfiguration.items.list
-                .Where(item => item.level <= product.level && GeneratorItem.GetPriority(item, priority) > 0)
+                .Where(item => item.level <= product.level && new[] { item.for_orders, item.for_boats, item.for_ufo }[priority - 1] > 0)
                 .Select(item => item.id).ToList();
 
             Assert.Equal(expected, items.Select(item => item.itemConfiguration.id));

@@ -45,7 +45,7 @@ public class StartTests
         state.itemsHolder.dict[1].item_count = Exp(state) + 50;
         TestServer.Ask("save_state", "state", DataSaver.SerializeData(state));
         Assert.Equal(Exp(state), Exp(TestGame.Boot()));
-        Clear();
+        TestGame.Clear();
     }
 
     [Fact]

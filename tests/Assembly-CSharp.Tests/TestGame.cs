@@ -50,7 +50,7 @@ public static class TestGame
     }
 
     // The game's objects go (the GameManager and SaveHolder outlive scene loads), as when the program ends.
-    static void Clear()
+    public static void Clear()
     {
         if (GameManager.instance != null)
         {

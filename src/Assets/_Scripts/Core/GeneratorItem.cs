@@ -85,7 +85,7 @@ public class GeneratorItem
         factoryWasBuilt = itemFactory != null && itemFactory.Finalized;
     }
 
-    public static float GetPriority(ItemConfiguration item, int itemsWithPriority)
+    private static float GetPriority(ItemConfiguration item, int itemsWithPriority)
     {
         switch (itemsWithPriority)
         {
