@@ -61,6 +61,7 @@ public static class Program
         loader.AddComponent<Loader>().gameManager = prefab;
         loader.SetActive(true);
 
+        new GameObject("SoundPlayer").AddComponent<SoundPlayer>();
         new GameObject("GUI").AddComponent<MainGUI>();
     }
 }

@@ -20,7 +20,7 @@ static class TestServer
     [ModuleInitializer]
     internal static void Start()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "superfarm-start-tests", "server");
+        string dir = Path.Combine(Path.GetTempPath(), "superfarm-tests-" + Environment.ProcessId, "server");
         if (Directory.Exists(dir))
             Directory.Delete(dir, true);
         Data = new GameServer.GameData(dir, Path.Combine(AppContext.BaseDirectory, "Data", "configuration.json"));
@@ -57,7 +57,7 @@ public static class TestGame
             GameManager.instance.enabled = false;
             UnityEngine.Object.Destroy(GameManager.instance.gameObject);
         }
-        foreach (string name in new[] { "SaveHolder", "Loader", "GUI", "Canvas" })
+        foreach (string name in new[] { "SaveHolder", "Loader", "SoundPlayer", "GUI", "Canvas" })
             if (GameObject.Find(name) != null)
                 UnityEngine.Object.Destroy(GameObject.Find(name));
         GameManager.instance = null;

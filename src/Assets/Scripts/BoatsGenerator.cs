@@ -845,7 +845,7 @@ public class BoatsGenerator
     private static int GetBoxesCountWithSeeds()
     {
         return GameManager.instance.gameState.boatsHolder.list.Where(boat => boat.finish_time == 0).
-            Sum(boat => boat.cost.Count(cost => GameConfiguration.GetItem(cost.item_id).item_type == ItemConfiguration.ITEM_BUILDING_TYPE_PLANT ||
-                GameConfiguration.GetItem(cost.item_id).item_type == ItemConfiguration.ITEM_BUILDING_TYPE_TREE));
+            Sum(boat => boat.cost.Count(cost => GameConfiguration.GetItem(cost.item_id).item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_PLANT ||
+                GameConfiguration.GetItem(cost.item_id).item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_TREE));
     }
 }

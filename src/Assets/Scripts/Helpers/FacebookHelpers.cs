@@ -39,6 +39,7 @@ public static class FacebookHelpers
                                                                    }
                                                                    else
                                                                    {
+                                                                       GameManager.instance.ServerActions.sendSavePaused = false;
                                                                        afterConnect();
                                                                    }
                                                                }, true);

@@ -441,24 +441,19 @@ public class LocationController
         bool found = false;
         int step = 1;  
         int side = 0; 
-        int[,] visitedCellsMap = new int[Grid.LOCATION_X_SIZE, Grid.LOCATION_Y_SIZE];
+        HashSet<Vector2> visitedCellsMap = new HashSet<Vector2>();
 
         for(int i = 0; i < Grid.LOCATION_X_SIZE * Grid.LOCATION_Y_SIZE; i++)
         {
-            if (!InGameArea(x, y))
-            {
-                continue;
-            }
-
             if (Grid.cellOnGrid(x, y) && areaIsFree(x, y, sizeX, sizeY, cellType)) {
                 found = true;
                 break;
             }
-            visitedCellsMap[x, y] = 1;
+            visitedCellsMap.Add(new Vector2(x, y));
             int nextVisitCheckX = side;
             int nextVisitCheckY = side != 0 ? step : -step;
 
-            bool cellIsNotVisited = !(visitedCellsMap[x + nextVisitCheckX, y + nextVisitCheckY] == 1);
+            bool cellIsNotVisited = !visitedCellsMap.Contains(new Vector2(x + nextVisitCheckX, y + nextVisitCheckY));
             if (cellIsNotVisited) {
                 step = nextVisitCheckX;
                 side = nextVisitCheckY;

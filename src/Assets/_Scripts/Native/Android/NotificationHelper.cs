@@ -13,6 +13,7 @@ public class NotificationHelper
 	public static void ClearNotifications()
 	{
 		NotificationManager.CancelAll();
+		GameManager.instance.gameState.userNotifications = new StateHolder<UserNotification>(new List<UserNotification>());
 	}
 
 	public static void CreateNotification(string title, string message, int callTime)

@@ -89,6 +89,8 @@ public class CollectionItemGenerator
 		}
 		// 2. normalize
 		float weightSum = weightResults.Sum();
+		if (weightSum == 0)
+			return orderedRooms[0].id; // all rooms empty: the first
 		List<float> resultProbabilities = new List<float>();
 		for (int i = 0; i < orderedRooms.Count; i++) {
 			float weight = weightResults[i];

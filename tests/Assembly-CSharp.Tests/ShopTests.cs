@@ -1,0 +1,340 @@
+// Chests, lottery, ads, bank purchases, special offers and actions on a started game, with the ad and billing stand-ins.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+public class ShopTests
+{
+    const int Crystals = 3, Tickets = 5;
+
+    static GameState Start()
+    {
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "superfarm-shop-tests", Guid.NewGuid().ToString("N"));
+        TestServer.Ask("delete_save");
+        return TestGame.Boot();
+    }
+
+    // The game again from its local save, as the next start of the program.
+    static GameState Restart(GameState state)
+    {
+        DataSaver.Save(state, GameState.SAVE_NAME, true);
+        return TestGame.Boot();
+    }
+
+    static void SetLevel(GameState state, int level)
+    {
+        state.itemsHolder.dict[ItemConfiguration.ITEM_EXP].item_count = GameConfiguration.levels.dict[level].exp;
+        Assert.Equal(level, state.getUserLevel());
+    }
+
+    // Scene objects a prefab would hold: each path's objects, created under root (with a component T on the last).
+    static T Part<T>(GameObject root, string path) where T : Component
+    {
+        return Part(root, path).AddComponent<T>();
+    }
+
+    static GameObject Part(GameObject root, string path)
+    {
+        Transform parent = root.transform;
+        foreach (string name in path.Split('/'))
+        {
+            Transform child = parent.Find(name);
+            if (child == null)
+            {
+                child = new GameObject(name).transform;
+                child.SetParent(parent, false);
+            }
+            parent = child;
+        }
+        return parent.gameObject;
+    }
+
+    // The map's bubble (FlyingChest), with the waypoints it flies along.
+    static FlyingChest Bubble()
+    {
+        GameObject map = new GameObject("Map");
+        GameObject bubble = Part(map, "FlyingChest");
+        bubble.SetActive(false);
+        FlyingChest flyingChest = bubble.AddComponent<FlyingChest>();
+        flyingChest.Waypoints = new List<GameObject> { Part(map, "Waypoint1"), Part(map, "Waypoint2") };
+        flyingChest.Waypoints[1].transform.localPosition = new Vector3(300, 100, 0);
+        bubble.SetActive(true);
+        return flyingChest;
+    }
+
+    [Fact]
+    public void DailyChestComesOnceADay()
+    {
+        GameState state = Start();
+
+        // A new farm gets its first chest: three crystals, free. The bubble flies with it.
+        UserChest first = Assert.Single(state.heroChests.list);
+        Assert.Equal(new[] { Crystals, 3 }, new[] { first.item_id, first.item_count });
+        Assert.False(first.hard_paid);
+        FlyingChest bubble = Bubble();
+        Assert.True(TestGame.RunUntil(() => bubble.transform.localPosition.x > 0));
+
+        // Not opened yet: the next start brings no other chest.
+        state = Restart(state);
+        first = Assert.Single(state.heroChests.list);
+
+        // Opened today (as ChestWindow.TakeChestReward records it): none more today...
+        first.is_taken = true;
+        state.LastChestDay = Helpers.GetTodayUnixTime();
+        state.LastChestTime = Helpers.GetCurrentTime();
+        state = Restart(state);
+        Assert.Single(state.heroChests.list);
+        bubble = Bubble();
+        Assert.True(TestGame.RunUntil(() => bubble == null)); // no chest, no bubble
+
+        // ...the next day, the second: five crystals, to be opened for crystals.
+        state.LastChestDay -= 86400;
+        state.LastChestTime -= 86400;
+        state = Restart(state);
+        Assert.Equal(2, state.heroChests.list.Count);
+        UserChest second = state.heroChests.list[1];
+        Assert.Equal(new[] { Crystals, 5 }, new[] { second.item_id, second.item_count });
+        Assert.True(second.hard_paid);
+        TestGame.Clear();
+    }
+
+    [Fact]
+    public void LotteryTicketsOpenTheChestsAndThePrizeIsTaken()
+    {
+        GameState state = Start();
+        int tickets = state.getItemCount(Tickets);
+        state.AddItems(new List<ItemWithCount> { new ItemWithCount { item_id = Tickets, item_count = LotteryBuilding.SPIN_PRICE } }, "Test");
+
+        // The Lottery window's prefab, as far as LotteryWindow reads it.
+        GameObject window = new GameObject("Lottery");
+        Part<Animator>(window, "Back/Curtains");
+        Part<Text>(window, "Header/LotteryTicketsCounter/Text");
+        for (int i = 1; i <= 9; i++)
+        {
+            Part<Animator>(window, "Back/Chests/LotteryChest" + i).gameObject.AddComponent<Button>();
+            Part<SkeletonGraphic>(window, "Back/Chests/LotteryChest" + i + "/SkeletonGraphic (Lottery_chest)");
+            Part(window, "Back/Chests/LotteryChest" + i + "/Shining");
+            Part(window, "Back/Chests/LotteryChest" + i + "/Icon");
+        }
+        Part(window, "Back/PlayAgainButton");
+        Part<Text>(window, "Back/PlayButton/Count");
+        Part(window, "TapCatcher");
+        LotteryWindow lottery = window.AddComponent<LotteryWindow>();
+
+        // The play button takes the tickets and fills nine chests: the prize first, then the others.
+        lottery.OpenCurtains();
+        Assert.Equal(tickets, state.getItemCount(Tickets));
+        Assert.True(state.LotteryPayed);
+        List<int> contents = state.LotteryChests.Select(chest => chest.item_id).ToList();
+        Assert.Equal(9, contents.Count);
+        Assert.Equal(new[] { 1, 2, 1 }, new[] { 8, Crystals, 2 }.Select(id => contents.Count(item => item == id)));
+
+        // A tap on a chest takes the prize, once.
+        ItemWithCount prize = state.LotteryChests[0];
+        int count = state.getItemCount(prize.item_id);
+        Button[] chests = window.GetComponentsInChildren<Button>();
+        // the prize's icon is the AnimNewIcon prefab, the Unity host's: the step stops there
+        Assert.Throws<ArgumentException>(() => chests[4].onClick.Invoke());
+        chests[5].onClick.Invoke();
+        Assert.Equal(count + prize.item_count, state.getItemCount(prize.item_id));
+        Assert.False(state.LotteryPayed);
+
+        UnityEngine.Object.Destroy(window);
+        TestGame.Clear();
+    }
+
+    // MainGUI's NormalModeGUI, as far as its action badge reads it.
+    static NormalModeGUI NormalMode()
+    {
+        GameObject normalMode = new GameObject("NormalModeGUI");
+        Part<Text>(normalMode, "Actions/Cascade/Image/Text");
+        Part<Text>(normalMode, "Actions/Cascade/TextProfitCount");
+        normalMode.transform.SetParent(GameManager.instance.GUI.transform, false);
+        return GameManager.instance.GUI.normalMode = normalMode.AddComponent<NormalModeGUI>();
+    }
+
+    [Fact]
+    public void BankStartsUnpaidAndGrantsAPaidPackOnceForTheLevel()
+    {
+        GameState state = Start();
+        GameManager game = GameManager.instance;
+        NormalMode();
+        state.ActivateSubscription(GameConfiguration.subscriptionConfiguration.list[0].stringId); // from an earlier session
+
+        game.InitializePurchasing();
+        Assert.True(game.purchaseInitialized);
+        Assert.Equal(GameConfiguration.itemPackConfiguration.list.Count + GameConfiguration.subscriptionConfiguration.list.Count, game.StoreController.products.all.Length);
+        Assert.All(game.StoreController.products.all, product => Assert.False(product.hasReceipt));
+        Assert.False(state.HasActiveSubscriptions()); // no receipt in the store
+
+        // A special offer pack; its results for higher levels are not for this player.
+        ItemPackConfiguration pack = GameConfiguration.itemPackConfiguration.list.First(itemPack => itemPack.IsSpecialOffer);
+        List<ItemPackResultConfiguration> results = GameConfiguration.itemPackResultConfiguration.list.Where(result => result.item_pack_id == pack.id).ToList();
+        ItemPackResultConfiguration higher = new ItemPackResultConfiguration { item_pack_id = pack.id, item_id = 2, item_count = 1000, min_user_level = state.getUserLevel() + 1, max_user_level = 100 };
+        GameConfiguration.itemPackResultConfiguration.list.Add(higher);
+        Dictionary<int, int> counts = GameConfiguration.items.list.ToDictionary(item => item.id, item => state.getItemCount(item.id));
+
+        // Unpaid, the purchase fails and nothing is granted.
+        game.StoreController.InitiatePurchase(pack.id.ToString());
+        Assert.All(counts, item => Assert.Equal(item.Value, state.getItemCount(item.Key)));
+        Assert.False(pack.IsBought);
+
+        // Paid (the test's own call to the store), its receipt passes the validator and the results come once.
+        StoreStandIn.MarkPaidForTest(pack.id.ToString());
+        // the flying icons are the FlyingIcon prefab, the Unity host's: the step stops there
+        Assert.Throws<ArgumentException>(() => game.StoreController.InitiatePurchase(pack.id.ToString()));
+        Assert.True(pack.IsBought);
+        Assert.All(counts, item => Assert.Equal(item.Value + results.Where(result => result.item_id == item.Key).Sum(result => result.item_count), state.getItemCount(item.Key)));
+        GameConfiguration.itemPackResultConfiguration.list.Remove(higher);
+        TestGame.Clear();
+    }
+
+    [Fact]
+    public void NoAdIsAvailableSoNothingIsGranted()
+    {
+        GameState state = Start();
+        SetLevel(state, 8); // past ads_conditions' min_level and the craft speed-up's level
+        GameObject adsChest = new GameObject("AdsChest");
+        adsChest.transform.SetParent(GameManager.instance.GUI.transform, false);
+        GameManager.instance.GUI.AdsChest = adsChest;
+        adsChest.AddComponent<AdsChest>();
+
+        // No ad service has a video: the ads chest does not fly, nothing can be watched.
+        AdsChest.CheckConditions();
+        Assert.False(adsChest.GetComponent<AdsChest>().IsFlying);
+        Assert.False(AdsHelpers.HasVideoToPlay());
+        Assert.False(AdsHelpers.CanAccelerateCraft());
+
+        // A window's "watch" button plays nothing: no reward, no ad counted.
+        Dictionary<int, int> counts = GameConfiguration.items.list.ToDictionary(item => item.id, item => state.getItemCount(item.id));
+        int videoNumber = state.adVideoNumber;
+        bool rewarded = false;
+        AdsHelpers.PlayVideo(() => rewarded = true);
+        for (int frame = 0; frame < 30; frame++)
+            EngineLoop.RunFrame(1f / 30f);
+        Assert.False(rewarded);
+        Assert.All(counts, item => Assert.Equal(item.Value, state.getItemCount(item.Key)));
+        Assert.Equal(new[] { videoNumber, 0, 0 }, new[] { state.adVideoNumber, state.AdsDailyCount, state.AdsHourlyCount });
+        TestGame.Clear();
+    }
+
+    [Fact]
+    public void AdCountsStartAgainEachDayAndHour()
+    {
+        GameState state = Start();
+        int today = Helpers.GetTodayUnixTime(), hour = Helpers.GetCurrentHourUnixTime();
+
+        state.AdsLastDay = today - 86400;
+        state.AdsLastHour = hour - 86400;
+        state.AdsDailyCount = 10;
+        state.AdsHourlyCount = 3;
+        AdsHelpers.HasVideoToPlay();
+        Assert.Equal(new[] { today, hour, 0, 0 }, new[] { state.AdsLastDay, state.AdsLastHour, state.AdsDailyCount, state.AdsHourlyCount });
+
+        state.AdsLastHour = hour - 3600;
+        state.AdsDailyCount = 5;
+        state.AdsHourlyCount = 3;
+        AdsHelpers.HasVideoToPlay();
+        Assert.Equal(new[] { today, hour, 5, 0 }, new[] { state.AdsLastDay, state.AdsLastHour, state.AdsDailyCount, state.AdsHourlyCount });
+
+        // craft speed-ups for an ad are counted per 15 minutes
+        state.craftForAdCount = 2;
+        state.craftForAdTime = Helpers.GetCurrentTime() - 60;
+        AdsHelpers.CanAccelerateCraft();
+        Assert.Equal(2, state.craftForAdCount);
+        state.craftForAdTime = Helpers.GetCurrentTime() - 901;
+        AdsHelpers.CanAccelerateCraft();
+        Assert.Equal(0, state.craftForAdCount);
+        TestGame.Clear();
+    }
+
+    [Fact]
+    public void SpecialOffersComeOncePerTimeSpecialByLevel()
+    {
+        GameState state = Start();
+        GameManager game = GameManager.instance;
+        int period = Convert.ToInt32(GameConfiguration.GetCustomVariable("time_special"));
+
+        // The first offer is of type 5, the other two of two of the types 6 to 8.
+        game.GenerateSpecialOffers();
+        List<ItemPackConfiguration> offers = state.specialOffers;
+        Assert.Equal(5, offers[0].action_type);
+        Assert.Equal(2, offers.Skip(1).Select(offer => offer.action_type).Where(type => type >= 6 && type <= 8).Distinct().Count());
+        Assert.Equal(state.specialOfferGenerateTime + period, game.NextSpecialOffersTime);
+
+        // Within time_special they stay, bought or not...
+        state.boughtSpecialOffers.Add(offers[1].id);
+        game.GenerateSpecialOffers();
+        Assert.Same(offers, state.specialOffers);
+        Assert.True(offers[1].IsBought);
+
+        // ...after it, new ones come, none bought.
+        state.specialOfferGenerateTime -= period + 1;
+        game.GenerateSpecialOffers();
+        Assert.NotSame(offers, state.specialOffers);
+        Assert.Empty(state.boughtSpecialOffers);
+
+        // The mine offer (type 9) comes from level 15 (levels up to 16 for the test: the configuration has 12).
+        StateHolder<LevelConfiguration> levels = GameConfiguration.levels;
+        GameConfiguration.levels = new StateHolder<LevelConfiguration>(levels.list.ToList());
+        for (int level = levels.list.Count + 1; level <= 16; level++)
+            GameConfiguration.levels.add(new LevelConfiguration { id = level, exp = GameConfiguration.levels.dict[level - 1].exp + 1000 });
+        foreach (int level in new[] { 14, 15 })
+        {
+            SetLevel(state, level);
+            HashSet<int> types = new HashSet<int>();
+            for (int i = 0; i < 40; i++)
+            {
+                state.specialOfferGenerateTime -= period + 1;
+                game.GenerateSpecialOffers();
+                types.UnionWith(state.specialOffers.Select(offer => offer.action_type));
+            }
+            Assert.Equal(level >= 15, types.Contains(9));
+        }
+        GameConfiguration.levels = levels;
+        TestGame.Clear();
+    }
+
+    [Fact]
+    public void ActionsFollowOneAnotherFromTheirLevel()
+    {
+        GameState state = Start();
+        GameObject badge = NormalMode().transform.Find("Actions/Cascade").gameObject;
+
+        // Below the level of action_restrictions there is none.
+        GameManager.instance.GUI.CheckActions();
+        Assert.Empty(state.actionsHolder.list);
+        Assert.False(badge.activeSelf);
+
+        // From it, a starting action (type 2) runs and shows on the badge, alone while it runs.
+        SetLevel(state, GameConfiguration.actionRestrictionConfiguration.list.Max(restriction => restriction.condition_value));
+        GameManager.instance.GUI.CheckActions();
+        GameManager.instance.GUI.CheckActions();
+        UserAction first = Assert.Single(state.actionsHolder.list);
+        ItemPackConfiguration firstPack = GameConfiguration.itemPackConfiguration.dict[first.action_id];
+        Assert.Equal(2, firstPack.action_type);
+        Assert.True(badge.activeSelf);
+        Assert.Equal(GameConfiguration.GetItemPackResultForAction(first.action_id).ProfitString, badge.transform.Find("TextProfitCount").GetComponent<Text>().text);
+
+        // Over with its cooldown and not bought: the next one of a lower priority.
+        first.finish_time = first.new_finish_time = Helpers.GetCurrentTime() - 1;
+        GameManager.instance.GUI.CheckActions();
+        UserAction second = state.actionsHolder.list.Last();
+        ItemPackConfiguration secondPack = GameConfiguration.itemPackConfiguration.dict[second.action_id];
+        Assert.True(secondPack.action_type >= firstPack.action_type && secondPack.priority < firstPack.priority);
+
+        // Bought (as ProcessPurchase marks it): a starting action again.
+        second.get = 1;
+        second.finish_time = second.new_finish_time = Helpers.GetCurrentTime() - 1;
+        GameManager.instance.GUI.CheckActions();
+        Assert.Equal(first.action_id, state.actionsHolder.list.Last().action_id);
+        Assert.Equal(3, state.actionsHolder.list.Count);
+        TestGame.Clear();
+    }
+}
