@@ -16,8 +16,6 @@ public class EconomyTests
         File.Delete(Path.Combine(Application.persistentDataPath, GameState.SAVE_NAME));
         TestServer.Ask("delete_save");
         GameState state = TestGame.Boot();
-        if (SoundPlayer.instance == null)
-            new GameObject("SoundPlayer").AddComponent<SoundPlayer>(); // the scene's sound object (coins play a sound)
         return state;
     }
 

@@ -17,8 +17,6 @@ public class OrdersBoatsUfoTests
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "superfarm-orders-tests", Guid.NewGuid().ToString("N"));
         TestServer.Ask("delete_save");
         GameState state = TestGame.Boot();
-        if (SoundPlayer.instance == null)
-            new GameObject("SoundPlayer").AddComponent<SoundPlayer>(); // the scene's sound object (coins play a sound)
         state.itemsHolder.dict[ItemConfiguration.ITEM_EXP].item_count = GameConfiguration.levels.dict[level].exp;
         Assert.Equal(level, state.getUserLevel());
         return state;

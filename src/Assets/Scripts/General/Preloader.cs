@@ -14,6 +14,7 @@ public class Preloader : MonoBehaviour {
 		serverActions.GetVersions(handler => {
 			Versions versions = JsonUtility.FromJson<Versions>(handler.text);
 			Helpers.SetServerTime(versions.serverTime);
+			GameManager.Hash = versions.hash;
 		});
 
 		serverActions.GetStartInformation(handler => {
