@@ -214,25 +214,34 @@ public class FarmTests
         Assert.True(location.areaIsFree((int)free.x, (int)free.y, 2, 2, LocationController.CELL_TYPE_BUILDING));
         Assert.InRange(Vector2.Distance(free, new Vector2(2, 2)), 9, 12);
 
-        // a closed land slot takes its cells; beside free land it can be bought, for the next extension's cost and time
-        GameObject slotObject = new GameObject("1 ext");
-        slotObject.SetActive(false);
-        Extension slot = slotObject.AddComponent<Extension>();
-        slot.coordX = (int)location.extensionPositions[0].x;
-        slot.coordY = (int)location.extensionPositions[0].y;
-        slot.userExtension = new UserExtension(1);
-        location.occupyMapArea(location.extensionPositions[0], ExtensionConfiguration.EXTENSION_SIZE, ExtensionConfiguration.EXTENSION_SIZE, LocationController.CELL_TYPE_EXTENSION);
-        location.extensions.Add(slotObject);
+        // a new game is the simple start: its START_BUILDINGS_COUNT buildings, every land slot closed (the host's "ext" prefab)
+        Assert.Equal(LocationController.START_BUILDINGS_COUNT, state.buildingsHolder.list.Count);
+        GameObject slotPrefab = EngineLoop.CreatePrefab("ext");
+        slotPrefab.AddComponent<Extension>();
+        new GameObject("LeftCorner").transform.parent = slotPrefab.transform;
+        GameManager.instance.buildings["ext"] = slotPrefab;
+        GameObject background = new GameObject("Background");
+        background.SetActive(false);
+        GameManager.instance.background = background.AddComponent<BackgroundController>();
+        GameManager.instance.background.gridLayer = new GameObject("Grid");
+        location.placeExtensions();
+        Assert.Equal(location.extensionPositions.Count, location.extensions.Count);
+        Assert.Equal(0, state.GetStartedExtensionsCount());
+
+        // a closed land slot takes its cells; beside free land it can be bought, as extension 1, from its level on
+        Extension slot = location.extensions[0].GetComponent<Extension>();
         Assert.False(location.cellIsFree(slot.coordX + 3, slot.coordY + 3, LocationController.CELL_TYPE_ROAD));
         location.SetExtensionsAvaliability();
         Assert.True(slot.isAvaliable);
-
-        ExtensionConfiguration next = GameConfiguration.GetExtension(state.GetStartedExtensionsCount() + 1);
-        Assert.Equal(GameConfiguration.sortedExtensionList[0], next);
+        ExtensionConfiguration next = GameConfiguration.GetExtension(1);
+        Assert.Null(Record.Exception(slot.OnClick));
+        state.itemsHolder.dict[ItemConfiguration.ITEM_EXP].item_count = GameConfiguration.levels.dict[next.user_level].exp;
+        Assert.Contains("MainGUI.showWindow", Record.Exception(slot.OnClick).StackTrace); // FinalizeWindow: its button pays, then starts it
         int gold = state.getItemCount(ItemConfiguration.ITEM_GOLD);
-        state.TryToBuy(GameConfiguration.GetExtensionCost(next.id), "Extension", next.id.ToString(), () => slot.userExtension.StartOpenExtension(next.time));
+        state.TryToBuy(GameConfiguration.GetExtensionCost(next.name), "Extension", next.id.ToString(), () => slot.userExtension.StartOpenExtension(next.time));
         Assert.Equal(gold - GameConfiguration.GetExtensionCost(next.id).Sum(c => c.item_count), state.getItemCount(ItemConfiguration.ITEM_GOLD));
         Assert.True(slot.userExtension.isBuilding);
+        Assert.Equal(GameConfiguration.sortedExtensionList[1], GameConfiguration.GetExtension(state.GetStartedExtensionsCount() + 1));
         slot.userExtension.finishTime = Helpers.GetCurrentTime() - 1;
         Assert.True(slot.userExtension.needFinalize);
         TestGame.Clear();

@@ -23,7 +23,7 @@ public class StartTests
 
         JSONObject config = new JSONObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "configuration.json")));
         Assert.Equal(config["items_10"].Count, GameConfiguration.items.list.Count);
-        Assert.Equal(config["start_buildings_10"].Count, state.buildingsHolder.list.Count);
+        Assert.Equal(LocationController.START_BUILDINGS_COUNT, state.buildingsHolder.list.Count);
         foreach (JSONObject item in config["start_inventory_10"].list)
             Assert.Equal(item["item_count"].i, state.getItemCount((int)item["item_id"].i));
 
