@@ -143,36 +143,42 @@ public class EconomyTests
     }
 
     [Fact]
-    public void EarnedCoinsCompleteTheMoneyAchievementWhoseRewardIsTakenOnce()
+    public void EarnedCoinsCompleteTheMoneyAchievementLevelByLevelEachRewardTakenOnce()
     {
         GameState state = Boot();
         SFAchievementManager manager = GameManager.instance.achievementManager;
-        AchievementConfiguration money = GameConfiguration.GetAchievement(AchievementConfiguration.ACHIEVEMENT_TYPE_MONEY, 1);
-        int earned = state.achievementCounter.GetCount(money.achievement_type);
+        int type = AchievementConfiguration.ACHIEVEMENT_TYPE_MONEY;
+        AchievementConfiguration last = GameConfiguration.GetAchievement(type, AchievementConfiguration.MAX_ACHIEVEMENT_LEVEL);
+        state.AddItems(Items(ItemConfiguration.ITEM_MONEY, last.requirement), "Bank", 0); // bought coins count for nothing
 
-        state.AddItems(Items(ItemConfiguration.ITEM_MONEY, money.requirement), "Bank", 0); // bought coins count for nothing
-        state.AddItems(Items(ItemConfiguration.ITEM_MONEY, money.requirement - earned - 1), "Order", 1);
-        Assert.Null(state.GetAchievement(money.id));
-        state.AddItems(Items(ItemConfiguration.ITEM_MONEY, 1), "Warehouse", 0);
-        Assert.False(state.GetAchievement(money.id).rewardTaken);
-        Assert.Equal(money.achievement_type, manager.NotTakenAchievementType);
+        for (int level = 1; level <= AchievementConfiguration.MAX_ACHIEVEMENT_LEVEL; level++)
+        {
+            AchievementConfiguration achievement = GameConfiguration.GetAchievement(type, level);
+            state.AddItems(Items(ItemConfiguration.ITEM_MONEY, achievement.requirement - state.achievementCounter.GetCount(type) - 1), "Order", 1);
+            Assert.Null(state.GetAchievement(achievement.id));
+            Assert.Equal(-1, manager.NotTakenAchievementType);
+            state.AddItems(Items(ItemConfiguration.ITEM_MONEY, 1), "Warehouse", 0);
+            Assert.False(state.GetAchievement(achievement.id).rewardTaken);
+            Assert.Equal(type, manager.NotTakenAchievementType);
+            Assert.Same(achievement, manager.GetNextAchievement(type));
 
-        // AchievementCard.OnTakeButton: the next achievement's reward, then it is taken and the card offers no more
-        int crystals = state.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
-        AchievementConfiguration next = manager.GetNextAchievement(money.achievement_type);
-        Assert.Same(money, next);
-        state.AddItems(next.Reward, "Unknown", 0);
-        manager.TakeAchievement(next);
-        Assert.Equal(crystals + Helpers.GetItemWithCount(money.Reward, ItemConfiguration.ITEM_DIAMONDS).item_count, state.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
-        Assert.False(manager.CanTake(money.achievement_type, state.achievementCounter.GetCount(money.achievement_type)));
+            // AchievementCard.OnTakeButton: the next achievement's reward, then it is taken and the card offers no more
+            int crystals = state.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
+            state.AddItems(achievement.Reward, "Unknown", 0);
+            manager.TakeAchievement(achievement);
+            Assert.Equal(crystals + Helpers.GetItemWithCount(achievement.Reward, ItemConfiguration.ITEM_DIAMONDS).item_count, state.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
+            Assert.Same(achievement, manager.GetMaxTakenAchievement(type).Configuration);
+            Assert.False(manager.CanTake(type, state.achievementCounter.GetCount(type)));
+        }
+        Assert.Null(manager.GetNextAchievement(type)); // the fourth is the last (AchievementCard.IsMaxLevel)
 
-        // more coins complete nothing again, and the taken reward stays taken after a restart
-        state.AddItems(Items(ItemConfiguration.ITEM_MONEY, money.requirement), "Order", 1);
-        Assert.Single(state.userAchievements.list);
+        // more coins complete nothing again, and the taken rewards stay taken after a restart
+        state.AddItems(Items(ItemConfiguration.ITEM_MONEY, last.requirement), "Order", 1);
+        Assert.Equal(AchievementConfiguration.MAX_ACHIEVEMENT_LEVEL, state.userAchievements.list.Count);
         DataSaver.Save(state, GameState.SAVE_NAME, true);
         GameState loaded = TestGame.Boot();
-        Assert.True(loaded.GetAchievement(money.id).rewardTaken);
-        Assert.Equal(2 * money.requirement, loaded.achievementCounter.GetCount(money.achievement_type));
+        Assert.True(loaded.GetAchievement(last.id).rewardTaken);
+        Assert.Equal(2 * last.requirement, loaded.achievementCounter.GetCount(type));
         Assert.Equal(-1, GameManager.instance.achievementManager.NotTakenAchievementType);
         TestGame.Clear();
     }

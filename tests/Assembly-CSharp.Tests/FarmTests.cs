@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class FarmTests
@@ -30,6 +31,23 @@ public class FarmTests
         building.userBuilding = userBuilding;
         GameManager.instance.location.PlacedBuildings[userBuilding] = building;
         return building;
+    }
+
+    // A child at the path, as the host's prefab holds it, with its component.
+    static T Child<T>(GameObject root, string path) where T : Component
+    {
+        Transform parent = root.transform;
+        foreach (string name in path.Split('/'))
+        {
+            Transform child = parent.Find(name);
+            if (child == null)
+            {
+                child = new GameObject(name).transform;
+                child.SetParent(parent, false);
+            }
+            parent = child;
+        }
+        return parent.gameObject.AddComponent<T>();
     }
 
     static UserBuilding Add(GameState state, int buildingId)
@@ -242,6 +260,16 @@ public class FarmTests
     public void MineToolsGiveTheirCountOfRewardsWithTheFixedOnes()
     {
         GameState state = Start();
+        // the new game's mine is finalized from level 15 on, which experience from orders reaches
+        UserBuilding mine = state.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_MINE)[0];
+        GameConfiguration.GetBuildingFinalizeCost(mine.building_id).ForEach(cost => state.addWarehouse(cost.item_id, cost.item_count));
+        System.Action<int> earn = exp => state.TryToCollect(new List<ItemWithCount> { new ItemWithCount { item_id = ItemConfiguration.ITEM_EXP, item_count = exp } }, "Order", 1, () => { });
+        earn(GameConfiguration.levels.dict[MineBuilding.MINE_LEVEL].exp - state.getItemCount(ItemConfiguration.ITEM_EXP) - 1);
+        Assert.False(mine.CanFinalize);
+        earn(1);
+        Assert.Equal(MineBuilding.MINE_LEVEL, state.getUserLevel());
+        Assert.True(mine.CanFinalize);
+
         foreach (MineCostConfiguration tool in GameConfiguration.mineCostConfiguration.list)
         {
             state.mineRewardHolder.list.Clear();
@@ -303,6 +331,31 @@ public class FarmTests
         Assert.True(state.HasCollectionReward(first.id));
         Assert.Equal(1, state.MaxCollectionRewardNumber(room.id));
         Assert.Equal(1, state.GetCollectionNotTakenRewards());
+
+        // the room's card (CollectionProgress) offers each next prize, the fifth the room's statue it shows; with all
+        // taken (as its TakePrize marks them, the statue put into storage) it offers to place the statue from storage
+        GameObject card = new GameObject("CollectionProgress");
+        card.SetActive(false);
+        foreach (string path in new[] { "Collection Name", "ContinentName", "PrizeCircle/CrystalsIcon/Text" })
+            Child<Text>(card, path);
+        foreach (string path in new[] { "PrizeCircle/PrizeIcon", "PrizeCircle/CrystalsIcon" }.Concat(Enumerable.Range(1, CollectionRoom.REWARD_COUNT).Select(i => "Stars/Star" + i)))
+            Child<Image>(card, path);
+        GameObject take = Child<Button>(card, "PrizeCircle/GreenButtonBig").gameObject;
+        CollectionProgress progress = card.AddComponent<CollectionProgress>();
+        card.SetActive(true);
+        roomItems.ForEach(id => state.addWarehouse(id, CollectionRoom.REWARD_COUNT - 2));
+        foreach (CollectionRewardConfiguration prize in GameConfiguration.GetRoomRewards(room.id).Where(r => r.reward_number > 1).OrderBy(r => r.reward_number))
+        {
+            progress.UpdateProgress(userRoom);
+            Assert.True(take.activeSelf);
+            Assert.Equal(prize.reward_number == CollectionRoom.REWARD_COUNT, card.transform.Find("PrizeCircle/PrizeIcon").gameObject.activeSelf);
+            if (prize.reward_type == 2)
+                state.AddBuildingToStorage(prize.reward_id);
+            state.SetRewardTaken(prize.id);
+        }
+        progress.UpdateProgress(userRoom);
+        Assert.True(take.activeSelf);
+        Assert.Equal(0, state.GetCollectionNotTakenRewards());
         TestGame.Clear();
     }
 }

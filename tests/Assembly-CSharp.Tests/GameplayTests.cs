@@ -83,34 +83,6 @@ public class GameplayTests
     }
 
     [Fact]
-    public void AchievementIsCompletedThenTakenLevelByLevel()
-    {
-        GameState gameState = NewWorld();
-        SFAchievementManager manager = GameManager.instance.achievementManager;
-
-        int type = AchievementConfiguration.ACHIEVEMENT_TYPE_ORDERS;
-        AchievementConfiguration first = GameConfiguration.GetAchievement(type, 1);
-        AchievementConfiguration second = GameConfiguration.GetAchievement(type, 2); // null when the type has one level
-
-        gameState.achievementCounter.SetCount(type, first.requirement - 1);
-        Assert.False(manager.CanTake(type, gameState.achievementCounter.GetCount(type)));
-        Assert.Equal(-1, manager.NotTakenAchievementType);
-
-        gameState.achievementCounter.IncrementAchievement(type, 1);
-        Assert.False(gameState.GetAchievement(first.id).rewardTaken);
-        Assert.True(manager.CanTake(type, gameState.achievementCounter.GetCount(type)));
-        Assert.Equal(type, manager.NotTakenAchievementType);
-        Assert.Same(first, manager.GetNextAchievement(type));
-        Assert.Null(manager.GetMaxTakenAchievement(type));
-
-        manager.TakeAchievement(first);
-        Assert.Equal(first.id, manager.GetMaxTakenAchievement(type).achievementId);
-        Assert.Same(second, manager.GetNextAchievement(type));
-        Assert.False(manager.CanTake(type, gameState.achievementCounter.GetCount(type)));
-        Assert.Equal(-1, manager.NotTakenAchievementType);
-    }
-
-    [Fact]
     public void DailyBonusWaitsForNextDailyBonusAt()
     {
         GameState gameState = NewWorld();

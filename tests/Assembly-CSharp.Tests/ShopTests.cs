@@ -280,11 +280,7 @@ public class ShopTests
         Assert.NotSame(offers, state.specialOffers);
         Assert.Empty(state.boughtSpecialOffers);
 
-        // The mine offer (type 9) comes from level 15 (levels up to 16 for the test: the configuration has 12).
-        StateHolder<LevelConfiguration> levels = GameConfiguration.levels;
-        GameConfiguration.levels = new StateHolder<LevelConfiguration>(levels.list.ToList());
-        for (int level = levels.list.Count + 1; level <= 16; level++)
-            GameConfiguration.levels.add(new LevelConfiguration { id = level, exp = GameConfiguration.levels.dict[level - 1].exp + 1000 });
+        // The mine offer (type 9) comes from level 15.
         foreach (int level in new[] { 14, 15 })
         {
             SetLevel(state, level);
@@ -297,7 +293,6 @@ public class ShopTests
             }
             Assert.Equal(level >= 15, types.Contains(9));
         }
-        GameConfiguration.levels = levels;
         TestGame.Clear();
     }
 
@@ -322,19 +317,29 @@ public class ShopTests
         Assert.True(badge.activeSelf);
         Assert.Equal(GameConfiguration.GetItemPackResultForAction(first.action_id).ProfitString, badge.transform.Find("TextProfitCount").GetComponent<Text>().text);
 
-        // Over with its cooldown and not bought: the next one of a lower priority.
-        first.finish_time = first.new_finish_time = Helpers.GetCurrentTime() - 1;
+        // Over with its cooldown and not bought: the next one of a lower priority, down to the pop-up action (type 4),
+        // which comes again while it is not bought.
+        Action<UserAction> over = action => action.finish_time = action.new_finish_time = Helpers.GetCurrentTime() - 1;
+        over(first);
         GameManager.instance.GUI.CheckActions();
         UserAction second = state.actionsHolder.list.Last();
         ItemPackConfiguration secondPack = GameConfiguration.itemPackConfiguration.dict[second.action_id];
         Assert.True(secondPack.action_type >= firstPack.action_type && secondPack.priority < firstPack.priority);
+        over(second);
+        GameManager.instance.GUI.CheckActions();
+        UserAction popUp = state.actionsHolder.list.Last();
+        Assert.Equal(4, GameConfiguration.itemPackConfiguration.dict[popUp.action_id].action_type);
+        Assert.True(badge.activeSelf);
+        over(popUp);
+        GameManager.instance.GUI.CheckActions();
+        Assert.Equal(popUp.action_id, state.actionsHolder.list.Last().action_id);
 
         // Bought (as ProcessPurchase marks it): a starting action again.
-        second.get = 1;
-        second.finish_time = second.new_finish_time = Helpers.GetCurrentTime() - 1;
+        state.actionsHolder.list.Last().get = 1;
+        over(state.actionsHolder.list.Last());
         GameManager.instance.GUI.CheckActions();
         Assert.Equal(first.action_id, state.actionsHolder.list.Last().action_id);
-        Assert.Equal(3, state.actionsHolder.list.Count);
+        Assert.Equal(5, state.actionsHolder.list.Count);
         TestGame.Clear();
     }
 }
