@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class OrdersBoatsUfoTests
@@ -324,7 +325,8 @@ public class OrdersBoatsUfoTests
 
         // The UFO leaves while the game is away: the next one comes, and the loaded lanes pay (the third with a random extra).
         ufo.finish_time = ufo.cooldown_end_time = Helpers.GetCurrentTime() - 1;
-        JoinOrdersWindow().SetActive(true); // a window is open: the rewards' window waits in the queue
+        GameObject orders = JoinOrdersWindow();
+        orders.SetActive(true); // a window is open: the rewards' window waits in the queue
         UFOGenerator.CheckEvents();
         Assert.Equal(2, state.userEvents.list.Single().ufos.Count);
         object queued = ((IList)GuiField("_windowsQueue")).Cast<object>().Single();
@@ -334,6 +336,32 @@ public class OrdersBoatsUfoTests
         Dictionary<int, int> lanes = ufo.result.Where(reward => reward.index != 1).GroupBy(reward => reward.item_id).ToDictionary(group => group.Key, group => group.Sum(reward => reward.item_count));
         Assert.All(lanes, reward => Assert.True(paid[reward.Key] >= reward.Value, reward.Key + "x" + paid[reward.Key]));
         Assert.Equal(lanes[8], paid[8]); // no energy of the second lane
+
+        // The Orders window closes, the rewards' window shows them; taken, they are paid once and not queued again.
+        EventFinishWindow finish = TestGame.JoinWindow<EventFinishWindow>("EventFinishWindow",
+            ("Items/Item/Icon", typeof(Image)), ("Items/Item/Count", typeof(Text)));
+        var images = (Dictionary<string, Sprite>)typeof(GameManager).GetField("_images", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameManager.instance);
+        foreach (ItemConfiguration item in GameConfiguration.items.list) // the icons of the GameManager prefab's Sprites
+            images[item.IconName] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        Dictionary<int, int> counts = paid.ToDictionary(item => item.Key, item => state.getItemCount(item.Key));
+        orders.GetComponent<Window>().closeWindow(true);
+        Assert.True(finish.gameObject.activeSelf);
+        Assert.Equal(paid.Select(item => item.Value.ToString()), finish.GetComponentsInChildren<Text>().Select(text => text.text));
+        finish.TakeRewards();
+        UFOGenerator.CheckOfflineRewards();
+        Assert.All(paid, item => Assert.Equal(counts[item.Key] + item.Value, state.getItemCount(item.Key)));
+        Assert.False(GameManager.instance.GUI.IsWindowQueuedOrShown("EventFinishWindow"));
+
+        // The event ends: its window comes with nothing more to pay, once.
+        UserEvent userEvent = state.userEvents.list.Single();
+        userEvent.end_time = Helpers.GetCurrentTime();
+        UFOGenerator.CheckOfflineRewards();
+        Assert.True(finish.gameObject.activeSelf);
+        finish.TakeRewards();
+        UFOGenerator.CheckOfflineRewards();
+        Assert.True(userEvent.all_rewards_taken);
+        Assert.False(GameManager.instance.GUI.IsWindowQueuedOrShown("EventFinishWindow"));
+        Assert.All(paid, item => Assert.Equal(counts[item.Key] + item.Value, state.getItemCount(item.Key)));
         TestGame.Clear();
     }
 }

@@ -149,6 +149,27 @@ public class ShopTests
         TestGame.Clear();
     }
 
+    [Fact]
+    public void ABuildingFromTheShopIsPaidOnceWhenPlaced()
+    {
+        GameState state = Start();
+        BuildingConfiguration building = GameConfiguration.buildings.list.First(shopBuilding => shopBuilding.in_shop != 0 && shopBuilding.IsAvaliable
+            && GameConfiguration.GetBuildingCost(shopBuilding.id).Any(cost => cost.item_id == ItemConfiguration.ITEM_MONEY && cost.item_count > 0));
+        List<BuildingCostConfiguration> price = GameConfiguration.GetBuildingCost(building.id);
+        int gold = state.getItemCount(ItemConfiguration.ITEM_MONEY);
+
+        // ShopWindow's building panel: the price is checked, the placing starts.
+        bool placing = false;
+        state.TryToBuy(price, "Building", building.id.ToString(), () => placing = true, false);
+        Assert.True(placing);
+        Assert.Equal(gold, state.getItemCount(ItemConfiguration.ITEM_MONEY));
+
+        // MainGUI.ApplyBuilding, the placing confirmed: the price is taken.
+        state.DecreaseItems(price, "Building", building.id.ToString(), false);
+        Assert.Equal(gold - price.Single().item_count, state.getItemCount(ItemConfiguration.ITEM_MONEY));
+        TestGame.Clear();
+    }
+
     // MainGUI's NormalModeGUI, as far as its action badge reads it.
     static NormalModeGUI NormalMode()
     {

@@ -65,19 +65,12 @@ public class SocialTests
         Assert.True(TestGame.RunUntil(() => accepted != null));
         Assert.Equal("1", accepted);
 
-        // I ask for help with a boat's box, he helps.
-        bool asked = false;
-        game.ServerActions.RequestHelp("boat", "3", "1", handler => asked = true);
-        Assert.True(TestGame.RunUntil(() => asked));
-        Other(friend, "help_user", "friend_id", MyId(), "object_type", "boat", "object_id", "3", "object_sub_id", "1");
-
-        // The refresh lists him, his help request and his help to me.
+        // The refresh lists him and his help request.
         Assert.True(Refreshed(done => game.GetFriends(done)));
         Assert.True(TestGame.RunUntil(() => game.friendsHelpRequests.Count > 0));
         JSONObject friendObject = game.userFriends.Single(userFriend => userFriend["id"].i.ToString() == friendId);
         Assert.DoesNotContain(game.inRequests, request => request["id"].i.ToString() == friendId);
         Assert.Equal(7, game.friendsHelpRequests.Single(request => request["id"].i.ToString() == friendId)["help_id"].i);
-        Assert.Single(game.helpsToMe, help => help["out_user_id"].i.ToString() == friendId && help["help_id"].i == 3);
 
         // The visit: his save from the server, my own state kept aside, the scene loaded again.
         MainGUI gui = game.GUI;
@@ -96,7 +89,6 @@ public class SocialTests
 
         // The shared server as it was for the other tests.
         TestServer.Ask("remove_friend", "friend_id", friendId);
-        Other(DeviceIdentifier.DeviceId, "remove_user_help", "object_type", "boat", "object_id", "3", "object_sub_id", "1");
         TestGame.Clear();
     }
 

@@ -1,5 +1,5 @@
 // The game's system jobs through its own code: notifications on quitting, texts from the language file, the tutorial
-// engine, the cheats' gate and the reset.
+// engine, the cheats' gate and the reset, the question before leaving.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,6 +7,7 @@ using System.Linq;
 using Assets.SimpleAndroidNotifications;
 using SmartLocalization;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class SystemTests
@@ -116,6 +117,29 @@ public class SystemTests
         Assert.True(GameManager.instance.reset);
         Assert.False(File.Exists(localSave));
         Assert.Equal("", new JSONObject(TestServer.Ask("pick_save"))["save"].str);
+        TestGame.Clear();
+    }
+
+    [Fact]
+    public void ExitWindowRunsItsActionOnlyWhenConfirmed()
+    {
+        Boot("exit");
+        ExitWindow exit = TestGame.JoinWindow<ExitWindow>("ExitWindow", ("Header", typeof(Text)), ("GreenButton/Text", typeof(Text)), ("RedButton/Text", typeof(Text)));
+        int confirmed = 0;
+        // as GameManager's back key shows it, with an action of the test's in place of Application.Quit
+        Action show = () => GameManager.instance.GUI.showWindow("ExitWindow", new List<string>() { LanguageManager.Instance.GetTextValue("exit_window_title"), LanguageManager.Instance.GetTextValue("exit_window_close"), LanguageManager.Instance.GetTextValue("exit_window_dont_close") }, () => confirmed++);
+
+        show();
+        Assert.Equal(new[] { "Do you want to leave the game?", "Leave", "Stay" }, exit.GetComponentsInChildren<Text>().Select(text => text.text));
+        exit.Cancel();
+        Assert.False(exit.gameObject.activeSelf);
+        Assert.Equal(0, confirmed);
+
+        show();
+        exit.Confirm();
+        Assert.False(exit.gameObject.activeSelf);
+        Assert.Null(GameManager.instance.GUI.CurrentVisibleWindow);
+        Assert.Equal(1, confirmed);
         TestGame.Clear();
     }
 }

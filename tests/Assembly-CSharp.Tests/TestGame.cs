@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using UnityEngine;
@@ -72,5 +73,45 @@ public static class TestGame
         SceneManager.LoadScene("Preloader");
         Assert.True(RunUntil(() => GameManager.instance != null));
         return GameManager.instance.gameState;
+    }
+
+    // A window of the Unity host as its prefab gives it: the script on an object with the children it finds by name (each
+    // path's objects, a component on the last), where MainGUI keeps its windows; with the scene's GUI objects that showing
+    // and closing a window use (the Player's GUI has none).
+    public static T JoinWindow<T>(string name, params (string path, Type component)[] children) where T : Window
+    {
+        MainGUI gui = GameManager.instance.GUI;
+        Func<string, GameObject> part = partName => {
+            GameObject partObject = new GameObject(partName);
+            partObject.SetActive(false);
+            partObject.transform.SetParent(gui.transform, false);
+            return partObject;
+        };
+        gui.backgroundOverlay = part("BackgroundOverlay");
+        gui.TutorialPopup = part("TutorialPopup");
+        gui.DialogPanel = part("DialogPanel");
+        gui.AdsChest = part("AdsChest");
+        gui.AdsChest.AddComponent<AdsChest>();
+        gui.Panels["AdvicePanel"] = part("AdvicePanel");
+        gui.Panels["AdvicePanel"].AddComponent<AdvicePanel>();
+        GameObject bottomButtons = part("BottomGUI");
+        bottomButtons.AddComponent<BottomButtons>();
+        typeof(MainGUI).GetField("_bottomGUI", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gui, bottomButtons);
+
+        GameObject window = part(name);
+        foreach ((string path, Type component) in children)
+        {
+            Transform parent = window.transform;
+            foreach (string childName in path.Split('/'))
+            {
+                Transform child = parent.Find(childName) ?? new GameObject(childName).transform;
+                child.SetParent(parent, false);
+                parent = child;
+            }
+            if (component != null)
+                parent.gameObject.AddComponent(component);
+        }
+        ((Dictionary<string, GameObject>)typeof(MainGUI).GetField("Windows", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gui))[name] = window;
+        return window.AddComponent<T>();
     }
 }

@@ -294,7 +294,7 @@ public class ShopWindow : Window {
                             if (BuildingConfiguration.IsDecoration(building.type) && item != null) {
                                 GameManager.instance.gameState.achievementCounter.IncrementAchievement((int)AchievementCounter.AchievementType.decoration, item.item_count);
                             }
-                        }
+                        }, false
                         );
                     }
                 });
