@@ -117,7 +117,7 @@ public class GameData
             case "pick_save":
                 if (p.ContainsKey("facebook_id"))
                 {
-                    me.facebook_id = long.Parse(p["facebook_id"]);
+                    Link(me, long.Parse(p["facebook_id"]));
                     me.username = Value(p, "username", me.username);
                     me.userpic = Value(p, "userpic", me.userpic);
                 }
@@ -132,8 +132,11 @@ public class GameData
                 me.state = null;
                 return OK;
 
-            case "set_facebook_id":
-                me.facebook_id = long.Parse(p["facebook_id"]);
+            case "set_facebook_id": // an account already linked to another player's save: that save, for the player to choose
+                User owner = users.FirstOrDefault(u => u != me && u.facebook_id == long.Parse(p["facebook_id"]) && u.state != null);
+                if (owner != null)
+                    return new JsonObject { ["id"] = owner.id, ["save"] = owner.state }.ToJsonString(Options);
+                Link(me, long.Parse(p["facebook_id"]));
                 return OK;
 
             case "get_friends":
@@ -191,6 +194,14 @@ public class GameData
         }
 
         return FAIL;
+    }
+
+    // A Facebook account is linked to one player.
+    void Link(User me, long facebookId)
+    {
+        foreach (User other in users.Where(u => u.facebook_id == facebookId))
+            other.facebook_id = null;
+        me.facebook_id = facebookId;
     }
 
     static void Befriend(User a, User b)

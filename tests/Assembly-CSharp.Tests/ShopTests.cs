@@ -3,6 +3,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using ChartboostSDK;
+using FyberPlugin;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -195,19 +198,25 @@ public class ShopTests
         TestGame.Clear();
     }
 
-    [Fact]
-    public void NoAdIsAvailableSoNothingIsGranted()
+    // The map's ads chest, which flies while a video can be watched.
+    static AdsChest AdsChestOnTheMap()
     {
-        GameState state = Start();
-        SetLevel(state, 8); // past ads_conditions' min_level and the craft speed-up's level
         GameObject adsChest = new GameObject("AdsChest");
         adsChest.transform.SetParent(GameManager.instance.GUI.transform, false);
         GameManager.instance.GUI.AdsChest = adsChest;
-        adsChest.AddComponent<AdsChest>();
+        return adsChest.AddComponent<AdsChest>();
+    }
 
-        // No ad service has a video: the ads chest does not fly, nothing can be watched.
+    [Fact]
+    public void NoVideoBeforeTheGameAsksForOneSoNothingIsGranted()
+    {
+        GameState state = Start();
+        SetLevel(state, 8); // past ads_conditions' min_level and the craft speed-up's level
+        AdsChest adsChest = AdsChestOnTheMap();
+
+        // The ad services have no video until the game asks for one: the ads chest does not fly, nothing can be watched.
         AdsChest.CheckConditions();
-        Assert.False(adsChest.GetComponent<AdsChest>().IsFlying);
+        Assert.False(adsChest.IsFlying);
         Assert.False(AdsHelpers.HasVideoToPlay());
         Assert.False(AdsHelpers.CanAccelerateCraft());
 
@@ -224,33 +233,89 @@ public class ShopTests
         TestGame.Clear();
     }
 
+    // The craft panel as the host's prefab holds it (a card for each state of a slot), open on a bakery crafting bread.
+    static CraftPanel CraftPanelOnABakery(out UserCraft bread)
+    {
+        GameObject panel = new GameObject("CraftPanel");
+        foreach (string path in new[] { "CraftReady", "CraftPaused", "CraftEmpty", "CraftBuyLocked", "CraftBuy/VideoAd", "CraftActive/ActionsPanel/Divider",
+                                        "CraftActive/GreenButton/ButtonTexts/Count" })
+            Part(panel, path);
+        Part<Text>(panel, "CraftBuy/Buy/Text");
+        foreach (string path in new[] { "CraftBuy", "CraftActive", "CraftActive/ActionsPanel/GreenButton", "CraftActive/ActionsPanel/GreenButtonAd", "CraftActive/ActionsPanel/CancelButton" })
+            Part<Button>(panel, path);
+        Part<Text>(panel, "CraftActive/ActionsPanel/GreenButton/Count");
+        Part<Text>(panel, "CraftActive/ActionsPanel/GreenButton/Text").gameObject.AddComponent<SmartLocalization.Editor.LocalizedText>();
+        Part<Image>(panel, "CraftActive/ActionsPanel/GreenButton/Image");
+        Part<Image>(panel, "CraftActive/Image");
+        Part<Text>(panel, "CraftActive/CraftCounter/Text").gameObject.AddComponent<CountdownTimer>();
+        Part(panel, "CraftActive").AddComponent<CraftCard>();
+
+        GameObject bakery = new GameObject("bakery");
+        bakery.SetActive(false); // the map's building: its objects are the host's prefab
+        CraftPanel craftPanel = panel.AddComponent<CraftPanel>();
+        craftPanel.Building = bakery.AddComponent<CraftBuilding>();
+        craftPanel.Building.userBuilding = new UserBuilding(GameConfiguration.buildings.list.First(building => building.type == BuildingConfiguration.BUILDING_TYPE_FACTORY));
+        bread = new UserCraft { recipe_id = GameConfiguration.recipeBuildingConfiguration.list.First(recipe => recipe.building_group_type == craftPanel.Building.userBuilding.configuration.group_type).recipe_id,
+                                start_time = Helpers.GetCurrentTime(), finish_time = Helpers.GetCurrentTime() + 3600 };
+        craftPanel.Building.userBuilding.crafts.Add(bread);
+        string icon = GameConfiguration.GetItem(bread.recipe_id).IconName; // the GameManager prefab's Sprites hold the icons
+        ((Dictionary<string, Sprite>)typeof(GameManager).GetField("_images", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameManager.instance))[icon] = Resources.Load<Sprite>(icon);
+        craftPanel.RedrawContents();
+        return craftPanel;
+    }
+
     [Fact]
-    public void AdCountsStartAgainEachDayAndHour()
+    public void AdWatchedForACraftSpeedUpCountsTowardTheDailyAndHourlyLimitsWhichThenRefuse()
     {
         GameState state = Start();
+        Assert.True(TestGame.RunUntil(() => new JSONObject(TestServer.Ask("pick_save"))["save"].str != "")); // the start's save has gone
+        SetLevel(state, 8);
+        AdsChest adsChest = AdsChestOnTheMap();
+        AdsConditionsConfiguration limits = GameConfiguration.adsConditions.list[0];
         int today = Helpers.GetTodayUnixTime(), hour = Helpers.GetCurrentHourUnixTime();
+        state.AdsLastDay = today;
+        state.AdsLastHour = hour;
+        state.AdsDailyCount = limits.daily_count - limits.craft_count_for_period; // earlier videos today and this hour
+        state.AdsHourlyCount = limits.hourly_count - limits.craft_count_for_period;
 
-        state.AdsLastDay = today - 86400;
-        state.AdsLastHour = hour - 86400;
-        state.AdsDailyCount = 10;
-        state.AdsHourlyCount = 3;
-        AdsHelpers.HasVideoToPlay();
+        // The game asks the ad services for videos, as GameManager.OnReady does: then the ads chest flies.
+        RewardedVideoRequester.Create().NotifyUserOnCompletion(false).WithVirtualCurrencyRequester(VirtualCurrencyRequester.Create().NotifyUserOnReward(false)).Request();
+        Chartboost.cacheRewardedVideo(CBLocation.locationFromName("CrossPromo"));
+        Chartboost.cacheRewardedVideo(CBLocation.Default);
+        Assert.True(adsChest.IsFlying);
+
+        // Each video (Fyber's, then Chartboost's) plays to its end and takes half the craft's time left off.
+        UserCraft bread;
+        CraftPanel panel = CraftPanelOnABakery(out bread);
+        for (int video = 1; video <= limits.craft_count_for_period; video++)
+        {
+            Button watch = panel.GetComponentInChildren<CraftCard>().finishForAdButton;
+            Assert.True(watch.gameObject.activeSelf);
+            int left = bread.finish_time - Helpers.GetCurrentTime();
+            watch.onClick.Invoke();
+            Assert.InRange(bread.finish_time - Helpers.GetCurrentTime(), left / 2 - 1, left / 2 + 1);
+            Assert.Equal(video, state.craftForAdCount);
+            EngineLoop.RunFrame(1f / 30f);
+        }
+
+        // Counted: no more craft speed-ups for 15 minutes, no more videos this hour or today.
+        Assert.False(panel.GetComponentInChildren<CraftCard>().finishForAdButton.gameObject.activeSelf);
+        Assert.Equal(new[] { limits.daily_count, limits.hourly_count }, new[] { state.AdsDailyCount, state.AdsHourlyCount });
+        Assert.False(AdsHelpers.HasVideoToPlay());
+
+        // The next hour the hourly count starts again, but today's limit still refuses; the next day both start again.
+        state.AdsLastHour -= 3600;
+        Assert.False(AdsHelpers.HasVideoToPlay());
+        Assert.Equal(new[] { limits.daily_count, 0 }, new[] { state.AdsDailyCount, state.AdsHourlyCount });
+        state.AdsLastDay -= 86400;
+        Assert.True(AdsHelpers.HasVideoToPlay());
         Assert.Equal(new[] { today, hour, 0, 0 }, new[] { state.AdsLastDay, state.AdsLastHour, state.AdsDailyCount, state.AdsHourlyCount });
 
-        state.AdsLastHour = hour - 3600;
-        state.AdsDailyCount = 5;
-        state.AdsHourlyCount = 3;
-        AdsHelpers.HasVideoToPlay();
-        Assert.Equal(new[] { today, hour, 5, 0 }, new[] { state.AdsLastDay, state.AdsLastHour, state.AdsDailyCount, state.AdsHourlyCount });
-
         // craft speed-ups for an ad are counted per 15 minutes
-        state.craftForAdCount = 2;
-        state.craftForAdTime = Helpers.GetCurrentTime() - 60;
-        AdsHelpers.CanAccelerateCraft();
-        Assert.Equal(2, state.craftForAdCount);
         state.craftForAdTime = Helpers.GetCurrentTime() - 901;
-        AdsHelpers.CanAccelerateCraft();
+        Assert.True(AdsHelpers.CanAccelerateCraft());
         Assert.Equal(0, state.craftForAdCount);
+        UnityEngine.Object.Destroy(panel.gameObject);
         TestGame.Clear();
     }
 

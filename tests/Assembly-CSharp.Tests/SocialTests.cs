@@ -101,11 +101,12 @@ public class SocialTests
     }
 
     [Fact]
-    public void CancelledFacebookLoginRefreshesFriendsAndGrantsNothing()
+    public void WithNoFacebookProfileTheLoginIsCancelledRefreshesFriendsAndGrantsNothing()
     {
         GameState state = Boot();
         GameManager game = GameManager.instance;
         Assert.True(FB.IsInitialized); // the start's FB.Init
+        LocalProfile.Set(null, null, null); // the settings name no Facebook user
 
         // A friend made on the server since the start: the login's refresh brings him.
         string friend = "social-facebook-friend";
@@ -132,6 +133,75 @@ public class SocialTests
         Assert.True(TestGame.RunUntil(() => new GameState(new JSONObject(TestServer.Ask("pick_save"))["save"].str).getItemCount(ItemConfiguration.ITEM_EXP) == state.getItemCount(ItemConfiguration.ITEM_EXP)));
         TestServer.Ask("remove_friend", "friend_id", friendId);
         TestServer.Ask("delete_save");
+        TestGame.Clear();
+    }
+
+    [Fact]
+    public void FacebookConnectLinksTheAccountGrantsCrystalsOnceAndListsAFriendLinkedOnAnotherDevice()
+    {
+        GameState state = Boot();
+        GameManager game = GameManager.instance;
+        LocalProfile.Set("700001", "Ann", "700002:Bob");
+
+        // Bob, Ann's Facebook friend, plays on his own device, connected there.
+        string friend = "social-facebook-bob";
+        string friendId = new JSONObject(Other(friend, "pick_save", "facebook_id", "700002", "username", "Robert"))["id"].i.ToString();
+
+        // The connect signs Ann in and links her account on the server; the first connect's crystals come, then their
+        // flying icons need the host's FlyingIcon prefab: the step stops there.
+        int diamonds = state.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
+        FacebookHelpers.Connect(() => { }, () => { });
+        Assert.True(TestGame.RunUntil(() => state.getItemCount(ItemConfiguration.ITEM_DIAMONDS) == diamonds + 5));
+        Assert.True(FB.IsLoggedIn);
+        Assert.True(state.FacebookIdIsSet);
+        Assert.Equal(700001, game.saveHolder.UserFBId);
+
+        // Bob is her friend, named as Facebook names him; on the server she is linked under her Facebook name.
+        JSONObject bob = Assert.Single(game.userFriends, userFriend => userFriend["id"].i.ToString() == friendId);
+        Assert.Equal("Bob", SocialHelpers.GetUsername(bob));
+        JSONObject ann = Assert.Single(new JSONObject(Other(friend, "get_friends"))["user_friends"].list);
+        Assert.Equal("700001 Ann", ann["facebook_id"].i + " " + ann["username"].str);
+
+        // Connected, there is nothing more to connect: no more crystals.
+        Assert.False(FacebookHelpers.CanConnect());
+        FacebookHelpers.Connect(() => { }, () => { });
+        for (int frame = 0; frame < 30; frame++)
+            EngineLoop.RunFrame(1f / 30f);
+        Assert.Equal(diamonds + 5, state.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
+
+        LocalProfile.Set(null, null, null);
+        TestServer.Ask("remove_friend", "friend_id", friendId);
+        TestServer.Ask("delete_save");
+        TestGame.Clear();
+    }
+
+    [Fact]
+    public void ASecondDeviceConnectingTheSameAccountGetsTheOtherSaveToChooseFrom()
+    {
+        GameState state = Boot();
+        GameManager game = GameManager.instance;
+        LocalProfile.Set("700003", "Ann", null);
+        var stacks = new List<string>();
+        Application.LogCallback log = (condition, stackTrace, type) => stacks.Add(stackTrace);
+        Application.logMessageReceived += log;
+
+        // Ann's farm on her first device, linked to her account there.
+        string first = "social-facebook-first-device";
+        Other(first, "save_state", "state", DataSaver.SerializeData(state));
+        Assert.Equal("ok", Other(first, "set_facebook_id", "facebook_id", "700003"));
+
+        // On this device the server answers the connect with the first device's save, which the game hands to the
+        // SavingsWindow (the host's prefab: the step stops there); the save is not linked, nothing is granted yet.
+        int diamonds = state.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
+        FacebookHelpers.Connect(() => { }, () => { });
+        Assert.True(TestGame.RunUntil(() => stacks.Any(stack => stack.Contains("MainGUI.showWindow") && stack.Contains("<SetFacebookId>"))));
+        Assert.False(state.FacebookIdIsSet);
+        Assert.True(game.ServerActions.sendSavePaused); // saves wait for the player's choice
+        Assert.Equal(diamonds, state.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
+
+        Application.logMessageReceived -= log;
+        LocalProfile.Set(null, null, null);
+        Other(first, "delete_save");
         TestGame.Clear();
     }
 

@@ -61,6 +61,7 @@ public static class TestGame
             if (GameObject.Find(name) != null)
                 UnityEngine.Object.Destroy(GameObject.Find(name));
         GameManager.instance = null;
+        ChartboostSDK.Chartboost.ForgetCacheForTest(); // the ad service's videos go with the program
         EngineLoop.RunFrame(1f / 30f);
     }
 

@@ -1,5 +1,6 @@
-// Stands in for the Chartboost SDK (ChartboostSDK), an ad service: no ad is ever available, so nothing
-// is shown and no reward is given. Cache requests are kept for inspection.
+// Stands in for the Chartboost SDK (ChartboostSDK), an ad service: a rewarded video cached for a location is available
+// there (hasRewardedVideo) until it is shown; shown, it asks shouldDisplayRewardedVideo, then plays to its end:
+// didCompleteRewardedVideo, then didCloseRewardedVideo. Nothing is cached before the game asks.
 using System;
 using System.Collections.Generic;
 
@@ -23,28 +24,39 @@ namespace ChartboostSDK
 
     public static class Chartboost
     {
-        // Locations the game asked to cache a rewarded video for.
-        public static readonly List<CBLocation> cacheRequests = new List<CBLocation>();
+        // The locations with a cached rewarded video.
+        static readonly List<string> cached = new List<string>();
 
-#pragma warning disable 67 // no ad is shown, so these are never raised
         public static event Action<CBLocation, int> didCompleteRewardedVideo;
         public static event Action<CBLocation> didCloseRewardedVideo;
         public static event Func<CBLocation, bool> shouldDisplayRewardedVideo;
-#pragma warning restore 67
 
         public static void cacheRewardedVideo(CBLocation location)
         {
-            cacheRequests.Add(location);
+            if (!cached.Contains(location.ToString()))
+                cached.Add(location.ToString());
         }
 
         public static bool hasRewardedVideo(CBLocation location)
         {
-            return false;
+            return cached.Contains(location.ToString());
         }
 
-        // Nothing to show: no display, completion or close is reported.
+        // The reward is the amount set for the app on Chartboost's dashboard: none here (0).
         public static void showRewardedVideo(CBLocation location)
         {
+            if (!hasRewardedVideo(location) || (shouldDisplayRewardedVideo != null && !shouldDisplayRewardedVideo(location)))
+                return;
+
+            cached.Remove(location.ToString());
+            if (didCompleteRewardedVideo != null) didCompleteRewardedVideo(location, 0);
+            if (didCloseRewardedVideo != null) didCloseRewardedVideo(location);
+        }
+
+        // The cache lives as long as the program: a test that starts the game again in the same process forgets it.
+        public static void ForgetCacheForTest()
+        {
+            cached.Clear();
         }
     }
 }

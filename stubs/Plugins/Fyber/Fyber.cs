@@ -1,5 +1,6 @@
-// Stands in for the Fyber SDK (FyberPlugin), an ad service: every ad request answers that no ad is
-// available (FyberCallback.AdNotAvailable), so no ad starts and no reward is given.
+// Stands in for the Fyber SDK (FyberPlugin), an ad service: a rewarded video request makes a video available
+// (FyberCallback.AdAvailable); started, the video plays to its end: AdStarted, then AdFinished with AdStatus.OK and
+// "CLOSE_FINISHED". Before the game asks for a video none is available; an offer wall never is (AdNotAvailable).
 using System;
 
 namespace FyberPlugin
@@ -29,29 +30,41 @@ namespace FyberPlugin
         }
     }
 
-    // An ad that is available to show. The stand-in never has one to hand out.
+    // An ad the service made available.
     public class Ad
     {
         public AdFormat AdFormat { get; private set; }
 
-        Ad(AdFormat format) { AdFormat = format; }
+        internal Ad(AdFormat format) { AdFormat = format; }
 
+        // Plays the video to its end, then closes it.
         public void Start()
         {
-            FyberCallback.RaiseAdFinished(new AdResult(AdFormat, AdStatus.Error, "NO_AD"));
+            FyberCallback.RaiseAdStarted(this);
+            FyberCallback.RaiseAdFinished(new AdResult(AdFormat, AdStatus.OK, "CLOSE_FINISHED"));
         }
     }
 
     public static class FyberCallback
     {
-#pragma warning disable 67 // no ad becomes available or starts, so these are never raised
-        public static event Action<Ad> AdAvailable;
-        public static event Action<Ad> AdStarted;
+#pragma warning disable 67 // requests do not fail and the stand-in has no native side, so these are never raised
         public static event Action<RequestError> RequestFail;
         public static event Action<string> NativeError;
 #pragma warning restore 67
+        public static event Action<Ad> AdAvailable;
+        public static event Action<Ad> AdStarted;
         public static event Action<AdFormat> AdNotAvailable;
         public static event Action<AdResult> AdFinished;
+
+        internal static void RaiseAdAvailable(Ad ad)
+        {
+            if (AdAvailable != null) AdAvailable(ad);
+        }
+
+        internal static void RaiseAdStarted(Ad ad)
+        {
+            if (AdStarted != null) AdStarted(ad);
+        }
 
         internal static void RaiseAdNotAvailable(AdFormat format)
         {
@@ -103,6 +116,7 @@ namespace FyberPlugin
             return this;
         }
 
-        public void Request() { FyberCallback.RaiseAdNotAvailable(AdFormat.REWARDED_VIDEO); }
+        // A video is ready for each request.
+        public void Request() { FyberCallback.RaiseAdAvailable(new Ad(AdFormat.REWARDED_VIDEO)); }
     }
 }
