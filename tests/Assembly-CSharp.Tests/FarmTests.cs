@@ -8,6 +8,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 public class FarmTests
 {
@@ -31,23 +32,6 @@ public class FarmTests
         building.userBuilding = userBuilding;
         GameManager.instance.location.PlacedBuildings[userBuilding] = building;
         return building;
-    }
-
-    // A child at the path, as the host's prefab holds it, with its component.
-    static T Child<T>(GameObject root, string path) where T : Component
-    {
-        Transform parent = root.transform;
-        foreach (string name in path.Split('/'))
-        {
-            Transform child = parent.Find(name);
-            if (child == null)
-            {
-                child = new GameObject(name).transform;
-                child.SetParent(parent, false);
-            }
-            parent = child;
-        }
-        return parent.gameObject.AddComponent<T>();
     }
 
     static UserBuilding Add(GameState state, int buildingId)
@@ -346,10 +330,10 @@ public class FarmTests
         GameObject card = new GameObject("CollectionProgress");
         card.SetActive(false);
         foreach (string path in new[] { "Collection Name", "ContinentName", "PrizeCircle/CrystalsIcon/Text" })
-            Child<Text>(card, path);
+            Part<Text>(card, path);
         foreach (string path in new[] { "PrizeCircle/PrizeIcon", "PrizeCircle/CrystalsIcon" }.Concat(Enumerable.Range(1, CollectionRoom.REWARD_COUNT).Select(i => "Stars/Star" + i)))
-            Child<Image>(card, path);
-        GameObject take = Child<Button>(card, "PrizeCircle/GreenButtonBig").gameObject;
+            Part<Image>(card, path);
+        GameObject take = Part<Button>(card, "PrizeCircle/GreenButtonBig").gameObject;
         CollectionProgress progress = card.AddComponent<CollectionProgress>();
         card.SetActive(true);
         roomItems.ForEach(id => state.addWarehouse(id, CollectionRoom.REWARD_COUNT - 2));

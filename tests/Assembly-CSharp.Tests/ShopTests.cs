@@ -11,6 +11,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 public class ShopTests
 {
@@ -34,28 +35,6 @@ public class ShopTests
     {
         state.itemsHolder.dict[ItemConfiguration.ITEM_EXP].item_count = GameConfiguration.levels.dict[level].exp;
         Assert.Equal(level, state.getUserLevel());
-    }
-
-    // Scene objects a prefab would hold: each path's objects, created under root (with a component T on the last).
-    static T Part<T>(GameObject root, string path) where T : Component
-    {
-        return Part(root, path).AddComponent<T>();
-    }
-
-    static GameObject Part(GameObject root, string path)
-    {
-        Transform parent = root.transform;
-        foreach (string name in path.Split('/'))
-        {
-            Transform child = parent.Find(name);
-            if (child == null)
-            {
-                child = new GameObject(name).transform;
-                child.SetParent(parent, false);
-            }
-            parent = child;
-        }
-        return parent.gameObject;
     }
 
     // The map's bubble (FlyingChest), with the waypoints it flies along.

@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 public class SocialTests
 {
@@ -197,18 +198,6 @@ public class SocialTests
         TestGame.Clear();
     }
 
-    static GameObject Add(GameObject parent, string path)
-    {
-        Transform transform = parent.transform;
-        foreach (string name in path.Split('/'))
-        {
-            Transform child = transform.Find(name) ?? new GameObject(name).transform;
-            child.SetParent(transform, false);
-            transform = child;
-        }
-        return transform.gameObject;
-    }
-
     [Fact]
     public void FullExpBarShowsTheNextLevelsWindow()
     {
@@ -221,10 +210,10 @@ public class SocialTests
         // the completion wired as the scene's serialized event does; the always-windows are prefabs, none here.
         GameObject guiObject = new GameObject("GUI");
         guiObject.SetActive(false);
-        ProgressBarBehaviour bar = Add(guiObject, "NormalModeGUI/ExpProgress").AddComponent<ProgressBarBehaviour>();
-        Add(guiObject, "NormalModeGUI/ExpProgress/Image/Lable_Level").AddComponent<Text>().text = "1";
-        Add(guiObject, "NormalModeGUI/BottomGUI");
-        Add(guiObject, "NormalModeGUI/LeftSidebar/QuestIndicator");
+        ProgressBarBehaviour bar = Part(guiObject, "NormalModeGUI/ExpProgress").AddComponent<ProgressBarBehaviour>();
+        Part(guiObject, "NormalModeGUI/ExpProgress/Image/Lable_Level").AddComponent<Text>().text = "1";
+        Part(guiObject, "NormalModeGUI/BottomGUI");
+        Part(guiObject, "NormalModeGUI/LeftSidebar/QuestIndicator");
         MainGUI gui = guiObject.AddComponent<MainGUI>();
         gui.enabled = false; // its Start wants the scene's windows
         bar.OnCompleteMethods.AddListener((UnityAction)System.Delegate.CreateDelegate(typeof(UnityAction), gui, "onExpBarFillComplete"));

@@ -102,17 +102,33 @@ public static class TestGame
         GameObject window = part(name);
         foreach ((string path, Type component) in children)
         {
-            Transform parent = window.transform;
-            foreach (string childName in path.Split('/'))
-            {
-                Transform child = parent.Find(childName) ?? new GameObject(childName).transform;
-                child.SetParent(parent, false);
-                parent = child;
-            }
+            GameObject child = Part(window, path);
             if (component != null)
-                parent.gameObject.AddComponent(component);
+                child.AddComponent(component);
         }
         ((Dictionary<string, GameObject>)typeof(MainGUI).GetField("Windows", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gui))[name] = window;
         return window.AddComponent<T>();
+    }
+
+    // Scene objects a prefab would hold: each path's objects, created under root (with a component T on the last).
+    public static T Part<T>(GameObject root, string path) where T : Component
+    {
+        return Part(root, path).AddComponent<T>();
+    }
+
+    public static GameObject Part(GameObject root, string path)
+    {
+        Transform parent = root.transform;
+        foreach (string name in path.Split('/'))
+        {
+            Transform child = parent.Find(name);
+            if (child == null)
+            {
+                child = new GameObject(name).transform;
+                child.SetParent(parent, false);
+            }
+            parent = child;
+        }
+        return parent.gameObject;
     }
 }
