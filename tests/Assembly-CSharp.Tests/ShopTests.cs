@@ -132,23 +132,66 @@ public class ShopTests
     }
 
     [Fact]
-    public void ABuildingFromTheShopIsPaidOnceWhenPlaced()
+    public void ABuildingBoughtInTheShopIsPaidOnceWhenItsPlacingIsConfirmed()
     {
         GameState state = Start();
-        BuildingConfiguration building = GameConfiguration.buildings.list.First(shopBuilding => shopBuilding.in_shop != 0 && shopBuilding.IsAvaliable
-            && GameConfiguration.GetBuildingCost(shopBuilding.id).Any(cost => cost.item_id == ItemConfiguration.ITEM_MONEY && cost.item_count > 0));
-        List<BuildingCostConfiguration> price = GameConfiguration.GetBuildingCost(building.id);
-        int gold = state.getItemCount(ItemConfiguration.ITEM_MONEY);
+        GameManager game = GameManager.instance;
+        // The Shop window's prefab, as far as ShopWindow reads it: counters, tabs, the example panels it copies for each building.
+        var parts = new List<(string, Type)> { ("MoneyCounters/CoinsCounter/Text", typeof(Text)), ("MoneyCounters/CrystalsCounter/Text", typeof(Text)),
+            ("ScrollView", typeof(RectTransform)), ("ScrollView", typeof(ScrollRect)), ("ScrollView/ScrollbarHorizontal", null) };
+        for (int i = 1; i <= 5; i++)
+            parts.AddRange(new[] { ("ShopTab" + i, typeof(Button)), ("ShopTab" + i, typeof(Image)), ("ShopTab" + i + "/Image", typeof(Image)), ("ShopTab" + i + "/Text", null), ("ShopTab" + i + "/Indicator", null) });
+        foreach (string panel in new[] { "ItemPanelNormal", "ItemPanelNormalNoMoney", "ItemPanelRestricted", "ItemPanelLocked" })
+            foreach ((string path, Type component) in new[] { ("", typeof(Button)), ("/BuildingName", typeof(Text)), ("/Image", typeof(Image)), ("/Image/BuildingCount", typeof(Text)),
+                                                              ("/Restriction", typeof(Text)), ("/PricePanel/Price", typeof(Text)), ("/PricePanel/Icon", typeof(Image)) })
+                parts.Add(("ScrollView/Viewport/Content/" + panel + path, component));
+        ShopWindow shop = JoinWindow<ShopWindow>("ShopWindow", parts.ToArray());
+        // The GameManager prefab's AdviceManager and Sprites, the scene's camera.
+        game.AdviceManager = game.gameObject.AddComponent<AdviceManager>();
+        var images = (Dictionary<string, Sprite>)typeof(GameManager).GetField("_images", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+        foreach (string icon in GameConfiguration.buildings.list.Select(building => building.IconName).Concat(GameConfiguration.items.list.Select(item => item.IconName)).Concat(new[] { "arrow_move", "ic_gold" }))
+            images[icon] = Resources.Load<Sprite>(icon);
+        Camera camera = new GameObject("Main Camera").AddComponent<Camera>();
 
-        // ShopWindow's building panel: the price is checked, the placing starts.
-        bool placing = false;
-        state.TryToBuy(price, "Building", building.id.ToString(), () => placing = true, false);
-        Assert.True(placing);
+        // The map (not started, with no buildings placed), the bakery's prefab, MainGUI's modes.
+        GameObject background = new GameObject("Background");
+        background.SetActive(false);
+        game.background = background.AddComponent<BackgroundController>();
+        game.background.gridLayer = Part<GridController>(background, "Grid").gameObject;
+        game.background.girl = Part<Girl>(background, "Girl");
+        game.location = new LocationController();
+        game.location.fillBlockCells();
+        game.buildings["fc_1"] = EngineLoop.CreatePrefab("fc_1");
+        game.buildings["fc_1"].AddComponent<Building>();
+        Part(game.buildings["fc_1"], "LeftCorner");
+        NormalMode();
+        game.GUI.editStartMode = Part(game.GUI.gameObject, "EditStartMode");
+        EditModeGUI editMode = game.GUI.editMode = Part<EditModeGUI>(game.GUI.gameObject, "EditMode");
+        editMode.buttonSave = Part<Button>(editMode.gameObject, "Save");
+        editMode.buttonRotate = Part<Button>(editMode.gameObject, "Rotate");
+        editMode.buttonHide = Part<Button>(editMode.gameObject, "Hide");
+        editMode.buttonCancel = Part<Button>(editMode.gameObject, "Cancel");
+        editMode.buttonEnd = Part<Button>(editMode.gameObject, "End");
+        editMode.nameLabel = Part<Text>(editMode.gameObject, "Name");
+        editMode.selectBuildingText = Part<Text>(editMode.gameObject, "Select");
+        editMode.priceImage = Part<Image>(editMode.gameObject, "Price/Image");
+        editMode.priceLabel = Part<Text>(editMode.gameObject, "Price/Text");
+        editMode.price = Part(editMode.gameObject, "Price");
+
+        // The factories tab's bakery panel (no "new" labels): the price is checked, the placing starts, nothing is taken.
+        state.UnwatchedBuildingGroupTypes.Clear();
+        game.GUI.showWindow("ShopWindow", ShopWindow.TabIndexFactories);
+        int gold = state.getItemCount(ItemConfiguration.ITEM_MONEY);
+        shop.transform.Find("ScrollView/Viewport/Content/fc_1").GetComponent<Button>().onClick.Invoke();
+        UserBuilding bakery = game.background.currentlySelected.userBuilding;
         Assert.Equal(gold, state.getItemCount(ItemConfiguration.ITEM_MONEY));
 
-        // MainGUI.ApplyBuilding, the placing confirmed: the price is taken.
-        state.DecreaseItems(price, "Building", building.id.ToString(), false);
-        Assert.Equal(gold - price.Single().item_count, state.getItemCount(ItemConfiguration.ITEM_MONEY));
+        // The placing confirmed (the edit mode's save button, MainGUI.ApplyBuilding): the price is taken, once.
+        // the flying price is the DecreasingIcon prefab, the Unity host's: the step stops there
+        Assert.Throws<ArgumentException>(() => editMode.buttonSave.onClick.Invoke());
+        Assert.Equal(gold - GameConfiguration.GetBuildingCost(bakery.building_id).Single().item_count, state.getItemCount(ItemConfiguration.ITEM_MONEY));
+        UnityEngine.Object.Destroy(background);
+        UnityEngine.Object.Destroy(camera.gameObject);
         TestGame.Clear();
     }
 
