@@ -1,6 +1,6 @@
 // Stands in for the Facebook SDK (Facebook.Unity), a sign-in service. FB.Init starts a session with nobody logged in.
 // A login signs in the local profile (LocalProfile); with none set it comes back cancelled. Logged in, the Graph
-// queries the game makes answer from the profile: /me (id, first_name), /me/friends (the friends' ids and names),
+// queries the game makes answer from the profile: /me (id, first_name), /me/friends (the friends' ids),
 // /?ids=...&fields=... (per id: id, first_name when the profile knows it, picture); an app request answers a request
 // id and its recipients (the profile's friends unless the game names them). Other queries answer an error.
 using System;
@@ -121,9 +121,7 @@ namespace Facebook.Unity
             if (LocalProfile.UserId != null)
             {
                 AccessToken.CurrentAccessToken = new AccessToken(LocalProfile.UserId);
-                var answer = new JsonObject { ["user_id"] = LocalProfile.UserId, ["access_token"] = Guid.NewGuid().ToString("N"),
-                    ["granted_permissions"] = string.Join(",", permissions ?? Enumerable.Empty<string>()) };
-                result = new Result { AccessToken = AccessToken.CurrentAccessToken, RawResult = answer.ToJsonString(Options) };
+                result = new Result { AccessToken = AccessToken.CurrentAccessToken };
             }
             if (callback != null) callback(result);
         }
@@ -153,11 +151,7 @@ namespace Facebook.Unity
             if (pathAndQuery[0] == "/me")
                 answer = User(AccessToken.CurrentAccessToken.UserId, asked);
             else if (pathAndQuery[0] == "/me/friends")
-                answer = new JsonObject
-                {
-                    ["data"] = new JsonArray(LocalProfile.Friends.Select(friend => (JsonNode)new JsonObject { ["id"] = friend.Key, ["name"] = friend.Value }).ToArray()),
-                    ["summary"] = new JsonObject { ["total_count"] = LocalProfile.Friends.Count }
-                };
+                answer = new JsonObject { ["data"] = new JsonArray(LocalProfile.Friends.Keys.Select(id => (JsonNode)new JsonObject { ["id"] = id }).ToArray()) };
             else if (pathAndQuery[0] == "/" && parameters.TryGetValue("ids", out ids))
             {
                 answer = new JsonObject();
