@@ -1,11 +1,12 @@
-// The economy, heroes and achievements through GameState on a game started as the Player starts it. The windows on
-// these paths (BuyWindow/Bank, FinalizeWindow, WarehouseWindow, DiaryWindow, AchievementCard) are the host's UI: the
-// tests make the GameState calls those windows make, and stop where a window would open.
+// The economy, heroes and achievements through GameState on a game started as the Player starts it. The BuyWindow is
+// joined as its prefab gives it; the other windows on these paths (Bank, FinalizeWindow, WarehouseWindow, DiaryWindow,
+// AchievementCard) are the host's UI: the tests make the GameState calls those windows make, and stop where one would open.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class EconomyTests
@@ -42,12 +43,31 @@ public class EconomyTests
         Assert.True(done);
         Assert.Equal(gold - cowshed[0].item_count, state.getItemCount(ItemConfiguration.ITEM_MONEY));
 
-        // too little gold: nothing is taken, the callback waits for the BuyWindow
+        // too little gold: nothing is taken, the callback waits for the BuyWindow, which sells the missing gold for crystals
+        BuyWindow buyWindow = TestGame.JoinWindow<BuyWindow>("BuyWindow", ("ItemContainer/Item", typeof(Image)), ("ItemContainer/Item", typeof(ItemWithHint)),
+            ("ItemContainer/Item/Text", typeof(Text)),
+            ("Buttons/GreenButton", typeof(RectTransform)), ("Buttons/GreenButton/Count", typeof(RectTransform)), ("Buttons/GreenButton/Count", typeof(Text)), ("Buttons/VideoAdButton", null));
+        TestGame.ItemIcons();
         done = false;
         gold = state.getItemCount(ItemConfiguration.ITEM_MONEY);
-        StopsAtWindow(() => state.TryToBuy(Items(ItemConfiguration.ITEM_MONEY, gold + 1), "Building", "110", () => done = true));
+        int crystals = state.getItemCount(ItemConfiguration.ITEM_DIAMONDS);
+        state.TryToBuy(Items(ItemConfiguration.ITEM_MONEY, gold + 30), "Building", "110", () => done = true);
         Assert.False(done);
         Assert.Equal(gold, state.getItemCount(ItemConfiguration.ITEM_MONEY));
+        int price = int.Parse(buyWindow.transform.Find("Buttons/GreenButton/Count").GetComponent<Text>().text);
+        Assert.InRange(price, 1, crystals);
+        buyWindow.onAction(true);
+        Assert.True(done);
+        Assert.Equal(crystals - price, state.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
+        Assert.Equal(0, state.getItemCount(ItemConfiguration.ITEM_MONEY)); // the 30 bought, then the whole cost taken
+
+        // with too few crystals the bank opens and no gold is added
+        done = false;
+        state.TryToBuy(Items(ItemConfiguration.ITEM_MONEY, 100 * (crystals + 1)), "Building", "110", () => done = true);
+        StopsAtWindow(() => buyWindow.onAction(true));
+        Assert.False(done);
+        Assert.Equal(0, state.getItemCount(ItemConfiguration.ITEM_MONEY));
+        Assert.Equal(crystals - price, state.getItemCount(ItemConfiguration.ITEM_DIAMONDS));
 
         // the warehouse holds the type-6 building's specific_1 of warehouse items
         int capacity = GameConfiguration.GetBuilding(state.GetBuildingsByType(6)[0].building_id).specific_1;

@@ -340,9 +340,7 @@ public class OrdersBoatsUfoTests
         // The Orders window closes, the rewards' window shows them; taken, they are paid once and not queued again.
         EventFinishWindow finish = TestGame.JoinWindow<EventFinishWindow>("EventFinishWindow",
             ("Items/Item/Icon", typeof(Image)), ("Items/Item/Count", typeof(Text)));
-        var images = (Dictionary<string, Sprite>)typeof(GameManager).GetField("_images", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameManager.instance);
-        foreach (ItemConfiguration item in GameConfiguration.items.list) // the icons of the GameManager prefab's Sprites
-            images[item.IconName] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        TestGame.ItemIcons();
         Dictionary<int, int> counts = paid.ToDictionary(item => item.Key, item => state.getItemCount(item.Key));
         orders.GetComponent<Window>().closeWindow(true);
         Assert.True(finish.gameObject.activeSelf);

@@ -110,6 +110,14 @@ public static class TestGame
         return window.AddComponent<T>();
     }
 
+    // The item icons of the GameManager prefab's Sprites (blank).
+    public static void ItemIcons()
+    {
+        var images = (Dictionary<string, Sprite>)typeof(GameManager).GetField("_images", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameManager.instance);
+        foreach (ItemConfiguration item in GameConfiguration.items.list)
+            images[item.IconName] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+    }
+
     // Scene objects a prefab would hold: each path's objects, created under root (with a component T on the last).
     public static T Part<T>(GameObject root, string path) where T : Component
     {
