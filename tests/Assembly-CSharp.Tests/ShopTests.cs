@@ -354,6 +354,16 @@ public class ShopTests
         Assert.True(AdsHelpers.HasVideoToPlay());
         Assert.Equal(new[] { today, hour, 0, 0 }, new[] { state.AdsLastDay, state.AdsLastHour, state.AdsDailyCount, state.AdsHourlyCount });
 
+        // The game cached Chartboost's two locations once: its later turns (the default's, then CrossPromo's again) play too.
+        int rewarded = 0;
+        for (int turn = 1; turn <= 2; turn++)
+        {
+            state.adVideoNumber = 2;
+            AdsHelpers.PlayVideo(() => rewarded++);
+            EngineLoop.RunFrame(1f / 30f);
+            Assert.Equal(turn, rewarded);
+        }
+
         // craft speed-ups for an ad are counted per 15 minutes
         state.craftForAdTime = Helpers.GetCurrentTime() - 901;
         Assert.True(AdsHelpers.CanAccelerateCraft());

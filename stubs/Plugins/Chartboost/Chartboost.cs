@@ -1,6 +1,7 @@
 // Stands in for the Chartboost SDK (ChartboostSDK), an ad service: a rewarded video cached for a location is available
-// there (hasRewardedVideo) until it is shown; shown, it asks shouldDisplayRewardedVideo, then plays to its end:
-// didCompleteRewardedVideo, then didCloseRewardedVideo. Nothing is cached before the game asks.
+// there (hasRewardedVideo); shown, it asks shouldDisplayRewardedVideo, then plays to its end: didCompleteRewardedVideo,
+// then didCloseRewardedVideo, after which the location has its next video cached by the service itself. Nothing is
+// cached before the game asks.
 using System;
 using System.Collections.Generic;
 
@@ -51,6 +52,7 @@ namespace ChartboostSDK
             cached.Remove(location.ToString());
             if (didCompleteRewardedVideo != null) didCompleteRewardedVideo(location, 0);
             if (didCloseRewardedVideo != null) didCloseRewardedVideo(location);
+            cacheRewardedVideo(location);
         }
 
         // The cache lives as long as the program: a test that starts the game again in the same process forgets it.
