@@ -46,7 +46,7 @@ public class EconomyTests
         // too little gold: nothing is taken, the callback waits for the BuyWindow, which sells the missing gold for crystals
         BuyWindow buyWindow = TestGame.JoinWindow<BuyWindow>("BuyWindow", ("ItemContainer/Item", typeof(Image)), ("ItemContainer/Item", typeof(ItemWithHint)),
             ("ItemContainer/Item/Text", typeof(Text)),
-            ("Buttons/GreenButton", typeof(RectTransform)), ("Buttons/GreenButton/Count", typeof(RectTransform)), ("Buttons/GreenButton/Count", typeof(Text)), ("Buttons/VideoAdButton", null));
+            ("Buttons/GreenButton", typeof(RectTransform)), ("Buttons/GreenButton/Count", typeof(Text)), ("Buttons/VideoAdButton", null));
         TestGame.ItemIcons();
         done = false;
         gold = state.getItemCount(ItemConfiguration.ITEM_MONEY);

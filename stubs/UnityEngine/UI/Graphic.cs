@@ -1,9 +1,10 @@
-// Stands in for Unity's UI graphics (UnityEngine.UI.Graphic, MaskableGraphic, Text, Image): components that hold
-// what they would show; nothing is drawn.
+// Stands in for Unity's UI graphics (UnityEngine.UI.Graphic, MaskableGraphic, Text, Image): components on a
+// RectTransform, as in Unity, that hold what they would show; nothing is drawn.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;
