@@ -81,6 +81,10 @@ public class Adviser
     public AdviceHolder GetAdvice()
     {
         AdviceHolder resultAdvice = null;
+        if (_lastAdviceIndex < 0)
+        {
+            _lastAdviceIndex = _adviceTypes.Count - 1;
+        }
         int currentIndex = _lastAdviceIndex;
 
         do
