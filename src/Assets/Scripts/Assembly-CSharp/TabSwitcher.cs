@@ -27,7 +27,7 @@ public class TabSwitcher : MonoBehaviour
         }
     }
 
-    void OnDisable()
+    void OnDestroy()
     {
         if (parentTabSwitcher != null)
         {
