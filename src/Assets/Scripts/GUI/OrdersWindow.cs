@@ -543,6 +543,7 @@ public class OrdersWindow : Window
 		{
 			return;
 		}
+		_regionsInited = 0;
 		for (int i = 0; i < 7; i++)
 		{
 			Button regionButton = transform.Find("Map/MapMask/MapRegion" + (i + 1)).GetComponent<Button>();
