@@ -821,7 +821,7 @@ public class EventWindow : Window
             {
                 List<UserUfoReward> reward = _currentUfo.result.Where(res => res.index == i).ToList();
 
-                if (maxLineLoaded == 2)
+                if (maxLineLoaded == 2 && i == 2)
                 {
                     reward.AddRange(UFOGenerator.GenerateRandomReward());
                 }
