@@ -140,11 +140,13 @@ public class ChestWindow : Window
 
     private void PlaceFreeRewardIcon(TrackEntry trackEntry = null)
     {
+        _freeChestChest.GetComponent<SkeletonGraphic>().AnimationState.Complete -= PlaceFreeRewardIcon;
         PlaceRewardIcon(_freeChestIconPlace.transform);
     }
 
     private void PlacePayRewardIcon(TrackEntry trackEntry = null)
     {
+        _payChestChest.GetComponent<SkeletonGraphic>().AnimationState.Complete -= PlacePayRewardIcon;
         PlaceRewardIcon(_payChestIconPlace.transform);
     }
 
