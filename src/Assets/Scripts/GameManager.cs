@@ -579,7 +579,7 @@ public class GameManager : MonoBehaviour, IStoreListener {
                             friendPhotoWatingCount += 1;
                             facebookInfo.Add(key, users[key]);
 
-                            StartCoroutine("getFacebookProfilePicture", users[key]);
+                            StartCoroutine(getFacebookProfilePicture(users[key]));
                         }
                     }
                 }
@@ -599,7 +599,7 @@ public class GameManager : MonoBehaviour, IStoreListener {
                         friendPhotoWatingCount += 1;
                         facebookInfo.Add(friends[k]["facebook_id"].i.ToString(), getUserData);
 
-                        StartCoroutine("getFacebookProfilePicture", friends[k]["facebook_id"].i.ToString());
+                        StartCoroutine(getFacebookProfilePicture(friends[k]["facebook_id"].i.ToString()));
                     }
                 }
             }
@@ -626,7 +626,7 @@ public class GameManager : MonoBehaviour, IStoreListener {
             using (UnityWebRequest www = UnityWebRequest.GetTexture(userInfo["picture"]["data"]["url"].str.Replace("\\", string.Empty))) {
                 yield return www.Send();
 
-                if (facebookInfo.ContainsKey(userInfo["id"].str)) {
+                if (!www.isError && facebookInfo.ContainsKey(userInfo["id"].str)) {
                     facebookPictures.Add(userInfo["id"].str, Sprite.Create(DownloadHandlerTexture.GetContent(www), new Rect(0, 0, DownloadHandlerTexture.GetContent(www).width, DownloadHandlerTexture.GetContent(www).height), new Vector2(0, 0)));
                 }
 
@@ -634,13 +634,17 @@ public class GameManager : MonoBehaviour, IStoreListener {
                 OnFriendInfoReady();
             } 
         }
+        else {
+            friendPhotoWatingCount -= 1;
+            OnFriendInfoReady();
+        }
     }
 
     private IEnumerator getFacebookProfilePicture(string facebookId) {
         using (UnityWebRequest www = UnityWebRequest.GetTexture("https://graph.facebook.com/" + facebookId + "/picture?width=200&height=200")) {
             yield return www.Send();
 
-            if (facebookInfo.ContainsKey(facebookId)) {
+            if (!www.isError && facebookInfo.ContainsKey(facebookId)) {
                 facebookPictures.Add(facebookId, Sprite.Create(DownloadHandlerTexture.GetContent(www), new Rect(0, 0, DownloadHandlerTexture.GetContent(www).width, DownloadHandlerTexture.GetContent(www).height), new Vector2(0, 0)));
             }
             
