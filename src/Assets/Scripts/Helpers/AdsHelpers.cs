@@ -78,7 +78,8 @@ public static class AdsHelpers
         VideoCallback = callback;
 
         if (GameManager.instance.FyberVideo != null
-            && GameManager.instance.gameState.adVideoNumber != 2)
+            && (GameManager.instance.gameState.adVideoNumber != 2
+                || (!Chartboost.hasRewardedVideo(CBLocation.locationFromName("CrossPromo")) && !Chartboost.hasRewardedVideo(CBLocation.Default))))
         {
             UnityEngine.Debug.Log("__AD FYBER");
             GameManager.instance.FyberVideo.Start();
@@ -87,7 +88,7 @@ public static class AdsHelpers
             return;
         }
         else if (Chartboost.hasRewardedVideo(CBLocation.locationFromName("CrossPromo"))
-            && GameManager.instance.gameState.adVideoNumber == 2)
+            && (GameManager.instance.gameState.adVideoNumber == 2 || GameManager.instance.FyberVideo == null))
         {
             UnityEngine.Debug.Log("__AD CHARTBOOST CROSS PROBO");
             Chartboost.showRewardedVideo(CBLocation.locationFromName("CrossPromo"));
@@ -96,7 +97,7 @@ public static class AdsHelpers
             return;
         }
         else if (Chartboost.hasRewardedVideo(CBLocation.Default)
-            && GameManager.instance.gameState.adVideoNumber == 2)
+            && (GameManager.instance.gameState.adVideoNumber == 2 || GameManager.instance.FyberVideo == null))
         {
             UnityEngine.Debug.Log("__AD CHARTBOOST SIMPLE");
             Chartboost.showRewardedVideo(CBLocation.Default);
