@@ -52,10 +52,10 @@ public class PathFinder {
             node.G = PathFinder.CalculateG(currentNode, node);
             nodesOpen.Add(node);
           }
-          else if (currentNode.G < node.G)
+          else if (PathFinder.CalculateG(currentNode, node) < PathFinder.GetNodeWithCoord(node.x, node.y, nodesOpen).G)
           {
-            node.parent = currentNode;
-            node.G = PathFinder.CalculateG(currentNode.parent, node);
+            PathFinder.GetNodeWithCoord(node.x, node.y, nodesOpen).parent = currentNode;
+            PathFinder.GetNodeWithCoord(node.x, node.y, nodesOpen).G = PathFinder.CalculateG(currentNode, node);
           }
         }
         if (PathFinder.GetNodeWithCoord((int) goal.x, (int) goal.y, nodesOpen) != null)
