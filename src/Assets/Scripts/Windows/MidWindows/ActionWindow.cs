@@ -32,7 +32,7 @@ public class ActionWindow : Window
         int currentTime = Helpers.GetCurrentTime();
         List<UserAction> userActions = GameManager.instance.gameState.actionsHolder.list.Where(userAction => currentTime < userAction.finish_time).ToList();
 
-        if (currentTime < userActions[0].finish_time)
+        if (userActions.Count > 0 && currentTime < userActions[0].finish_time)
         {
             _timer.GetComponent<Text>().text = Helpers.SecondsToHHMMSS(userActions[0].finish_time - currentTime);
         }
