@@ -59,6 +59,13 @@ public class CollectionItemGenerator
 	public int GenerateItem(int regionId) {
 		int collectionRoomId = GetCollectionRoomId(regionId);
 		int collectionItemId = GetCollectionItemId(collectionRoomId);
+		if (collectionItemId == -1) {
+			foreach (UserRoom room in _gameState.GetOpenedRoomsForRegion(regionId).OrderBy(x => x.id)) {
+				collectionItemId = GetCollectionItemId(room.id);
+				if (collectionItemId != -1)
+					break;
+			}
+		}
 
 		return collectionItemId;
 	}
@@ -138,6 +145,8 @@ public class CollectionItemGenerator
 		}
 
 		int eventIndex = Helpers.GetEventIndex(probabilities);
+		if (eventIndex == -1)
+			return -1;
 		return itemsToOpen[eventIndex].id;
 	}
 
