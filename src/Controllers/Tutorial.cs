@@ -128,6 +128,7 @@ public class Engine
         ManualZoomDisabled = false;
         ClickableBuilding = null;
         ClickableGuiElement = null;
+        ClickableDungeonElement = null;
         EverythingIsBlocked = false;
     }
 
