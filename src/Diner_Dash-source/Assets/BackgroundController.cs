@@ -690,7 +690,13 @@ public class BackgroundController : MonoBehaviour {
     GameManager.instance.gameState.buildingsHolder.delete(currentlySelected.userBuilding);
 
     currentlySelected.gameObject.SetActive(false);
-    GameObject.Destroy(currentlySelected);
+    GameManager.instance.location.buildings.Remove(currentlySelected.gameObject);
+    GameManager.instance.location.PlacedBuildings.Remove(currentlySelected.userBuilding);
+    GameObject.Destroy(currentlySelected.gameObject);
+
+    GameManager.instance.GUI.editMode.HideInfoString();
+    currentlySelected = null;
+    GameManager.instance.GUI.editMode.SetEditButtons();
   }
 
   // gets the closest object below the touch
