@@ -63,6 +63,8 @@ public class Window : MonoBehaviour
             {
                 GameManager.instance.GUI.CurrentVisibleWindow = null;
             }
+
+            _previousOverlayWindow = null;
         }
 
         Animator animator = GetComponent<Animator>();
