@@ -29,6 +29,8 @@ public class ButtonIndicator : MonoBehaviour {
 			return;
 		}
 
+		gameObject.SetActive(true);
+
 		if(colorState == STATE_RED)
 		{
 			backgroundRed.SetActive(true);
