@@ -57,6 +57,8 @@ public class UFOGenerator
 				for (int i = 0; i < 3; i++)
 				{
 					if (lastUfo.cost.Where(cost => cost.index == i).All(cost => cost.item_count == cost.item_count_loaded))
+						break;
+					if (i == 2)
 					{
 						GameManager.instance.gameState.UFOsSkipped++;
 					}
