@@ -74,10 +74,10 @@ public class FlyingIcon : MonoBehaviour {
 		icon.GetComponent<Animator>().speed = 0;
 		icon.GetComponent<FlyingIcon>().StartCoroutine("DoAnimation", index);
 
-		ItemConfiguration item = GameConfiguration.GetItem(itemId);
+		ItemConfiguration item = itemCategory == CATEGORY_ITEM ? GameConfiguration.GetItem(itemId) : null;
 
 		// Класс премиум обезьянок
-		if(item.item_type == ItemConfiguration.ITEM_TYPE_SUPER_ITEM) {
+		if(item != null && item.item_type == ItemConfiguration.ITEM_TYPE_SUPER_ITEM) {
 			icon.GetComponent<Animator>().Play("IconAppearPremium");
 		}
 
@@ -103,7 +103,7 @@ public class FlyingIcon : MonoBehaviour {
 
 		GetComponent<Animator>().speed = 1;
 
-		ItemConfiguration item = GameConfiguration.GetItem(_itemId);
+		ItemConfiguration item = _itemCategory == CATEGORY_ITEM ? GameConfiguration.GetItem(_itemId) : null;
 
 		Vector3[] path = null;
 		switch(_itemCategory) {
@@ -138,7 +138,7 @@ public class FlyingIcon : MonoBehaviour {
 		}
 
 		// Полет обычной иконки
-		if(item.item_type != ItemConfiguration.ITEM_TYPE_SUPER_ITEM) {
+		if(item == null || item.item_type != ItemConfiguration.ITEM_TYPE_SUPER_ITEM) {
 			DOTween.Sequence()
 				.AppendInterval(0.5f)
 				.Append(transform.DOLocalPath(path, 1.2f, PathType.Linear, PathMode.Full3D, 100).SetEase(Ease.InQuad))
