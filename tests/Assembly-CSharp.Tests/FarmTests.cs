@@ -5,6 +5,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -100,6 +101,28 @@ public class FarmTests
         Assert.Equal(gold + clearReward.Where(r => r.item_id == ItemConfiguration.ITEM_GOLD).Sum(r => r.item_count), state.getItemCount(ItemConfiguration.ITEM_GOLD));
         Assert.DoesNotContain(trash.userBuilding, state.buildingsHolder.list);
         Assert.True(GameManager.instance.location.areaIsFree(trash.userBuilding.coords_x, trash.userBuilding.coords_y, 2, 2, trash.cellType));
+        TestGame.Clear();
+    }
+
+    [Fact]
+    public void AdviserHasNothingToAdviseWhileEveryBedGrowsThenPointsAtTheReadyCrop()
+    {
+        GameState state = Start();
+        Adviser adviser = new Adviser(state, GameManager.instance); // as AdviceManager makes it
+
+        // every bed the level allows is sown and growing: the first advice asked is none (not an endless search)
+        SeedConfiguration seed = GameConfiguration.seedConfiguration.list.First();
+        List<BedBuilding> beds = state.GetBuildingsByGroupType(1).Select(Place<BedBuilding>).ToList();
+        beds.ForEach(bed => bed.startGrow(seed.id));
+        Task<Adviser.AdviceHolder> first = Task.Run(adviser.GetAdvice);
+        Assert.True(first.Wait(5000));
+        Assert.Null(first.Result);
+
+        // a crop is ready: the advice is to take it
+        beds[1].seed.finishTime = Helpers.GetCurrentTime();
+        Adviser.AdviceHolder advice = adviser.GetAdvice();
+        Assert.Equal(Adviser.AdviceType.GetCrop, advice.adviceType);
+        Assert.Same(beds[1], advice.adviceBuilding);
         TestGame.Clear();
     }
 
@@ -349,6 +372,9 @@ public class FarmTests
         progress.UpdateProgress(userRoom);
         Assert.True(take.activeSelf);
         Assert.Equal(0, state.GetCollectionNotTakenRewards());
+
+        // the first room's collection is all there: the next item comes from the second room
+        Assert.InRange(generator.GenerateItem(room.Region), 2001, 2003);
         TestGame.Clear();
     }
 }

@@ -329,6 +329,7 @@ public class OrdersBoatsUfoTests
         orders.SetActive(true); // a window is open: the rewards' window waits in the queue
         UFOGenerator.CheckEvents();
         Assert.Equal(2, state.userEvents.list.Single().ufos.Count);
+        Assert.Equal(0, state.UFOsSkipped); // it was loaded, not missed
         object queued = ((IList)GuiField("_windowsQueue")).Cast<object>().Single();
         Assert.Equal("EventFinishWindow", queued.GetType().GetField("Name").GetValue(queued));
         var payload = (KeyValuePair<List<ItemWithCount>, UserEvent>)queued.GetType().GetField("Payload").GetValue(queued);

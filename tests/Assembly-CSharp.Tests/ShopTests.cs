@@ -364,6 +364,13 @@ public class ShopTests
             Assert.Equal(turn, rewarded);
         }
 
+        // A turn of Fyber's with no Fyber video at hand goes to Chartboost's.
+        GameManager.instance.FyberVideo = null;
+        state.adVideoNumber = 1;
+        AdsHelpers.PlayVideo(() => rewarded++);
+        EngineLoop.RunFrame(1f / 30f);
+        Assert.Equal(3, rewarded);
+
         // craft speed-ups for an ad are counted per 15 minutes
         state.craftForAdTime = Helpers.GetCurrentTime() - 901;
         Assert.True(AdsHelpers.CanAccelerateCraft());
