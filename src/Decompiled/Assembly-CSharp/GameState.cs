@@ -420,11 +420,11 @@ public class GameState
 		for (int i = 0; i < items.Count; i++)
 		{
 			Type type = items[i].GetType();
-			FieldInfo field = type.GetField("item_id");
-			FieldInfo field2 = type.GetField("item_count");
-			int num = Convert.ToInt32(field.GetValue(items[i]));
-			int num2 = Convert.ToInt32(field2.GetValue(items[i]));
-			if (getItemCount(num, meVisitingFriend) < num2)
+			FieldInfo itemIdField = type.GetField("item_id");
+			FieldInfo itemCountField = type.GetField("item_count");
+			int itemId = Convert.ToInt32(itemIdField.GetValue(items[i]));
+			int itemCount = Convert.ToInt32(itemCountField.GetValue(items[i]));
+			if (getItemCount(itemId, meVisitingFriend) < itemCount)
 			{
 				return false;
 			}
@@ -437,21 +437,21 @@ public class GameState
 		for (int i = 0; i < items.Count; i++)
 		{
 			Type type = items[i].GetType();
-			FieldInfo field = type.GetField("item_id");
-			FieldInfo field2 = type.GetField("item_count");
-			int num = Convert.ToInt32(field.GetValue(items[i]));
-			int num2 = Convert.ToInt32(field2.GetValue(items[i]));
-			addWarehouse(num, num2, meVisitingFriend);
-			if (source != "Bank" && source != "BuyWindow" && num == 2)
+			FieldInfo itemIdField = type.GetField("item_id");
+			FieldInfo itemCountField = type.GetField("item_count");
+			int itemId = Convert.ToInt32(itemIdField.GetValue(items[i]));
+			int itemCount = Convert.ToInt32(itemCountField.GetValue(items[i]));
+			addWarehouse(itemId, itemCount, meVisitingFriend);
+			if (source != "Bank" && source != "BuyWindow" && itemId == 2)
 			{
-				GameManager.instance.gameState.achievementCounter.IncrementAchievement(4, num2);
+				GameManager.instance.gameState.achievementCounter.IncrementAchievement(4, itemCount);
 			}
-			ItemConfiguration item = GameConfiguration.GetItem(num);
-			if (item.item_type == ItemConfiguration.ITEM_TYPE_COLLECTION)
+			ItemConfiguration itemConfiguration = GameConfiguration.GetItem(itemId);
+			if (itemConfiguration.item_type == ItemConfiguration.ITEM_TYPE_COLLECTION)
 			{
-				GameManager.instance.gameState.achievementCounter.IncrementAchievement(24, num2);
+				GameManager.instance.gameState.achievementCounter.IncrementAchievement(24, itemCount);
 			}
-			AnalyticsProcessor.TrackResourceIncrease(num, num2, source, sourceId);
+			AnalyticsProcessor.TrackResourceIncrease(itemId, itemCount, source, sourceId);
 		}
 	}
 
@@ -460,32 +460,32 @@ public class GameState
 		for (int i = 0; i < items.Count; i++)
 		{
 			Type type = items[i].GetType();
-			FieldInfo field = type.GetField("item_id");
-			FieldInfo field2 = type.GetField("item_count");
-			int num = Convert.ToInt32(field.GetValue(items[i]));
-			int num2 = Convert.ToInt32(field2.GetValue(items[i]));
-			decreaseWarehouse(num, num2, meVisitingFriend);
-			AnalyticsProcessor.TrackResourceDecrease(num, num2, source, sourceId);
+			FieldInfo itemIdField = type.GetField("item_id");
+			FieldInfo itemCountField = type.GetField("item_count");
+			int itemId = Convert.ToInt32(itemIdField.GetValue(items[i]));
+			int itemCount = Convert.ToInt32(itemCountField.GetValue(items[i]));
+			decreaseWarehouse(itemId, itemCount, meVisitingFriend);
+			AnalyticsProcessor.TrackResourceDecrease(itemId, itemCount, source, sourceId);
 		}
 	}
 
 	public bool CanCollect<T>(List<T> items, bool meVisitingFriend = false)
 	{
-		int num = 0;
+		int warehouseCountToCollect = 0;
 		for (int i = 0; i < items.Count; i++)
 		{
 			Type type = items[i].GetType();
-			FieldInfo field = type.GetField("item_id");
-			FieldInfo field2 = type.GetField("item_count");
-			int num2 = Convert.ToInt32(field.GetValue(items[i]));
-			int num3 = Convert.ToInt32(field2.GetValue(items[i]));
-			if (ItemConfiguration.IsWarehouseItem(num2))
+			FieldInfo itemIdField = type.GetField("item_id");
+			FieldInfo itemCountField = type.GetField("item_count");
+			int itemId = Convert.ToInt32(itemIdField.GetValue(items[i]));
+			int itemCount = Convert.ToInt32(itemCountField.GetValue(items[i]));
+			if (ItemConfiguration.IsWarehouseItem(itemId))
 			{
-				num += num3;
+				warehouseCountToCollect += itemCount;
 			}
 		}
-		float num4 = GameConfiguration.GetBuilding(GetBuildingsByType(6)[0].building_id).specific_1;
-		return (float)(num + GetWarehouseItemsCount()) <= num4;
+		float warehouseCapacity = GameConfiguration.GetBuilding(GetBuildingsByType(6)[0].building_id).specific_1;
+		return (float)(warehouseCountToCollect + GetWarehouseItemsCount()) <= warehouseCapacity;
 	}
 
 	public void TryToCollect<T>(List<T> items, string source, int sourceId, Action onCollect, bool addAfterCollect = true, bool meVisitingFriend = false)
@@ -558,26 +558,26 @@ public class GameState
 
 	public List<UserItem> GetAbsentItems<T>(List<T> items, bool meVisitingFriend = false)
 	{
-		List<UserItem> list = new List<UserItem>();
+		List<UserItem> absentItems = new List<UserItem>();
 		for (int i = 0; i < items.Count; i++)
 		{
 			Type type = items[i].GetType();
-			FieldInfo field = type.GetField("item_id");
-			FieldInfo field2 = type.GetField("item_count");
-			int num = Convert.ToInt32(field.GetValue(items[i]));
-			int num2 = Convert.ToInt32(field2.GetValue(items[i]));
-			int num3 = num2 - getItemCount(num, meVisitingFriend);
-			if (num3 > 0)
+			FieldInfo itemIdField = type.GetField("item_id");
+			FieldInfo itemCountField = type.GetField("item_count");
+			int itemId = Convert.ToInt32(itemIdField.GetValue(items[i]));
+			int itemCount = Convert.ToInt32(itemCountField.GetValue(items[i]));
+			int missingCount = itemCount - getItemCount(itemId, meVisitingFriend);
+			if (missingCount > 0)
 			{
-				ItemConfiguration item = GameConfiguration.GetItem(num);
-				if (item.pack_count > 1)
+				ItemConfiguration itemConfiguration = GameConfiguration.GetItem(itemId);
+				if (itemConfiguration.pack_count > 1)
 				{
-					num3 = Mathf.CeilToInt((float)num3 / (float)item.pack_count) * item.pack_count;
+					missingCount = Mathf.CeilToInt((float)missingCount / (float)itemConfiguration.pack_count) * itemConfiguration.pack_count;
 				}
-				list.Add(new UserItem(num, num3));
+				absentItems.Add(new UserItem(itemId, missingCount));
 			}
 		}
-		return list;
+		return absentItems;
 	}
 
 	public void PickAnyStartingAction()
