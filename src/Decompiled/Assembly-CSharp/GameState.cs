@@ -216,65 +216,65 @@ public class GameState
 
 	public int getUserLevel(int userExp = -1, bool meVisitingFriend = false)
 	{
-		int num = ((userExp != -1) ? userExp : getItemCount(1, meVisitingFriend));
-		int result = 1;
+		int exp = ((userExp != -1) ? userExp : getItemCount(1, meVisitingFriend));
+		int level = 1;
 		for (int i = 1; i < GameConfiguration.levels.dict.Count; i++)
 		{
-			if (num >= GameConfiguration.levels.dict[i].exp)
+			if (exp >= GameConfiguration.levels.dict[i].exp)
 			{
-				result = i;
+				level = i;
 				continue;
 			}
 			break;
 		}
-		return result;
+		return level;
 	}
 
 	public int getItemCount(int itemId, bool meVisitingFriend = false)
 	{
-		UserItem value;
+		UserItem userItem;
 		if (meVisitingFriend)
 		{
-			GameManager.instance.myGameStateAtFriend.itemsHolder.dict.TryGetValue(itemId, out value);
+			GameManager.instance.myGameStateAtFriend.itemsHolder.dict.TryGetValue(itemId, out userItem);
 		}
 		else
 		{
-			itemsHolder.dict.TryGetValue(itemId, out value);
+			itemsHolder.dict.TryGetValue(itemId, out userItem);
 		}
-		return (value != null) ? value.item_count : 0;
+		return (userItem != null) ? userItem.item_count : 0;
 	}
 
 	public int GetItemCountWithType(int itemType)
 	{
-		int num = 0;
-		foreach (UserItem item in itemsHolder.list)
+		int count = 0;
+		foreach (UserItem userItem in itemsHolder.list)
 		{
-			if (item.Configuration.item_type == itemType)
+			if (userItem.Configuration.item_type == itemType)
 			{
-				num += item.item_count;
+				count += userItem.item_count;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public bool heroExists(int itemId)
 	{
-		UserItem value;
-		itemsHolder.dict.TryGetValue(itemId, out value);
-		return !(value == null);
+		UserItem userItem;
+		itemsHolder.dict.TryGetValue(itemId, out userItem);
+		return !(userItem == null);
 	}
 
 	public int getWarehouseCount()
 	{
-		int num = 0;
-		foreach (UserItem item in itemsHolder.list)
+		int count = 0;
+		foreach (UserItem userItem in itemsHolder.list)
 		{
-			if (item.item_id > 100)
+			if (userItem.item_id > 100)
 			{
-				num += item.item_count;
+				count += userItem.item_count;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public void addWarehouse(int itemId, int count = 1, bool meVisitingFriend = false)
@@ -384,18 +384,18 @@ public class GameState
 
 	public void decreaseWarehouse(int itemId, int count, bool meVisitingFriend = false)
 	{
-		UserItem value;
+		UserItem userItem;
 		if (meVisitingFriend)
 		{
-			GameManager.instance.myGameStateAtFriend.itemsHolder.dict.TryGetValue(itemId, out value);
+			GameManager.instance.myGameStateAtFriend.itemsHolder.dict.TryGetValue(itemId, out userItem);
 		}
 		else
 		{
-			itemsHolder.dict.TryGetValue(itemId, out value);
+			itemsHolder.dict.TryGetValue(itemId, out userItem);
 		}
-		if (value.item_id == itemId && value.item_count >= count)
+		if (userItem.item_id == itemId && userItem.item_count >= count)
 		{
-			value.item_count -= count;
+			userItem.item_count -= count;
 			EventManager.TriggerEvent("EventManager.ItemCountDecreased." + itemId);
 			EventManager.TriggerEvent("EventManager.ItemCountDecreased");
 			EventManager.TriggerEvent("EventManager.ItemCountChanged." + itemId);
@@ -405,9 +405,9 @@ public class GameState
 
 	public bool HasItems(Dictionary<int, int> items, bool meVisitingFriend = false)
 	{
-		foreach (KeyValuePair<int, int> item in items)
+		foreach (KeyValuePair<int, int> requiredItem in items)
 		{
-			if (getItemCount(item.Key, meVisitingFriend) < item.Value)
+			if (getItemCount(requiredItem.Key, meVisitingFriend) < requiredItem.Value)
 			{
 				return false;
 			}
@@ -681,9 +681,9 @@ public class GameState
 		order.cancel_start_time = currentTime;
 		order.cancel_finish_time = currentTime + LevelConfiguration.getCurrentLevelConfiguration().orders_cancel_time * 60;
 		CanceledOrderItems = new List<int>();
-		foreach (UserOrderCost item in order.cost)
+		foreach (UserOrderCost orderCost in order.cost)
 		{
-			CanceledOrderItems.Add(item.item_id);
+			CanceledOrderItems.Add(orderCost.item_id);
 		}
 		OrdersCanceledCount++;
 		AnalyticsProcessor.TrackOrderCanceled(order.pattern, order.index);
@@ -708,63 +708,63 @@ public class GameState
 
 	public List<UserOrder> getOrdersByPattern(int pattern)
 	{
-		List<UserOrder> list = new List<UserOrder>();
+		List<UserOrder> orders = new List<UserOrder>();
 		for (int i = 0; i < ordersHolder.list.Count; i++)
 		{
 			if (ordersHolder.list[i].pattern == pattern)
 			{
-				list.Add(ordersHolder.list[i]);
+				orders.Add(ordersHolder.list[i]);
 			}
 		}
-		return list;
+		return orders;
 	}
 
 	public List<UserItem> GetWarehouseItems(int warehouseTabIndex = 1)
 	{
-		List<UserItem> list = new List<UserItem>();
+		List<UserItem> warehouseItems = new List<UserItem>();
 		for (int i = 0; i < itemsHolder.list.Count; i++)
 		{
-			ItemConfiguration item = GameConfiguration.GetItem(itemsHolder.list[i].item_id);
-			if (!ItemConfiguration.IsWarehouseItem(item.id) || !ItemConfiguration.IsWarehouseType(item.item_type) || itemsHolder.list[i].item_count <= 0)
+			ItemConfiguration itemConfiguration = GameConfiguration.GetItem(itemsHolder.list[i].item_id);
+			if (!ItemConfiguration.IsWarehouseItem(itemConfiguration.id) || !ItemConfiguration.IsWarehouseType(itemConfiguration.item_type) || itemsHolder.list[i].item_count <= 0)
 			{
 				continue;
 			}
 			switch (warehouseTabIndex)
 			{
 			default:
-				list.Add(itemsHolder.list[i]);
+				warehouseItems.Add(itemsHolder.list[i]);
 				break;
 			case 2:
-				if (item.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_PLANT || item.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_TREE)
+				if (itemConfiguration.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_PLANT || itemConfiguration.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_TREE)
 				{
-					list.Add(itemsHolder.list[i]);
+					warehouseItems.Add(itemsHolder.list[i]);
 				}
 				break;
 			case 4:
-				if (item.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_PLANT && item.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_TREE && item.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_FACTORY && item.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_ANIMAL && item.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_TRASH)
+				if (itemConfiguration.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_PLANT && itemConfiguration.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_TREE && itemConfiguration.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_FACTORY && itemConfiguration.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_ANIMAL && itemConfiguration.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_TRASH)
 				{
-					list.Add(itemsHolder.list[i]);
+					warehouseItems.Add(itemsHolder.list[i]);
 				}
 				break;
 			case 3:
-				if (item.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_FACTORY || item.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_ANIMAL || item.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_TRASH)
+				if (itemConfiguration.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_FACTORY || itemConfiguration.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_ANIMAL || itemConfiguration.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_TRASH)
 				{
-					list.Add(itemsHolder.list[i]);
+					warehouseItems.Add(itemsHolder.list[i]);
 				}
 				break;
 			}
 		}
-		return list;
+		return warehouseItems;
 	}
 
 	public void UseMineTool(ItemConfiguration toolConfiguration)
 	{
-		List<int> list = GameConfiguration.GenerateMineRewards(toolConfiguration);
-		foreach (int item in list)
+		List<int> rewardItemIds = GameConfiguration.GenerateMineRewards(toolConfiguration);
+		foreach (int itemId in rewardItemIds)
 		{
 			mineRewardHolder.add(new UserMineReward
 			{
-				item_id = item,
+				item_id = itemId,
 				item_count = 1
 			});
 		}
@@ -777,11 +777,11 @@ public class GameState
 
 	public UserSeed getUserSeed(int buildingId)
 	{
-		foreach (UserSeed item in seedsHolder.list)
+		foreach (UserSeed seed in seedsHolder.list)
 		{
-			if (item.userBuildingId == buildingId)
+			if (seed.userBuildingId == buildingId)
 			{
-				return item;
+				return seed;
 			}
 		}
 		return null;
@@ -789,102 +789,102 @@ public class GameState
 
 	public List<UserAnimal> getUserAnimals(int buildingId)
 	{
-		List<UserAnimal> list = new List<UserAnimal>();
-		foreach (UserAnimal item2 in animalsHolder.list)
+		List<UserAnimal> animals = new List<UserAnimal>();
+		foreach (UserAnimal animal in animalsHolder.list)
 		{
-			if (item2.city_building_id == buildingId)
+			if (animal.city_building_id == buildingId)
 			{
-				list.Add(item2);
+				animals.Add(animal);
 			}
 		}
-		return list;
+		return animals;
 	}
 
 	public List<UserAnimal> getUserAnimalsByType(int animalId)
 	{
-		List<UserAnimal> list = new List<UserAnimal>();
-		foreach (UserAnimal item2 in animalsHolder.list)
+		List<UserAnimal> animals = new List<UserAnimal>();
+		foreach (UserAnimal animal in animalsHolder.list)
 		{
-			if (item2.animal_id == animalId)
+			if (animal.animal_id == animalId)
 			{
-				list.Add(item2);
+				animals.Add(animal);
 			}
 		}
-		return list;
+		return animals;
 	}
 
 	public List<UserBuilding> GetBuildingsByType(int type)
 	{
-		List<UserBuilding> list = new List<UserBuilding>();
-		foreach (UserBuilding item2 in buildingsHolder.list)
+		List<UserBuilding> buildings = new List<UserBuilding>();
+		foreach (UserBuilding building in buildingsHolder.list)
 		{
-			if (item2.configuration.type == type)
+			if (building.configuration.type == type)
 			{
-				list.Add(item2);
+				buildings.Add(building);
 			}
 		}
-		return list;
+		return buildings;
 	}
 
 	public int GetBuildingCountWithType(int buildingType)
 	{
-		int num = 0;
-		foreach (UserBuilding item in buildingsHolder.list)
+		int count = 0;
+		foreach (UserBuilding building in buildingsHolder.list)
 		{
-			if (item.configuration.type == buildingType)
+			if (building.configuration.type == buildingType)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public List<UserBuilding> GetBuildingsByGroupType(int groupType)
 	{
-		List<UserBuilding> list = new List<UserBuilding>();
-		foreach (UserBuilding item2 in buildingsHolder.list)
+		List<UserBuilding> buildings = new List<UserBuilding>();
+		foreach (UserBuilding building in buildingsHolder.list)
 		{
-			if (item2.configuration.group_type == groupType)
+			if (building.configuration.group_type == groupType)
 			{
-				list.Add(item2);
+				buildings.Add(building);
 			}
 		}
-		return list;
+		return buildings;
 	}
 
 	public List<UserBuilding> GetBuildingsBySubType(int subType)
 	{
-		List<UserBuilding> list = new List<UserBuilding>();
-		foreach (UserBuilding item2 in buildingsHolder.list)
+		List<UserBuilding> buildings = new List<UserBuilding>();
+		foreach (UserBuilding building in buildingsHolder.list)
 		{
-			if (item2.configuration.sub_type == subType)
+			if (building.configuration.sub_type == subType)
 			{
-				list.Add(item2);
+				buildings.Add(building);
 			}
 		}
-		return list;
+		return buildings;
 	}
 
 	public int GetBuildingStorageCount(int groupType)
 	{
-		int num = 0;
-		foreach (UserBuilding item in buildingsHolder.list)
+		int count = 0;
+		foreach (UserBuilding building in buildingsHolder.list)
 		{
-			if (item.configuration.group_type == groupType && item.InStorage)
+			if (building.configuration.group_type == groupType && building.InStorage)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public UserBuilding GetStorageBuilding(int groupType)
 	{
-		foreach (UserBuilding item in buildingsHolder.list)
+		foreach (UserBuilding building in buildingsHolder.list)
 		{
-			if (item.configuration.group_type == groupType && item.InStorage)
+			if (building.configuration.group_type == groupType && building.InStorage)
 			{
-				return item;
+				return building;
 			}
 		}
 		return null;
@@ -892,11 +892,11 @@ public class GameState
 
 	public UserExtension GetUserExtension(int extensionId)
 	{
-		foreach (UserExtension item in extensionsHolder.list)
+		foreach (UserExtension extension in extensionsHolder.list)
 		{
-			if (item.extensionId == extensionId)
+			if (extension.extensionId == extensionId)
 			{
-				return item;
+				return extension;
 			}
 		}
 		return null;
@@ -904,34 +904,34 @@ public class GameState
 
 	public int GetStartedExtensionsCount()
 	{
-		int num = 0;
-		foreach (UserExtension item in extensionsHolder.list)
+		int count = 0;
+		foreach (UserExtension extension in extensionsHolder.list)
 		{
-			if (item.isReady || item.isBuilding || item.needFinalize)
+			if (extension.isReady || extension.isBuilding || extension.needFinalize)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public int GetUserExtensionsReadyCount()
 	{
-		int num = 0;
-		foreach (UserExtension item in extensionsHolder.list)
+		int count = 0;
+		foreach (UserExtension extension in extensionsHolder.list)
 		{
-			num += (item.isReady ? 1 : 0);
+			count += (extension.isReady ? 1 : 0);
 		}
-		return num;
+		return count;
 	}
 
 	public UserTree GetUserTree(int buildignId)
 	{
-		foreach (UserTree item in treesHolder.list)
+		foreach (UserTree tree in treesHolder.list)
 		{
-			if (item.userBuildingId == buildignId)
+			if (tree.userBuildingId == buildignId)
 			{
-				return item;
+				return tree;
 			}
 		}
 		return null;
@@ -939,30 +939,30 @@ public class GameState
 
 	public UserRoom GetUserRoom(int roomId)
 	{
-		UserRoom value;
-		roomsHolder.dict.TryGetValue(roomId, out value);
-		return value;
+		UserRoom userRoom;
+		roomsHolder.dict.TryGetValue(roomId, out userRoom);
+		return userRoom;
 	}
 
 	public List<UserItem> GetRoomItems(int roomId)
 	{
-		List<UserItem> list = new List<UserItem>();
-		List<ItemConfiguration> list2 = GameConfiguration.GetRoomItems(roomId);
-		foreach (ItemConfiguration item in list2)
+		List<UserItem> roomItems = new List<UserItem>();
+		List<ItemConfiguration> roomItemConfigurations = GameConfiguration.GetRoomItems(roomId);
+		foreach (ItemConfiguration itemConfiguration in roomItemConfigurations)
 		{
-			int itemCount = getItemCount(item.id);
-			list.Add(new UserItem(item.id, itemCount));
+			int itemCount = getItemCount(itemConfiguration.id);
+			roomItems.Add(new UserItem(itemConfiguration.id, itemCount));
 		}
-		return list;
+		return roomItems;
 	}
 
 	private void AddAbsentRooms()
 	{
-		foreach (RoomConfiguration item in GameConfiguration.roomConfiguration.list)
+		foreach (RoomConfiguration roomConfiguration in GameConfiguration.roomConfiguration.list)
 		{
-			if (!roomsHolder.dict.ContainsKey(item.id))
+			if (!roomsHolder.dict.ContainsKey(roomConfiguration.id))
 			{
-				UserRoom userRoom = new UserRoom(item.id);
+				UserRoom userRoom = new UserRoom(roomConfiguration.id);
 				roomsHolder.add(userRoom);
 			}
 		}
@@ -970,22 +970,22 @@ public class GameState
 
 	public List<UserRoom> GetOpenedRoomsForRegion(int regionId)
 	{
-		List<UserRoom> list = new List<UserRoom>();
-		foreach (UserRoom item in roomsHolder.list)
+		List<UserRoom> rooms = new List<UserRoom>();
+		foreach (UserRoom room in roomsHolder.list)
 		{
-			if (item.Configuration.Region == regionId && item.IsOpened)
+			if (room.Configuration.Region == regionId && room.IsOpened)
 			{
-				list.Add(item);
+				rooms.Add(room);
 			}
 		}
-		return list;
+		return rooms;
 	}
 
 	public bool HasOpenedRoomsWithRegion(int regionId)
 	{
-		foreach (UserRoom item in roomsHolder.list)
+		foreach (UserRoom room in roomsHolder.list)
 		{
-			if (item.Configuration.Region == regionId && item.IsOpened)
+			if (room.Configuration.Region == regionId && room.IsOpened)
 			{
 				return true;
 			}
@@ -1003,22 +1003,22 @@ public class GameState
 
 	public UserEvent GetCurrentEvent()
 	{
-		UserEvent userEvent = null;
-		int num = 0;
-		foreach (UserEvent item in userEvents.list)
+		UserEvent latestEvent = null;
+		int latestStartTime = 0;
+		foreach (UserEvent userEvent in userEvents.list)
 		{
-			if (item.start_time > num)
+			if (userEvent.start_time > latestStartTime)
 			{
-				userEvent = item;
-				num = item.start_time;
+				latestEvent = userEvent;
+				latestStartTime = userEvent.start_time;
 			}
 		}
-		if (userEvent != null)
+		if (latestEvent != null)
 		{
 			int currentTime = Helpers.GetCurrentTime();
-			if (userEvent.end_time == -1 || (userEvent.end_time != -1 && currentTime <= userEvent.end_time))
+			if (latestEvent.end_time == -1 || (latestEvent.end_time != -1 && currentTime <= latestEvent.end_time))
 			{
-				return userEvent;
+				return latestEvent;
 			}
 		}
 		return null;
@@ -1027,24 +1027,24 @@ public class GameState
 	public UserUfo GetCurrentUfo(UserEvent userEvent)
 	{
 		int currentTime = Helpers.GetCurrentTime();
-		UserUfo userUfo = null;
-		int num = 0;
+		UserUfo currentUfo = null;
+		int latestCooldownEndTime = 0;
 		foreach (UserUfo ufo in userEvent.ufos)
 		{
-			if (currentTime >= ufo.start_time && currentTime <= ufo.cooldown_end_time && ufo.cooldown_end_time > num)
+			if (currentTime >= ufo.start_time && currentTime <= ufo.cooldown_end_time && ufo.cooldown_end_time > latestCooldownEndTime)
 			{
-				userUfo = ufo;
-				num = ufo.cooldown_end_time;
+				currentUfo = ufo;
+				latestCooldownEndTime = ufo.cooldown_end_time;
 			}
 		}
-		return userUfo;
+		return currentUfo;
 	}
 
 	public bool HasCollectionReward(int rewardId)
 	{
-		foreach (UserCollectionReward item in collectionRewards.list)
+		foreach (UserCollectionReward collectionReward in collectionRewards.list)
 		{
-			if (item.rewardId == rewardId)
+			if (collectionReward.rewardId == rewardId)
 			{
 				return true;
 			}
@@ -1054,15 +1054,15 @@ public class GameState
 
 	public int MaxCollectionRewardNumber(int roomId)
 	{
-		int num = 0;
-		foreach (UserCollectionReward item in collectionRewards.list)
+		int maxRewardNumber = 0;
+		foreach (UserCollectionReward collectionReward in collectionRewards.list)
 		{
-			if (item.Configuration.room_id == roomId && item.Configuration.reward_number > num)
+			if (collectionReward.Configuration.room_id == roomId && collectionReward.Configuration.reward_number > maxRewardNumber)
 			{
-				num = item.Configuration.reward_number;
+				maxRewardNumber = collectionReward.Configuration.reward_number;
 			}
 		}
-		return num;
+		return maxRewardNumber;
 	}
 
 	public void SetRewardTaken(int rewardId)
@@ -1083,11 +1083,11 @@ public class GameState
 
 	public UserRoom GetOpenedRoom()
 	{
-		foreach (UserRoom item in roomsHolder.list)
+		foreach (UserRoom room in roomsHolder.list)
 		{
-			if (item.IsOpened)
+			if (room.IsOpened)
 			{
-				return item;
+				return room;
 			}
 		}
 		return null;
@@ -1095,24 +1095,24 @@ public class GameState
 
 	public int GetOpenRoomCount()
 	{
-		int num = 0;
-		foreach (UserRoom item in roomsHolder.list)
+		int count = 0;
+		foreach (UserRoom room in roomsHolder.list)
 		{
-			if (item.IsOpened || item.IsEmpty)
+			if (room.IsOpened || room.IsEmpty)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public UserRoom GetEmptyRoom()
 	{
-		foreach (UserRoom item in roomsHolder.list)
+		foreach (UserRoom room in roomsHolder.list)
 		{
-			if (item.IsEmpty)
+			if (room.IsEmpty)
 			{
-				return item;
+				return room;
 			}
 		}
 		return null;
@@ -1120,11 +1120,11 @@ public class GameState
 
 	public UserOrder GetSuperOrder()
 	{
-		foreach (UserOrder item in ordersHolder.list)
+		foreach (UserOrder order in ordersHolder.list)
 		{
-			if (item.IsSuper)
+			if (order.IsSuper)
 			{
-				return item;
+				return order;
 			}
 		}
 		return null;
@@ -1132,25 +1132,25 @@ public class GameState
 
 	public int GetReadyOrdersCount(int ignorePattern = 0)
 	{
-		int num = 0;
-		foreach (UserOrder item in ordersHolder.list)
+		int count = 0;
+		foreach (UserOrder order in ordersHolder.list)
 		{
-			if ((ignorePattern == 0 || item.pattern != ignorePattern) && GameManager.instance.gameState.HasItems(item.cost) && item.finish != -1 && item.cancel_finish_time <= 0)
+			if ((ignorePattern == 0 || order.pattern != ignorePattern) && GameManager.instance.gameState.HasItems(order.cost) && order.finish != -1 && order.cancel_finish_time <= 0)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public UserAction GetActiveUserAction()
 	{
 		int currentTime = Helpers.GetCurrentTime();
-		foreach (UserAction item in actionsHolder.list)
+		foreach (UserAction action in actionsHolder.list)
 		{
-			if (currentTime < item.finish_time && item.get == 0)
+			if (currentTime < action.finish_time && action.get == 0)
 			{
-				return item;
+				return action;
 			}
 		}
 		return null;
@@ -1158,32 +1158,32 @@ public class GameState
 
 	public int GetCollectionNotTakenRewards()
 	{
-		int num = 0;
-		foreach (RoomConfiguration item in GameConfiguration.roomConfiguration.list)
+		int notTakenCount = 0;
+		foreach (RoomConfiguration roomConfiguration in GameConfiguration.roomConfiguration.list)
 		{
-			int num2 = MaxCollectionRewardNumber(item.id);
-			int collectionCount = GetCollectionCount(item.id);
-			num += collectionCount - num2;
+			int maxRewardNumber = MaxCollectionRewardNumber(roomConfiguration.id);
+			int collectionCount = GetCollectionCount(roomConfiguration.id);
+			notTakenCount += collectionCount - maxRewardNumber;
 		}
-		return num;
+		return notTakenCount;
 	}
 
 	public int GetCollectionCount(int roomId)
 	{
-		int num = 999;
+		int collectionCount = 999;
 		List<UserItem> roomItems = GetRoomItems(roomId);
 		if (roomItems.Count == 0)
 		{
 			return 0;
 		}
-		foreach (UserItem item in roomItems)
+		foreach (UserItem userItem in roomItems)
 		{
-			if (item.item_count < num)
+			if (userItem.item_count < collectionCount)
 			{
-				num = item.item_count;
+				collectionCount = userItem.item_count;
 			}
 		}
-		return num;
+		return collectionCount;
 	}
 
 	public bool IsNormal
@@ -1196,11 +1196,11 @@ public class GameState
 
 	public UserSubscription GetSubscription(string subscriptionName)
 	{
-		foreach (UserSubscription item in userSubscriptions.list)
+		foreach (UserSubscription subscription in userSubscriptions.list)
 		{
-			if (item.configuration.stringId == subscriptionName)
+			if (subscription.configuration.stringId == subscriptionName)
 			{
-				return item;
+				return subscription;
 			}
 		}
 		return null;
@@ -1208,11 +1208,11 @@ public class GameState
 
 	public UserSubscription GetSubscriptionByGoogleId(string subscriptionGoogleId)
 	{
-		foreach (UserSubscription item in userSubscriptions.list)
+		foreach (UserSubscription subscription in userSubscriptions.list)
 		{
-			if (item.configuration.google_id == subscriptionGoogleId)
+			if (subscription.configuration.google_id == subscriptionGoogleId)
 			{
-				return item;
+				return subscription;
 			}
 		}
 		return null;
@@ -1220,11 +1220,11 @@ public class GameState
 
 	public UserSubscription GetSubscriptionByAppleId(string subscriptionAppleId)
 	{
-		foreach (UserSubscription item in userSubscriptions.list)
+		foreach (UserSubscription subscription in userSubscriptions.list)
 		{
-			if (item.configuration.apple_id == subscriptionAppleId)
+			if (subscription.configuration.apple_id == subscriptionAppleId)
 			{
-				return item;
+				return subscription;
 			}
 		}
 		return null;
@@ -1232,9 +1232,9 @@ public class GameState
 
 	public bool SubscriptionIsActive(int subscriptionId)
 	{
-		foreach (UserSubscription item in userSubscriptions.list)
+		foreach (UserSubscription subscription in userSubscriptions.list)
 		{
-			if (item.subscriptionId == subscriptionId && item.isAcitve)
+			if (subscription.subscriptionId == subscriptionId && subscription.isAcitve)
 			{
 				return true;
 			}
@@ -1264,31 +1264,31 @@ public class GameState
 
 	public void DeactivateSubscriptionByGoogleId(string subscriptionGoogleId)
 	{
-		foreach (UserSubscription item in userSubscriptions.list)
+		foreach (UserSubscription subscription in userSubscriptions.list)
 		{
-			if (item.configuration.google_id == subscriptionGoogleId)
+			if (subscription.configuration.google_id == subscriptionGoogleId)
 			{
-				item.isAcitve = false;
+				subscription.isAcitve = false;
 			}
 		}
 	}
 
 	public void DeactivateSubscriptionByAppleId(string subscriptionAppleId)
 	{
-		foreach (UserSubscription item in userSubscriptions.list)
+		foreach (UserSubscription subscription in userSubscriptions.list)
 		{
-			if (item.configuration.apple_id == subscriptionAppleId)
+			if (subscription.configuration.apple_id == subscriptionAppleId)
 			{
-				item.isAcitve = false;
+				subscription.isAcitve = false;
 			}
 		}
 	}
 
 	public void DeactivateAllSubscriptions()
 	{
-		foreach (UserSubscription item in userSubscriptions.list)
+		foreach (UserSubscription subscription in userSubscriptions.list)
 		{
-			item.isAcitve = false;
+			subscription.isAcitve = false;
 		}
 	}
 
@@ -1298,33 +1298,33 @@ public class GameState
 		SubscriptionConfiguration subscriptionByName = GameConfiguration.GetSubscriptionByName(subscriptionName);
 		if (!SubscriptionIsActive(subscriptionByName.id))
 		{
-			bool flag = false;
-			foreach (UserSubscription item in userSubscriptions.list)
+			bool subscriptionFound = false;
+			foreach (UserSubscription subscription in userSubscriptions.list)
 			{
-				if (item.configuration.stringId == subscriptionName)
+				if (subscription.configuration.stringId == subscriptionName)
 				{
-					flag = true;
-					item.isAcitve = true;
+					subscriptionFound = true;
+					subscription.isAcitve = true;
 				}
 			}
-			if (!flag)
+			if (!subscriptionFound)
 			{
-				UserSubscription item2 = new UserSubscription
+				UserSubscription newSubscription = new UserSubscription
 				{
 					subscriptionId = subscriptionByName.id,
 					isAcitve = true,
 					startDate = Helpers.GetCurrentTime()
 				};
-				userSubscriptions.add(item2);
+				userSubscriptions.add(newSubscription);
 			}
 		}
 	}
 
 	public bool HasActiveSubscriptions()
 	{
-		foreach (UserSubscription item in userSubscriptions.list)
+		foreach (UserSubscription subscription in userSubscriptions.list)
 		{
-			if (item.isAcitve)
+			if (subscription.isAcitve)
 			{
 				return true;
 			}
@@ -1334,11 +1334,11 @@ public class GameState
 
 	public UserSubscription GetActiveSubscription()
 	{
-		foreach (UserSubscription item in userSubscriptions.list)
+		foreach (UserSubscription subscription in userSubscriptions.list)
 		{
-			if (item.isAcitve)
+			if (subscription.isAcitve)
 			{
-				return item;
+				return subscription;
 			}
 		}
 		return null;
@@ -1346,24 +1346,24 @@ public class GameState
 
 	public int GetLettersCount(int heroId)
 	{
-		int num = 0;
-		foreach (UserHeroRewards item in heroRewards.list)
+		int count = 0;
+		foreach (UserHeroRewards heroReward in heroRewards.list)
 		{
-			if (item.hero_id == heroId && item.hero_reward_type == 1)
+			if (heroReward.hero_id == heroId && heroReward.hero_reward_type == 1)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public UserAchievement GetAchievement(int achievementId)
 	{
-		foreach (UserAchievement item in userAchievements.list)
+		foreach (UserAchievement achievement in userAchievements.list)
 		{
-			if (item.achievementId == achievementId)
+			if (achievement.achievementId == achievementId)
 			{
-				return item;
+				return achievement;
 			}
 		}
 		return null;
