@@ -199,8 +199,8 @@ public class GameState
 			isEmpty = false;
 			try
 			{
-				GameState gameState = DataSaver.DeserializeData<GameState>(encodedState);
-				FillGameState(gameState);
+				GameState savedState = DataSaver.DeserializeData<GameState>(encodedState);
+				FillGameState(savedState);
 				isCorrupted = false;
 				return;
 			}
@@ -279,42 +279,42 @@ public class GameState
 
 	public void addWarehouse(int itemId, int count = 1, bool meVisitingFriend = false)
 	{
-		UserItem value;
+		UserItem userItem;
 		if (meVisitingFriend)
 		{
-			GameManager.instance.myGameStateAtFriend.itemsHolder.dict.TryGetValue(itemId, out value);
+			GameManager.instance.myGameStateAtFriend.itemsHolder.dict.TryGetValue(itemId, out userItem);
 		}
 		else
 		{
-			itemsHolder.dict.TryGetValue(itemId, out value);
+			itemsHolder.dict.TryGetValue(itemId, out userItem);
 		}
-		if (value != null)
+		if (userItem != null)
 		{
 			if (ItemConfiguration.IsHeroReputation(itemId))
 			{
-				int num = Mathf.FloorToInt((float)value.item_count / 100f);
-				int num2 = Mathf.FloorToInt((float)(value.item_count + count) / 100f);
-				if (num2 > num)
+				int heroLevelBefore = Mathf.FloorToInt((float)userItem.item_count / 100f);
+				int heroLevelAfter = Mathf.FloorToInt((float)(userItem.item_count + count) / 100f);
+				if (heroLevelAfter > heroLevelBefore)
 				{
-					value.item_count = num2 * 100;
-					int num3 = HeroConfiguration.HeroReputationToHeroId(itemId);
-					if (num3 == 1 && num == 0)
+					userItem.item_count = heroLevelAfter * 100;
+					int heroId = HeroConfiguration.HeroReputationToHeroId(itemId);
+					if (heroId == 1 && heroLevelBefore == 0)
 					{
 						heroRewards.add(new UserHeroRewards
 						{
-							hero_id = num3,
+							hero_id = heroId,
 							hero_reward_type = 1,
 							is_taken = 0
 						});
 					}
 					else
 					{
-						UserHeroRewards userHeroRewards = HeroRewardGenerator.GenerateReward(AllLettersTaken(num3), false);
-						if (userHeroRewards.hero_reward_type == 1)
+						UserHeroRewards generatedReward = HeroRewardGenerator.GenerateReward(AllLettersTaken(heroId), false);
+						if (generatedReward.hero_reward_type == 1)
 						{
 							heroRewards.add(new UserHeroRewards
 							{
-								hero_id = num3,
+								hero_id = heroId,
 								hero_reward_type = 1,
 								is_taken = 0
 							});
@@ -323,36 +323,36 @@ public class GameState
 						{
 							heroRewards.add(new UserHeroRewards
 							{
-								hero_id = num3,
+								hero_id = heroId,
 								hero_reward_type = 2,
-								item_id = userHeroRewards.item_id,
-								item_count = userHeroRewards.item_count,
+								item_id = generatedReward.item_id,
+								item_count = generatedReward.item_count,
 								is_taken = 0
 							});
 						}
 					}
-					AnalyticsProcessor.TrackHeroLevelUp(HeroConfiguration.HeroReputationToHeroId(itemId), num2);
+					AnalyticsProcessor.TrackHeroLevelUp(HeroConfiguration.HeroReputationToHeroId(itemId), heroLevelAfter);
 				}
 				else
 				{
-					value.item_count += count;
+					userItem.item_count += count;
 				}
 			}
 			else
 			{
-				value.item_count += count;
+				userItem.item_count += count;
 			}
 		}
 		else
 		{
-			UserItem userItem = new UserItem(itemId, count);
+			UserItem newItem = new UserItem(itemId, count);
 			if (meVisitingFriend)
 			{
-				GameManager.instance.myGameStateAtFriend.itemsHolder.add(userItem);
+				GameManager.instance.myGameStateAtFriend.itemsHolder.add(newItem);
 			}
 			else
 			{
-				itemsHolder.add(userItem);
+				itemsHolder.add(newItem);
 			}
 		}
 		if (itemId == 2)
@@ -361,8 +361,8 @@ public class GameState
 		}
 		EventManager.TriggerEvent("EventManager.ItemCountChanged." + itemId);
 		EventManager.TriggerEvent("EventManager.ItemCountChanged");
-		ItemConfiguration item = GameConfiguration.GetItem(itemId);
-		EventManager.TriggerEvent("EventManager.ItemCountChangedtype" + item.item_type);
+		ItemConfiguration itemConfiguration = GameConfiguration.GetItem(itemId);
+		EventManager.TriggerEvent("EventManager.ItemCountChangedtype" + itemConfiguration.item_type);
 		GameManager.instance.TutorialEngine.Process();
 	}
 
@@ -370,8 +370,8 @@ public class GameState
 	{
 		int lettersCount = GetLettersCount(heroId);
 		int rewardStingsCount = GameConfiguration.GetRewardStingsCount(heroId);
-		int num = Math.Abs(GetLettersCount(heroId) - GameConfiguration.GetRewardStingsCount(heroId));
-		for (int i = 0; i < num - 1; i++)
+		int missingLettersCount = Math.Abs(GetLettersCount(heroId) - GameConfiguration.GetRewardStingsCount(heroId));
+		for (int i = 0; i < missingLettersCount - 1; i++)
 		{
 			heroRewards.add(new UserHeroRewards
 			{
@@ -582,12 +582,12 @@ public class GameState
 
 	public void PickAnyStartingAction()
 	{
-		List<ItemPackConfiguration> list = GameConfiguration.itemPackConfiguration.list.Where((ItemPackConfiguration itemPack) => itemPack.priority > 0 && itemPack.action_type > 0 && itemPack.action_type == 2).ToList();
-		foreach (ItemPackConfiguration item in list)
+		List<ItemPackConfiguration> startingActions = GameConfiguration.itemPackConfiguration.list.Where((ItemPackConfiguration itemPack) => itemPack.priority > 0 && itemPack.action_type > 0 && itemPack.action_type == 2).ToList();
+		foreach (ItemPackConfiguration itemPack in startingActions)
 		{
-			if (GameConfiguration.CheckActionRestrictions(item))
+			if (GameConfiguration.CheckActionRestrictions(itemPack))
 			{
-				AddAction(item);
+				AddAction(itemPack);
 				break;
 			}
 		}
@@ -611,11 +611,11 @@ public class GameState
 	{
 		TryToBuy(order.cost, "Order", order.pattern.ToString(), delegate
 		{
-			List<UserOrderResult> list = order.result.Where((UserOrderResult result) => ItemConfiguration.IsHeroReputation(result.item_id)).ToList();
-			AddItems(list, "Order", order.pattern);
+			List<UserOrderResult> reputationResults = order.result.Where((UserOrderResult result) => ItemConfiguration.IsHeroReputation(result.item_id)).ToList();
+			AddItems(reputationResults, "Order", order.pattern);
 			if (GameManager.instance.TutorialEngine.IsQuestCompleted("Tutorial_09"))
 			{
-				FlyingIcon.AnimateIcons(list, GameManager.instance.GUI.normalMode.transform);
+				FlyingIcon.AnimateIcons(reputationResults, GameManager.instance.GUI.normalMode.transform);
 			}
 			order.finish = -1;
 			onSend();
@@ -639,36 +639,36 @@ public class GameState
 			CollectionItemGenerator collectionItemGenerator = new CollectionItemGenerator(this, 5);
 			if (collectionItemGenerator.ShouldGenerateItem(getUserLevel(), order.RegionId))
 			{
-				int num = collectionItemGenerator.GenerateItem(order.RegionId);
-				UserOrderResult item = new UserOrderResult
+				int collectionItemId = collectionItemGenerator.GenerateItem(order.RegionId);
+				UserOrderResult collectionItemResult = new UserOrderResult
 				{
-					item_id = num,
+					item_id = collectionItemId,
 					item_count = 1
 				};
-				order.result.Add(item);
+				order.result.Add(collectionItemResult);
 			}
 		}
 		if (HasActiveSubscriptions())
 		{
-			foreach (UserOrderResult item3 in order.result)
+			foreach (UserOrderResult orderResult in order.result)
 			{
-				if (item3.item_id == 2)
+				if (orderResult.item_id == 2)
 				{
-					item3.item_count = SubscriptionConfiguration.IncreaseRewardCount(item3.item_count);
+					orderResult.item_count = SubscriptionConfiguration.IncreaseRewardCount(orderResult.item_count);
 				}
 			}
 		}
-		List<UserOrderResult> list = order.result.Where((UserOrderResult result) => !ItemConfiguration.IsHeroReputation(result.item_id)).ToList();
-		AddItems(list, "Order", order.pattern);
-		FlyingIcon.AnimateIcons(list, transform);
-		int num2 = ordersHolder.list.Count((UserOrder userOrder) => userOrder.IsSuper);
+		List<UserOrderResult> nonReputationResults = order.result.Where((UserOrderResult result) => !ItemConfiguration.IsHeroReputation(result.item_id)).ToList();
+		AddItems(nonReputationResults, "Order", order.pattern);
+		FlyingIcon.AnimateIcons(nonReputationResults, transform);
+		int superOrdersBefore = ordersHolder.list.Count((UserOrder userOrder) => userOrder.IsSuper);
 		ordersHolder.delete(order);
 		OrdersGenerator.CheckCount();
-		if (ordersHolder.list.Count((UserOrder userOrder) => userOrder.IsSuper) > num2)
+		if (ordersHolder.list.Count((UserOrder userOrder) => userOrder.IsSuper) > superOrdersBefore)
 		{
-			UserOrder userOrder3 = ordersHolder.list.Where((UserOrder userOrder) => userOrder.IsSuper).ToList().First();
-			UserOrderResult userOrderResult = userOrder3.result.Where((UserOrderResult resultItem) => ItemConfiguration.IsHeroReputation(resultItem.item_id)).ToList().First();
-			int heroId = HeroConfiguration.HeroReputationToHeroId(userOrderResult.item_id);
+			UserOrder superOrder = ordersHolder.list.Where((UserOrder userOrder) => userOrder.IsSuper).ToList().First();
+			UserOrderResult heroReputationResult = superOrder.result.Where((UserOrderResult resultItem) => ItemConfiguration.IsHeroReputation(resultItem.item_id)).ToList().First();
+			int heroId = HeroConfiguration.HeroReputationToHeroId(heroReputationResult.item_id);
 			GameManager.instance.GUI.normalMode.superHeroIndicator.AnimateEntrance(heroId, order.result.Count);
 		}
 		GameManager.instance.gameState.achievementCounter.SetCount(25, OrdersGenerator.GetUnlockedRegions(false).Count);
@@ -1496,10 +1496,10 @@ public class GameState
 
 	public void DoAfterCreate()
 	{
-		List<UserChest> list = heroChests.list.Where((UserChest chest) => !chest.is_taken && !chest.is_skipped).ToList();
+		List<UserChest> pendingChests = heroChests.list.Where((UserChest chest) => !chest.is_taken && !chest.is_skipped).ToList();
 		int todayUnixTime = Helpers.GetTodayUnixTime();
 		int currentTime = Helpers.GetCurrentTime();
-		if (!GameManager.instance.atFriendsFarm && list.Count == 0 && (todayUnixTime != LastChestDay || (todayUnixTime == LastChestDay && currentTime >= LastChestTime + 86400)))
+		if (!GameManager.instance.atFriendsFarm && pendingChests.Count == 0 && (todayUnixTime != LastChestDay || (todayUnixTime == LastChestDay && currentTime >= LastChestTime + 86400)))
 		{
 			heroChests.add(FlyingChest.Generate());
 		}
@@ -1509,24 +1509,24 @@ public class GameState
 
 	private List<UserBuilding> getStartBuildings()
 	{
-		List<UserBuilding> list = new List<UserBuilding>();
+		List<UserBuilding> buildings = new List<UserBuilding>();
 		foreach (StartBuildingConfiguration startBuilding in GameConfiguration.startBuildings.list)
 		{
 			UserBuilding item = new UserBuilding(startBuilding);
-			list.Add(item);
+			buildings.Add(item);
 		}
-		return list;
+		return buildings;
 	}
 
 	private List<UserItem> getStartItems()
 	{
-		List<UserItem> list = new List<UserItem>();
-		foreach (StartInventoryConfiguration item2 in GameConfiguration.startInventoryConfiguration.list)
+		List<UserItem> items = new List<UserItem>();
+		foreach (StartInventoryConfiguration startItem in GameConfiguration.startInventoryConfiguration.list)
 		{
-			UserItem item = new UserItem(item2.item_id, item2.item_count);
-			list.Add(item);
+			UserItem item = new UserItem(startItem.item_id, startItem.item_count);
+			items.Add(item);
 		}
-		return list;
+		return items;
 	}
 
 	public void saveGameState()
@@ -1536,20 +1536,20 @@ public class GameState
 
 	public void saveToStartBuildings()
 	{
-		List<StartBuildingConfiguration> list = new List<StartBuildingConfiguration>();
-		string text = "{\n\"RECORDS\":[\n";
+		List<StartBuildingConfiguration> startBuildings = new List<StartBuildingConfiguration>();
+		string json = "{\n\"RECORDS\":[\n";
 		for (int i = 0; i < buildingsHolder.list.Count; i++)
 		{
-			StartBuildingConfiguration item = new StartBuildingConfiguration(buildingsHolder.list[i])
+			StartBuildingConfiguration startBuilding = new StartBuildingConfiguration(buildingsHolder.list[i])
 			{
 				id = i + 1
 			};
-			list.Add(item);
-			text += JsonUtility.ToJson(item, true);
-			text += ((i != buildingsHolder.list.Count - 1) ? ",\n" : "\n");
+			startBuildings.Add(startBuilding);
+			json += JsonUtility.ToJson(startBuilding, true);
+			json += ((i != buildingsHolder.list.Count - 1) ? ",\n" : "\n");
 		}
-		text += "\n]\n}";
-		DataSaver.saveStartLocation(text);
+		json += "\n]\n}";
+		DataSaver.saveStartLocation(json);
 	}
 
 	public string GetSerialized()
