@@ -292,8 +292,8 @@ public class GameState
 		{
 			if (ItemConfiguration.IsHeroReputation(itemId))
 			{
-				int heroLevelBefore = Mathf.FloorToInt((float)userItem.item_count / 100f);
-				int heroLevelAfter = Mathf.FloorToInt((float)(userItem.item_count + count) / 100f);
+				int heroLevelBefore = Mathf.FloorToInt(userItem.item_count / 100f);
+				int heroLevelAfter = Mathf.FloorToInt((userItem.item_count + count) / 100f);
 				if (heroLevelAfter > heroLevelBefore)
 				{
 					userItem.item_count = heroLevelAfter * 100;
@@ -485,7 +485,7 @@ public class GameState
 			}
 		}
 		float warehouseCapacity = GameConfiguration.GetBuilding(GetBuildingsByType(6)[0].building_id).specific_1;
-		return (float)(warehouseCountToCollect + GetWarehouseItemsCount()) <= warehouseCapacity;
+		return warehouseCountToCollect + GetWarehouseItemsCount() <= warehouseCapacity;
 	}
 
 	public void TryToCollect<T>(List<T> items, string source, int sourceId, Action onCollect, bool addAfterCollect = true, bool meVisitingFriend = false)
@@ -572,7 +572,7 @@ public class GameState
 				ItemConfiguration itemConfiguration = GameConfiguration.GetItem(itemId);
 				if (itemConfiguration.pack_count > 1)
 				{
-					missingCount = Mathf.CeilToInt((float)missingCount / (float)itemConfiguration.pack_count) * itemConfiguration.pack_count;
+					missingCount = Mathf.CeilToInt((float)missingCount / itemConfiguration.pack_count) * itemConfiguration.pack_count;
 				}
 				absentItems.Add(new UserItem(itemId, missingCount));
 			}
