@@ -962,8 +962,7 @@ public class GameState
 		{
 			if (!roomsHolder.dict.ContainsKey(roomConfiguration.id))
 			{
-				UserRoom userRoom = new UserRoom(roomConfiguration.id);
-				roomsHolder.add(userRoom);
+				roomsHolder.add(new UserRoom(roomConfiguration.id));
 			}
 		}
 	}
@@ -1067,8 +1066,7 @@ public class GameState
 
 	public void SetRewardTaken(int rewardId)
 	{
-		UserCollectionReward item = new UserCollectionReward(rewardId);
-		collectionRewards.add(item);
+		collectionRewards.add(new UserCollectionReward(rewardId));
 	}
 
 	public UserBuilding AddBuildingToStorage(int buildingId)
@@ -1512,8 +1510,7 @@ public class GameState
 		List<UserBuilding> buildings = new List<UserBuilding>();
 		foreach (StartBuildingConfiguration startBuilding in GameConfiguration.startBuildings.list)
 		{
-			UserBuilding item = new UserBuilding(startBuilding);
-			buildings.Add(item);
+			buildings.Add(new UserBuilding(startBuilding));
 		}
 		return buildings;
 	}
@@ -1523,8 +1520,7 @@ public class GameState
 		List<UserItem> items = new List<UserItem>();
 		foreach (StartInventoryConfiguration startItem in GameConfiguration.startInventoryConfiguration.list)
 		{
-			UserItem item = new UserItem(startItem.item_id, startItem.item_count);
-			items.Add(item);
+			items.Add(new UserItem(startItem.item_id, startItem.item_count));
 		}
 		return items;
 	}
