@@ -216,7 +216,7 @@ public class GameState
 
 	public int getUserLevel(int userExp = -1, bool meVisitingFriend = false)
 	{
-		int exp = ((userExp != -1) ? userExp : getItemCount(1, meVisitingFriend));
+		int exp = ((userExp != -1) ? userExp : getItemCount(ItemConfiguration.ITEM_EXP, meVisitingFriend));
 		int level = 1;
 		for (int i = 1; i < GameConfiguration.levels.dict.Count; i++)
 		{
@@ -355,7 +355,7 @@ public class GameState
 				itemsHolder.add(newItem);
 			}
 		}
-		if (itemId == 2)
+		if (itemId == ItemConfiguration.ITEM_GOLD)
 		{
 			SoundPlayer.instance.PlayMoney();
 		}
@@ -442,7 +442,7 @@ public class GameState
 			int itemId = Convert.ToInt32(itemIdField.GetValue(items[i]));
 			int itemCount = Convert.ToInt32(itemCountField.GetValue(items[i]));
 			addWarehouse(itemId, itemCount, meVisitingFriend);
-			if (source != "Bank" && source != "BuyWindow" && itemId == 2)
+			if (source != "Bank" && source != "BuyWindow" && itemId == ItemConfiguration.ITEM_GOLD)
 			{
 				GameManager.instance.gameState.achievementCounter.IncrementAchievement(4, itemCount);
 			}
@@ -526,14 +526,14 @@ public class GameState
 		{
 			return;
 		}
-		if (absentItems[0].item_id == 3)
+		if (absentItems[0].item_id == ItemConfiguration.ITEM_DIAMONDS)
 		{
 			GameManager.instance.GUI.ShowBankWithCrystals();
 			return;
 		}
-		if (absentItems[0].item_id == 8)
+		if (absentItems[0].item_id == ItemConfiguration.ITEM_ENERGY)
 		{
-			int itemCount = getItemCount(8);
+			int itemCount = getItemCount(ItemConfiguration.ITEM_ENERGY);
 			List<int> levels = new List<int>
 			{
 				itemCount,
@@ -550,7 +550,7 @@ public class GameState
 			}
 			callback();
 		});
-		if (Helpers.GetItemWithCount(items, 2) != null)
+		if (Helpers.GetItemWithCount(items, ItemConfiguration.ITEM_GOLD) != null)
 		{
 			AnalyticsProcessor.TrackNotEnoughGold(sourceId);
 		}
@@ -652,7 +652,7 @@ public class GameState
 		{
 			foreach (UserOrderResult orderResult in order.result)
 			{
-				if (orderResult.item_id == 2)
+				if (orderResult.item_id == ItemConfiguration.ITEM_GOLD)
 				{
 					orderResult.item_count = SubscriptionConfiguration.IncreaseRewardCount(orderResult.item_count);
 				}
