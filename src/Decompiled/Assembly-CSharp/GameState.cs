@@ -188,7 +188,7 @@ public class GameState
 	{
 		get
 		{
-			return GameConfiguration.GetBuilding(GetBuildingsByType(6)[0].building_id).specific_1;
+			return GameConfiguration.GetBuilding(GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id).specific_1;
 		}
 	}
 
@@ -298,24 +298,24 @@ public class GameState
 				{
 					userItem.item_count = heroLevelAfter * 100;
 					int heroId = HeroConfiguration.HeroReputationToHeroId(itemId);
-					if (heroId == 1 && heroLevelBefore == 0)
+					if (heroId == HeroConfiguration.HERO_STEEL && heroLevelBefore == 0)
 					{
 						heroRewards.add(new UserHeroRewards
 						{
 							hero_id = heroId,
-							hero_reward_type = 1,
+							hero_reward_type = UserHeroRewards.REWARD_TYPE_LETTER,
 							is_taken = 0
 						});
 					}
 					else
 					{
 						UserHeroRewards generatedReward = HeroRewardGenerator.GenerateReward(AllLettersTaken(heroId), false);
-						if (generatedReward.hero_reward_type == 1)
+						if (generatedReward.hero_reward_type == UserHeroRewards.REWARD_TYPE_LETTER)
 						{
 							heroRewards.add(new UserHeroRewards
 							{
 								hero_id = heroId,
-								hero_reward_type = 1,
+								hero_reward_type = UserHeroRewards.REWARD_TYPE_LETTER,
 								is_taken = 0
 							});
 						}
@@ -324,7 +324,7 @@ public class GameState
 							heroRewards.add(new UserHeroRewards
 							{
 								hero_id = heroId,
-								hero_reward_type = 2,
+								hero_reward_type = UserHeroRewards.REWARD_TYPE_ITEM,
 								item_id = generatedReward.item_id,
 								item_count = generatedReward.item_count,
 								is_taken = 0
@@ -376,7 +376,7 @@ public class GameState
 			heroRewards.add(new UserHeroRewards
 			{
 				hero_id = HeroConfiguration.HeroReputationToHeroId(itemId),
-				hero_reward_type = 1,
+				hero_reward_type = UserHeroRewards.REWARD_TYPE_LETTER,
 				is_taken = 0
 			});
 		}
@@ -444,12 +444,12 @@ public class GameState
 			addWarehouse(itemId, itemCount, meVisitingFriend);
 			if (source != "Bank" && source != "BuyWindow" && itemId == ItemConfiguration.ITEM_GOLD)
 			{
-				GameManager.instance.gameState.achievementCounter.IncrementAchievement(4, itemCount);
+				GameManager.instance.gameState.achievementCounter.IncrementAchievement(AchievementConfiguration.ACHIEVEMENT_TYPE_MONEY, itemCount);
 			}
 			ItemConfiguration itemConfiguration = GameConfiguration.GetItem(itemId);
 			if (itemConfiguration.item_type == ItemConfiguration.ITEM_TYPE_COLLECTION)
 			{
-				GameManager.instance.gameState.achievementCounter.IncrementAchievement(24, itemCount);
+				GameManager.instance.gameState.achievementCounter.IncrementAchievement(AchievementConfiguration.ACHIEVEMENT_TYPE_COLLECTIONS, itemCount);
 			}
 			AnalyticsProcessor.TrackResourceIncrease(itemId, itemCount, source, sourceId);
 		}
@@ -484,7 +484,7 @@ public class GameState
 				warehouseCountToCollect += itemCount;
 			}
 		}
-		float warehouseCapacity = GameConfiguration.GetBuilding(GetBuildingsByType(6)[0].building_id).specific_1;
+		float warehouseCapacity = GameConfiguration.GetBuilding(GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id).specific_1;
 		return warehouseCountToCollect + GetWarehouseItemsCount() <= warehouseCapacity;
 	}
 
@@ -502,10 +502,10 @@ public class GameState
 		AnalyticsProcessor.TrackWarehouseFull();
 		GameManager.instance.GUI.showWindow("FinalizeWindow", null, delegate
 		{
-			GameManager.instance.GUI.GetWindow("FinalizeWindow").GetComponent<FinalizeWindow>().Init(GetBuildingsByType(6)[0], delegate
+			GameManager.instance.GUI.GetWindow("FinalizeWindow").GetComponent<FinalizeWindow>().Init(GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0], delegate
 			{
-				GetBuildingsByType(6)[0].building_id++;
-				GameManager.instance.location.PlacedBuildings[GetBuildingsByType(6)[0]].UpdateState();
+				GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id++;
+				GameManager.instance.location.PlacedBuildings[GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0]].UpdateState();
 			});
 		});
 	}
@@ -671,7 +671,7 @@ public class GameState
 			int heroId = HeroConfiguration.HeroReputationToHeroId(heroReputationResult.item_id);
 			GameManager.instance.GUI.normalMode.superHeroIndicator.AnimateEntrance(heroId, order.result.Count);
 		}
-		GameManager.instance.gameState.achievementCounter.SetCount(25, OrdersGenerator.GetUnlockedRegions(false).Count);
+		GameManager.instance.gameState.achievementCounter.SetCount(AchievementConfiguration.ACHIEVEMENT_TYPE_WORLD_MAP, OrdersGenerator.GetUnlockedRegions(false).Count);
 		GameManager.instance.TutorialEngine.Process();
 	}
 
@@ -719,7 +719,7 @@ public class GameState
 		return orders;
 	}
 
-	public List<UserItem> GetWarehouseItems(int warehouseTabIndex = 1)
+	public List<UserItem> GetWarehouseItems(int warehouseTabIndex = WarehouseWindow.TabIndexAll)
 	{
 		List<UserItem> warehouseItems = new List<UserItem>();
 		for (int i = 0; i < itemsHolder.list.Count; i++)
@@ -734,19 +734,19 @@ public class GameState
 			default:
 				warehouseItems.Add(itemsHolder.list[i]);
 				break;
-			case 2:
+			case WarehouseWindow.TabIndexCrops:
 				if (itemConfiguration.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_PLANT || itemConfiguration.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_TREE)
 				{
 					warehouseItems.Add(itemsHolder.list[i]);
 				}
 				break;
-			case 4:
+			case WarehouseWindow.TabIndexMaterials:
 				if (itemConfiguration.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_PLANT && itemConfiguration.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_TREE && itemConfiguration.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_FACTORY && itemConfiguration.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_ANIMAL && itemConfiguration.item_building_type != ItemConfiguration.ITEM_BUILDING_TYPE_TRASH)
 				{
 					warehouseItems.Add(itemsHolder.list[i]);
 				}
 				break;
-			case 3:
+			case WarehouseWindow.TabIndexProducts:
 				if (itemConfiguration.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_FACTORY || itemConfiguration.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_ANIMAL || itemConfiguration.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_TRASH)
 				{
 					warehouseItems.Add(itemsHolder.list[i]);
@@ -1073,8 +1073,8 @@ public class GameState
 	{
 		BuildingConfiguration building = GameConfiguration.GetBuilding(buildingId);
 		UserBuilding userBuilding = new UserBuilding(building, 0, 0);
-		userBuilding.status = 1;
-		userBuilding.position = 1;
+		userBuilding.status = UserBuilding.STATUS_FINALIZED;
+		userBuilding.position = UserBuilding.POSITION_IN_STORAGE;
 		buildingsHolder.add(userBuilding);
 		return userBuilding;
 	}
@@ -1347,7 +1347,7 @@ public class GameState
 		int count = 0;
 		foreach (UserHeroRewards heroReward in heroRewards.list)
 		{
-			if (heroReward.hero_id == heroId && heroReward.hero_reward_type == 1)
+			if (heroReward.hero_id == heroId && heroReward.hero_reward_type == UserHeroRewards.REWARD_TYPE_LETTER)
 			{
 				count++;
 			}
@@ -1482,7 +1482,7 @@ public class GameState
 			userNotifications = new StateHolder<UserNotification>(new List<UserNotification>());
 			UnwatchedBuildingGroupTypes = new List<int>
 			{
-				1
+				BuildingConfiguration.BUILDING_GROUP_TYPE_BED
 			};
 			LastSessionStart = Helpers.GetCurrentTime();
 			NextDailyBonusAt = Helpers.GetCurrentTime();
@@ -1497,7 +1497,7 @@ public class GameState
 		List<UserChest> pendingChests = heroChests.list.Where((UserChest chest) => !chest.is_taken && !chest.is_skipped).ToList();
 		int todayUnixTime = Helpers.GetTodayUnixTime();
 		int currentTime = Helpers.GetCurrentTime();
-		if (!GameManager.instance.atFriendsFarm && pendingChests.Count == 0 && (todayUnixTime != LastChestDay || (todayUnixTime == LastChestDay && currentTime >= LastChestTime + 86400)))
+		if (!GameManager.instance.atFriendsFarm && pendingChests.Count == 0 && (todayUnixTime != LastChestDay || (todayUnixTime == LastChestDay && currentTime >= LastChestTime + GameConfiguration.SECONDS_IN_DAY)))
 		{
 			heroChests.add(FlyingChest.Generate());
 		}
