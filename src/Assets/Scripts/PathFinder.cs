@@ -69,7 +69,7 @@ public class PathFinder {
     List<PathFinder.Node> path = new List<PathFinder.Node>();
     PathFinder.Node node = PathFinder.GetNodeWithCoord((int) goal.x, (int) goal.y, open);
     if (node == null)
-      return (List<PathFinder.Node>) null;
+      return null;
     PathFinder.Node pathNode = node;
     for (; pathNode.parent != null; pathNode = pathNode.parent)
       path.Add(pathNode);
@@ -105,7 +105,7 @@ public class PathFinder {
 
   private static bool CanWalk(int x, int y, int[,] map)
     {
-      if (x < 0 || x >= (int) Grid.LOCATION_X_SIZE || (y < 0 || y >= (int) Grid.LOCATION_Y_SIZE))
+      if (x < 0 || x >= Grid.LOCATION_X_SIZE || (y < 0 || y >= Grid.LOCATION_Y_SIZE))
         return false;
       return map[x, y] == (int) PathFinding.GROUND || map[x, y] == (int) PathFinding.BUILDING_AREA;
     }
@@ -121,7 +121,7 @@ public class PathFinder {
           return current;
       }
     }
-    return (PathFinder.Node) null;
+    return null;
   }
 
   private static bool IsGoal(int x, int y, Vector2 goal)
