@@ -102,7 +102,7 @@ public class BottomPanel : Panel
         {
             Helpers.RemoveAllInactiveChildren(_itemsContainer);
 
-            GameObject item = Instantiate(_exampleItem, _itemsContainer.transform) as GameObject;
+            GameObject item = Instantiate(_exampleItem, _itemsContainer.transform);
 		    item.SetActive(true);
 		    item.GetComponent<Image>().sprite = GameManager.instance.GetImage(toolName);
 		    item.name = toolName;
@@ -164,10 +164,10 @@ public class BottomPanel : Panel
 
 			if (items[i] is SeedConfiguration && (items[i] as SeedConfiguration).user_level > user_level || 
 				items[i] is RecipeConfiguration && (items[i] as RecipeConfiguration).user_level > user_level) {
-				item = Instantiate(_exampleItemDisabled, _itemsContainer.transform) as GameObject;
+				item = Instantiate(_exampleItemDisabled, _itemsContainer.transform);
 				item.GetComponent<Draggable>().IsDisabled = true;
 			} else {
-				item = Instantiate(_exampleItem, _itemsContainer.transform) as GameObject;
+				item = Instantiate(_exampleItem, _itemsContainer.transform);
 			}
 
 			if (!(items [i] is SeedConfiguration) && !(items[i] is RecipeConfiguration)) {
@@ -260,11 +260,11 @@ public class BottomPanel : Panel
 		GameObject paddockItem;
 		if (animalBuilding.animals.Count < animalBuilding.animalLimit)
 		{
-			paddockItem = Instantiate(_exampleItem, _itemsContainer.transform) as GameObject;
+			paddockItem = Instantiate(_exampleItem, _itemsContainer.transform);
 		}
 		else
 		{
-			paddockItem = Instantiate(_exampleItemDisabled, _itemsContainer.transform) as GameObject;
+			paddockItem = Instantiate(_exampleItemDisabled, _itemsContainer.transform);
 			paddockItem.GetComponent<Draggable>().IsDisabled = true;
 		}
 		
@@ -299,11 +299,11 @@ public class BottomPanel : Panel
 		GameObject feedItem;
 		if (animalBuilding.GetHungryAnimals().Count > 0)
 		{
-			feedItem = Instantiate(_exampleItem) as GameObject;
+			feedItem = Instantiate(_exampleItem);
 		}
 		else
 		{
-			feedItem = Instantiate(_exampleItemDisabled) as GameObject;
+			feedItem = Instantiate(_exampleItemDisabled);
 			feedItem.GetComponent<Draggable>().IsDisabled = true;
 		}
 		
@@ -326,11 +326,11 @@ public class BottomPanel : Panel
 		GameObject cropItem;
 		if (animalBuilding.GetFatAnimals().Count > 0)
 		{
-			cropItem = Instantiate(_exampleItem) as GameObject;
+			cropItem = Instantiate(_exampleItem);
 		}
 		else
 		{
-			cropItem = Instantiate(_exampleItemDisabled) as GameObject;
+			cropItem = Instantiate(_exampleItemDisabled);
 			cropItem.GetComponent<Draggable>().IsDisabled = true;
 		}
 		

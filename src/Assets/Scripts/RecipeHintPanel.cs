@@ -71,7 +71,7 @@ public class RecipeHintPanel : MonoBehaviour
                 _itemCount.SetActive(false);
 
                 // Считываем пререквезиты для
-                GameObject component = GameObject.Instantiate(_exampleRestrictionComponent, _itemsContainer.transform) as GameObject;
+                GameObject component = GameObject.Instantiate(_exampleRestrictionComponent, _itemsContainer.transform);
                 component.SetActive(true);
                 component.transform.Find("Text").GetComponent<Text>().text = LanguageManager.Instance.GetTextValue("items_panel_level_needed") + " " + ((RecipeConfiguration)itemConfiguration).user_level;
             }
@@ -99,11 +99,11 @@ public class RecipeHintPanel : MonoBehaviour
                     GameObject component;
                     if (hasCount < ingredients[i].item_count)
                     {
-                        component = GameObject.Instantiate(_exampleRedComponent, _itemsContainer.transform) as GameObject;
+                        component = GameObject.Instantiate(_exampleRedComponent, _itemsContainer.transform);
                     }
                     else
                     {
-                        component = GameObject.Instantiate(_exampleGreenComponent, _itemsContainer.transform) as GameObject;
+                        component = GameObject.Instantiate(_exampleGreenComponent, _itemsContainer.transform);
                     }
                     component.SetActive(true);
                     component.transform.Find("Image").GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(ingredients[i].item_id).IconName);
@@ -130,7 +130,7 @@ public class RecipeHintPanel : MonoBehaviour
                 _itemCount.SetActive(false);
 
                 // Считываем пререквезиты для
-                GameObject component = GameObject.Instantiate(_exampleRestrictionComponent, _itemsContainer.transform) as GameObject;
+                GameObject component = GameObject.Instantiate(_exampleRestrictionComponent, _itemsContainer.transform);
                 component.SetActive(true);
                 component.transform.Find("Text").GetComponent<Text>().text = LanguageManager.Instance.GetTextValue("items_panel_level_needed") + " " + ((SeedConfiguration)itemConfiguration).user_level;
             }
@@ -157,7 +157,7 @@ public class RecipeHintPanel : MonoBehaviour
                     int hasCount = GameManager.instance.gameState.getItemCount(ingredients[i].item_id);
                     if (ingredients[i].item_count == 0)
                     {
-                        GameObject component = GameObject.Instantiate(_exampleFreeComponent, _itemsContainer.transform) as GameObject;
+                        GameObject component = GameObject.Instantiate(_exampleFreeComponent, _itemsContainer.transform);
                         component.SetActive(true);
                     }
                     else
@@ -165,11 +165,11 @@ public class RecipeHintPanel : MonoBehaviour
                         GameObject component;
                         if (hasCount < ingredients[i].item_count)
                         {
-                            component = GameObject.Instantiate(_exampleRedComponent, _itemsContainer.transform) as GameObject;
+                            component = GameObject.Instantiate(_exampleRedComponent, _itemsContainer.transform);
                         }
                         else
                         {
-                            component = GameObject.Instantiate(_exampleGreenComponent, _itemsContainer.transform) as GameObject;
+                            component = GameObject.Instantiate(_exampleGreenComponent, _itemsContainer.transform);
                         }
                         component.SetActive(true);
                         component.transform.Find("ItemCounter/Have").gameObject.SetActive(false);
@@ -201,7 +201,7 @@ public class RecipeHintPanel : MonoBehaviour
                 _itemCount.SetActive(false);
 
                 // Считываем пререквезиты для
-                GameObject component = GameObject.Instantiate(_exampleRestrictionComponent, _itemsContainer.transform) as GameObject;
+                GameObject component = GameObject.Instantiate(_exampleRestrictionComponent, _itemsContainer.transform);
                 component.SetActive(true);
                 component.transform.Find("Text").GetComponent<Text>().text = LanguageManager.Instance.GetTextValue("items_panel_max_animals");
             }
@@ -228,11 +228,11 @@ public class RecipeHintPanel : MonoBehaviour
                     GameObject component;
                     if (hasCount < ingredients[i].item_count)
                     {
-                        component = GameObject.Instantiate(_exampleRedComponent, _itemsContainer.transform) as GameObject;
+                        component = GameObject.Instantiate(_exampleRedComponent, _itemsContainer.transform);
                     }
                     else
                     {
-                        component = GameObject.Instantiate(_exampleGreenComponent, _itemsContainer.transform) as GameObject;
+                        component = GameObject.Instantiate(_exampleGreenComponent, _itemsContainer.transform);
                     }
                     component.SetActive(true);
                     component.transform.Find("Image").GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(ingredients[i].item_id).IconName);
@@ -268,7 +268,7 @@ public class RecipeHintPanel : MonoBehaviour
             _itemCount.transform.Find("Count").GetComponent<Text>().text = LanguageManager.Instance.GetTextValue("items_panel_at_warehouse") + " ";
             _itemCount.GetComponent<Text>().text = GameManager.instance.gameState.getItemCount(((ItemConfiguration)itemConfiguration).id).ToString();
 
-            GameObject component = GameObject.Instantiate(_exampleRestrictionComponent, _itemsContainer.transform) as GameObject;
+            GameObject component = GameObject.Instantiate(_exampleRestrictionComponent, _itemsContainer.transform);
             component.SetActive(true);
             if (ab.GetHungryAnimals().Count > 0)
             {
@@ -289,7 +289,7 @@ public class RecipeHintPanel : MonoBehaviour
             _itemCount.transform.Find("Count").GetComponent<Text>().text = LanguageManager.Instance.GetTextValue("items_panel_at_warehouse") + " ";
             _itemCount.GetComponent<Text>().text = GameManager.instance.gameState.getItemCount(((ItemConfiguration)itemConfiguration).id).ToString();
 
-            GameObject component = GameObject.Instantiate(_exampleRestrictionComponent, _itemsContainer.transform) as GameObject;
+            GameObject component = GameObject.Instantiate(_exampleRestrictionComponent, _itemsContainer.transform);
             component.SetActive(true);
             component.transform.Find("Text").GetComponent<Text>().text = LanguageManager.Instance.GetTextValue("items_panel_drag_to_trash");
         }
@@ -314,7 +314,7 @@ public class RecipeHintPanel : MonoBehaviour
             {
                 if (mineReward[i].item_id == 3) continue;
 
-                GameObject component = GameObject.Instantiate(_exampleMineItem, _mineItemsContainer.transform) as GameObject;
+                GameObject component = GameObject.Instantiate(_exampleMineItem, _mineItemsContainer.transform);
                 component.SetActive(true);
                 component.GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(mineReward[i].item_id).IconName);
                 component.name = ((ItemConfiguration)itemConfiguration).IconName;

@@ -52,7 +52,7 @@ public class AnimalBuilding : Building {
         AnimalConfiguration animalConfiguration = GameConfiguration.GetAnimal(AnimalConfiguration.buildingAnimal[buildingConfiguration.sub_type]);
 
         string animalImage = animalConfiguration.image;
-        GameObject animal = (GameObject)Instantiate(GameManager.instance.animals[animalImage]);
+        GameObject animal = Instantiate(GameManager.instance.animals[animalImage]);
         animal.transform.parent = animalContainer.transform;
 
         animal.transform.localPosition = positions[animals.Count];

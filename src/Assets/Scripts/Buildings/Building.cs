@@ -347,7 +347,7 @@ public class Building : MonoBehaviour
 
     public void setIsoPosition(Vector2 isoPosition)
     {
-        if ((int)userBuilding.coords_x != (int)isoPosition.x || (int)userBuilding.coords_y != (int)isoPosition.y)
+        if (userBuilding.coords_x != (int)isoPosition.x || userBuilding.coords_y != (int)isoPosition.y)
         {
             movedFromMouseDown = true;
         }
@@ -410,9 +410,9 @@ public class Building : MonoBehaviour
         }
         else
         {
-            for (int x = (int)userBuilding.coords_x; x < userBuilding.coords_x + sizeX; x++)
+            for (int x = userBuilding.coords_x; x < userBuilding.coords_x + sizeX; x++)
             {
-                for (int y = (int)userBuilding.coords_y; y < userBuilding.coords_y + sizeY; y++)
+                for (int y = userBuilding.coords_y; y < userBuilding.coords_y + sizeY; y++)
                 {
                     if (!GameManager.instance.location.cellIsFree(x, y, cellType))
                     {
@@ -476,7 +476,7 @@ public class Building : MonoBehaviour
         {
             for (int y = 0; y < sizeY; y++)
             {
-                GameObject cell = (GameObject)Instantiate(cellPrefab);
+                GameObject cell = Instantiate(cellPrefab);
                 cell.transform.parent = grid.transform; 
                 cell.GetComponent<SpriteRenderer>().sortingLayerName = "MovingBuilding";
                 cellList.Add(cell);

@@ -27,7 +27,7 @@ public class LotteryBuilding : Building
             if (_currentState != STATE_SHINING)
             {
                 var obj = transform.Find("ScaleObject/Building") ?? transform.Find("Building");
-                ((SkeletonAnimation)obj.gameObject.GetComponent<SkeletonAnimation>()).state.SetAnimation(0, "ready", true);
+                obj.gameObject.GetComponent<SkeletonAnimation>().state.SetAnimation(0, "ready", true);
                 _currentState = STATE_SHINING;
             }
         }
@@ -36,7 +36,7 @@ public class LotteryBuilding : Building
             if (_currentState != STATE_IDLE)
             {
                 var t1 = transform.Find("ScaleObject/Building") ?? transform.Find("Building");
-                SkeletonAnimation t = (SkeletonAnimation)t1.gameObject.GetComponent<SkeletonAnimation>();
+                SkeletonAnimation t = t1.gameObject.GetComponent<SkeletonAnimation>();
                 t.state.SetAnimation(0, "idle", true);
                 _currentState = STATE_IDLE;
             }

@@ -203,13 +203,11 @@ public class ShopWindow : Window {
 
                 if (hasMoneyForBuilding || inStorageCount > 0) {
                     buildingPanel =
-                        Instantiate(this._exampleItemYes, this._itemsContainer.transform) as
-                        GameObject;
+                        Instantiate(this._exampleItemYes, this._itemsContainer.transform);
                 }
                 else {
                     buildingPanel =
-                        Instantiate(this._exampleItemNo, this._itemsContainer.transform) as
-                        GameObject;
+                        Instantiate(this._exampleItemNo, this._itemsContainer.transform);
                 }
 
                 buildingPanel.name = building.image;
@@ -300,7 +298,7 @@ public class ShopWindow : Window {
                 });
             }
             else {
-                GameObject buildingPanel = Instantiate(this._exampleItemLevelLocked, this._itemsContainer.transform) as GameObject;
+                GameObject buildingPanel = Instantiate(this._exampleItemLevelLocked, this._itemsContainer.transform);
                 buildingPanel.name = building.image;
                 buildingPanel.SetActive(true);
 

@@ -31,7 +31,7 @@ public class EventFinishWindow : Window
         Helpers.RemoveAllInactiveChildren(_itemsContainer);
         foreach (ItemWithCount item in _items)
         {
-            GameObject newItem = Instantiate(_itemExample, _itemsContainer.transform) as GameObject;
+            GameObject newItem = Instantiate(_itemExample, _itemsContainer.transform);
             newItem.SetActive(true);
             newItem.transform.Find("Icon").GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(item.item_id).IconName);
             newItem.transform.Find("Count").GetComponent<Text>().text = item.item_count.ToString();

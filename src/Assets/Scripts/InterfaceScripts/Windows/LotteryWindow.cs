@@ -135,7 +135,7 @@ public class LotteryWindow : Window
 
         chest.transform.Find("SkeletonGraphic (Lottery_chest)").GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, "chest_open", false);
 
-        GameObject reward = (GameObject)GameObject.Instantiate(Resources.Load("AnimNewIcon") as GameObject);
+        GameObject reward = GameObject.Instantiate(Resources.Load("AnimNewIcon") as GameObject);
 
         if (openedByUser)
         {

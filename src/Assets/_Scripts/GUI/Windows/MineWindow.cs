@@ -63,7 +63,7 @@ public class MineWindow : Window
 	{
 		GameManager.instance.GUI.ShowBottomPanel(
 			_mineBuilding as Building,
-			_mineTools as List<ItemConfiguration>,
+			_mineTools,
 			(object itemConfiguration) => { TryToUseItem(itemConfiguration as ItemConfiguration); }
 		);
 	}
@@ -106,7 +106,7 @@ public class MineWindow : Window
 					GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(11)[0]].GetComponent<MineBuilding>().UpdateState();
 					GameManager.instance.GUI.Panels["BottomItemsPanel"].GetComponent<BottomPanel>().Init(
 						_mineBuilding as Building,
-						_mineTools as List<ItemConfiguration>,
+						_mineTools,
 						(object itemConfiguration1) => { TryToUseItem(itemConfiguration1 as ItemConfiguration); }
 					);
 					GameManager.instance.GUI.HideAllPanels();
