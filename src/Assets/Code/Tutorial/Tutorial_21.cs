@@ -25,12 +25,12 @@ public class Tutorial_21 : TutorialBase
 			return false;
 		
 		GameManager.instance.GUI.normalMode.superHeroIndicator.SetState(4);
-		int farmId = 1, tutorialId = 2, botDelay = -1;
+		int stepId = 1, leftHeroId = 2, rightHeroId = -1;
 		List<KeyValuePair<int, string>> list = new List<KeyValuePair<int, string>>();
 		list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("superHeroFigure_dialogue1")));
 		list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("superHeroFigure_dialogue2")));
 		list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("superHeroFigure_dialogue3")));
-		ShowDialog(farmId, tutorialId, botDelay, list);
+		ShowDialog(stepId, leftHeroId, rightHeroId, list);
 		
 		if (!DialogIsClosed())
 			return false;

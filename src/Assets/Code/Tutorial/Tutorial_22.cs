@@ -21,7 +21,7 @@ public class Tutorial_22 : TutorialBase
 		if (GameManager.instance.GUI.AnyWindowIsVisibleExcept(Wnd.TeaserDungeon))
 			return false;
 		
-		int tutorialId = 1;
+		int stepId = 1;
 		List<KeyValuePair<KeyValuePair<int, int>, string>> list = new List<KeyValuePair<KeyValuePair<int, int>, string>>();
 		list.Add(new KeyValuePair<KeyValuePair<int, int>, string>(new KeyValuePair<int, int>(1, 1), LanguageManager.Instance.GetTextValue("tutorial32_dialogue1_1")));
 		list.Add(new KeyValuePair<KeyValuePair<int, int>, string>(new KeyValuePair<int, int>(2, -1), LanguageManager.Instance.GetTextValue("tutorial32_dialogue1_2")));
@@ -33,7 +33,7 @@ public class Tutorial_22 : TutorialBase
 		list.Add(new KeyValuePair<KeyValuePair<int, int>, string>(new KeyValuePair<int, int>(1, -1), LanguageManager.Instance.GetTextValue("tutorial32_dialogue4_1")));
 		list.Add(new KeyValuePair<KeyValuePair<int, int>, string>(new KeyValuePair<int, int>(2, 1), LanguageManager.Instance.GetTextValue("tutorial32_dialogue4_2")));
 		list.Add(new KeyValuePair<KeyValuePair<int, int>, string>(new KeyValuePair<int, int>(2, 1), LanguageManager.Instance.GetTextValue("tutorial32_dialogue4_3")));
-		ShowDialogExtended(tutorialId, list);
+		ShowDialogExtended(stepId, list);
 		
 		if (!DialogIsClosed())
 			return false;

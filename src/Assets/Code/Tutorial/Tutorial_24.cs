@@ -24,13 +24,13 @@ public class Tutorial_24 : TutorialBase
 		if (GameManager.instance.GUI.AnyWindowIsVisibleExcept(Wnd.FriendPanel) && GameManager.instance.GUI.AnyWindowIsVisibleExcept(Wnd.DockWindow))
 			return false;
 					
-		int tutorialId = 1, farmId = -100, botDelay = -1;
+		int stepId = 1, leftHeroId = -100, rightHeroId = -1;
 		List<KeyValuePair<int, string>> list = new List<KeyValuePair<int, string>>();
 		list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial28_dialogue1_1")));
 		list.Add(new KeyValuePair<int, string>(2, LanguageManager.Instance.GetTextValue("tutorial28_dialogue1_2")));
 		list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial28_dialogue1_3")));
 		list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial28_dialogue1_4")));
-		ShowDialog(tutorialId, farmId, botDelay, list);
+		ShowDialog(stepId, leftHeroId, rightHeroId, list);
 			
 		if (!DialogIsClosed())
 			return false;
@@ -64,12 +64,12 @@ public class Tutorial_24 : TutorialBase
 			}
 			else
 			{
-				int botDelay2 = -100;
+				int neighbourHeroId = -100;
 				list = new List<KeyValuePair<int, string>>();
 				list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial28_dialogue2_1"))); 
 				list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial28_dialogue2_2")));
 				list.Add(new KeyValuePair<int, string>(2, LanguageManager.Instance.GetTextValue("tutorial28_dialogue2_3")));
-				ShowDialog(2, botDelay2, -1, list);
+				ShowDialog(2, neighbourHeroId, -1, list);
 				
 				if (!DialogIsClosed())
 					return false;
@@ -105,10 +105,10 @@ public class Tutorial_24 : TutorialBase
 			EnableManualMapScrool();
 			EnableManualZoom();
 				
-			int botDelay2 = -100;
+			int neighbourHeroId = -100;
 				list = new List<KeyValuePair<int, string>>();
 				list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial28_dialogue3_1")));
-			ShowDialog(3, botDelay2, -1, list);
+			ShowDialog(3, neighbourHeroId, -1, list);
 				
 			if (!DialogIsClosed())
 				return false;

@@ -48,10 +48,10 @@ public class Tutorial_25 : TutorialBase
 		RemoveArrow();
 		GameManager.instance.GUI.HideTutorialPopup();
 			
-		int tutorialId = 1, farmId = -100, botDelay = -1;
+		int stepId = 1, leftHeroId = -100, rightHeroId = -1;
 		List<KeyValuePair<int, string>> list = new List<KeyValuePair<int, string>>();
 		list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial29_dialogue1_1")));
-		ShowDialog(tutorialId, farmId, botDelay, list); 
+		ShowDialog(stepId, leftHeroId, rightHeroId, list); 
 			
 		if (!DialogIsClosed())
 			return false;

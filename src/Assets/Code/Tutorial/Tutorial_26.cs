@@ -34,12 +34,12 @@ public class Tutorial_26 : TutorialBase
 			return false;
 		
 		
-		int tutorialId = 1, farmId = 1, botDelay = -1;
+		int stepId = 1, leftHeroId = 1, rightHeroId = -1;
 		List<KeyValuePair<int, string>> list = new List<KeyValuePair<int, string>>();
 		list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial36_dialogue1_1")));
 		list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial36_dialogue1_2")));
 		list.Add(new KeyValuePair<int, string>(2, LanguageManager.Instance.GetTextValue("tutorial36_dialogue1_3")));
-		ShowDialog(tutorialId, farmId, botDelay, list); 
+		ShowDialog(stepId, leftHeroId, rightHeroId, list); 
 			
 		if (!DialogIsClosed())
 			return false;

@@ -24,11 +24,11 @@ public class Tutorial_28 : TutorialBase
 		if (GameManager.instance.GUI.AnyWindowIsVisible())
 			return false;
 		
-		int tutorialId = 1, farmId = 1, botDelay = -1;
+		int stepId = 1, leftHeroId = 1, rightHeroId = -1;
 		List<KeyValuePair<int, string>> list = new List<KeyValuePair<int, string>>();
 		list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial34_dialogue1_1")));
 		list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial34_dialogue1_2")));
-		ShowDialog(tutorialId, farmId, botDelay, list); 
+		ShowDialog(stepId, leftHeroId, rightHeroId, list); 
 			
 		if (!DialogIsClosed())
 			return false;
@@ -42,13 +42,13 @@ public class Tutorial_28 : TutorialBase
 		
 		if (GameManager.instance.atDungeon)
 		{
-			int tutorialId2 = 2, farmId2 = 1, botDelay2 = -1;
+			int dungeonStepId = 2, dungeonLeftHeroId = 1, dungeonRightHeroId = -1;
 			list = new List<KeyValuePair<int, string>>();
 			list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial34_dialogue2_1")));
 			list.Add(new KeyValuePair<int, string>(2, LanguageManager.Instance.GetTextValue("tutorial34_dialogue2_2")));
 			list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial34_dialogue2_3")));
 			list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial34_dialogue2_4")));
-			ShowDialog(tutorialId2, farmId2, botDelay2, list); 
+			ShowDialog(dungeonStepId, dungeonLeftHeroId, dungeonRightHeroId, list); 
 				
 			if (!DialogIsClosed())
 				return false;

@@ -31,13 +31,13 @@ public class Tutorial_29 : TutorialBase
 		DisableManualMapScrool();
 		DisableManualZoom();
 		
-		int farmId = 1, tutorialId = 1, botDelay = -1;
+		int stepId = 1, leftHeroId = 1, rightHeroId = -1;
 		List<KeyValuePair<int, string>> list = new List<KeyValuePair<int, string>>();
 		list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial35_dialogue1_1")));
 		list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial35_dialogue1_2")));
-		list.Add(new KeyValuePair<int, string>(farmId, LanguageManager.Instance.GetTextValue("tutorial35_dialogue1_3")));
+		list.Add(new KeyValuePair<int, string>(stepId, LanguageManager.Instance.GetTextValue("tutorial35_dialogue1_3")));
 		
-		ShowDialog(farmId, tutorialId, botDelay, list);
+		ShowDialog(stepId, leftHeroId, rightHeroId, list);
 			
 		if (!DialogIsClosed())
 			return false;

@@ -17,13 +17,13 @@ public class Tutorial_07 : TutorialBase
 
         GameManager.instance.TutorialEngine.HasWorkingTutorials = true;
 
-        int speaker = 1;
-        int face = 1;
-        int pointer = -1;
+        int stepId = 1;
+        int leftHeroId = 1;
+        int rightHeroId = -1;
         List<KeyValuePair<int, string>> lines = new List<KeyValuePair<int, string>>();
         lines.Add(new KeyValuePair<int, string>(2, LanguageManager.Instance.GetTextValue("tutorial8_dialogue1_1")));
         lines.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial8_dialogue1_2")));
-        ShowDialog(speaker, face, pointer, lines);
+        ShowDialog(stepId, leftHeroId, rightHeroId, lines);
 
         if (!DialogIsClosed())
         {
@@ -41,15 +41,15 @@ public class Tutorial_07 : TutorialBase
             return false;
         }
 
-        speaker = 3;
-        face = 1;
-        pointer = -1;
+        stepId = 3;
+        leftHeroId = 1;
+        rightHeroId = -1;
         lines = new List<KeyValuePair<int, string>>();
         lines.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial8_dialogue2_1")));
         lines.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial8_dialogue2_2")));
         lines.Add(new KeyValuePair<int, string>(2, LanguageManager.Instance.GetTextValue("tutorial8_dialogue2_3")));
         lines.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial8_dialogue2_4")));
-        ShowDialog(speaker, face, pointer, lines);
+        ShowDialog(stepId, leftHeroId, rightHeroId, lines);
 
         if (!DialogIsClosed())
         {

@@ -22,12 +22,12 @@ public class Tutorial_09 : TutorialBase
             DisableManualMapScrool();
             DisableManualZoom();
 
-            int speaker = 1;
-            int face = 1;
-            int pointer = 0;
+            int stepId = 1;
+            int leftHeroId = 1;
+            int rightHeroId = 0;
             var lines = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, string>>();
             lines.Add(new System.Collections.Generic.KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial10_dialogue1_1")));
-            ShowDialog(speaker, face, pointer, lines);
+            ShowDialog(stepId, leftHeroId, rightHeroId, lines);
 
             if (!DialogIsClosed())
             {

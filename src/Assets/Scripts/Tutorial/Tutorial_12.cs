@@ -18,12 +18,12 @@ public class Tutorial_12 : TutorialBase
         DisableManualMapScrool();
         DisableManualZoom();
 
-        int speaker = 1;
-        int face = 0;
-        int pointer = -1;
+        int stepId = 1;
+        int leftHeroId = 0;
+        int rightHeroId = -1;
         var lines = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, string>>();
         lines.Add(new System.Collections.Generic.KeyValuePair<int, string>(2, LanguageManager.Instance.GetTextValue("tutorial13_dialogue1_1")));
-        ShowDialog(speaker, face, pointer, lines);
+        ShowDialog(stepId, leftHeroId, rightHeroId, lines);
 
         if (!DialogIsClosed())
         {

@@ -16,12 +16,12 @@ public class Tutorial_14 : TutorialBase
 
         GameManager.instance.TutorialEngine.HasWorkingTutorials = true;
 
-        int speaker = 1;
-        int face = 0;
-        int pointer = -1;
+        int stepId = 1;
+        int leftHeroId = 0;
+        int rightHeroId = -1;
         var lines = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, string>>();
         lines.Add(new System.Collections.Generic.KeyValuePair<int, string>(2, LanguageManager.Instance.GetTextValue("tutorial16_dialogue1_1")));
-        ShowDialog(speaker, face, pointer, lines);
+        ShowDialog(stepId, leftHeroId, rightHeroId, lines);
 
         if (!DialogIsClosed())
         {
@@ -47,12 +47,12 @@ public class Tutorial_14 : TutorialBase
         GameManager.instance.GUI.HideAllPanels();
         GameManager.instance.GUI.HideTutorialPopup();
 
-        speaker = 2;
-        face = 1;
-        pointer = 0;
+        stepId = 2;
+        leftHeroId = 1;
+        rightHeroId = 0;
         lines = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, string>>();
         lines.Add(new System.Collections.Generic.KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial16_dialogue2_1")));
-        ShowDialog(speaker, face, pointer, lines);
+        ShowDialog(stepId, leftHeroId, rightHeroId, lines);
 
         if (!DialogIsClosed())
         {

@@ -28,15 +28,15 @@ public class Tutorial_16 : TutorialBase
             return false;
         }
 
-        int speaker = 1;
-        int face = 1;
-        int pointer = -1;
+        int stepId = 1;
+        int leftHeroId = 1;
+        int rightHeroId = -1;
         var lines = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, string>>();
         lines.Add(new System.Collections.Generic.KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial20_dialogue1_1")));
         lines.Add(new System.Collections.Generic.KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial20_dialogue1_2")));
         lines.Add(new System.Collections.Generic.KeyValuePair<int, string>(2, LanguageManager.Instance.GetTextValue("tutorial20_dialogue1_3")));
         lines.Add(new System.Collections.Generic.KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial20_dialogue1_4")));
-        ShowDialog(speaker, face, pointer, lines);
+        ShowDialog(stepId, leftHeroId, rightHeroId, lines);
 
         if (!DialogIsClosed())
         {

@@ -30,13 +30,13 @@ public class Tutorial_17 : TutorialBase
             return false;
         }
 
-        int speaker = 1;
-        int face = 1;
-        int pointer = -1;
+        int stepId = 1;
+        int leftHeroId = 1;
+        int rightHeroId = -1;
         var lines = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, string>>();
         lines.Add(new System.Collections.Generic.KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial21_dialogue1_1")));
         lines.Add(new System.Collections.Generic.KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial21_dialogue1_2")));
-        ShowDialog(speaker, face, pointer, lines);
+        ShowDialog(stepId, leftHeroId, rightHeroId, lines);
 
         if (!DialogIsClosed())
         {
@@ -50,13 +50,13 @@ public class Tutorial_17 : TutorialBase
             return false;
         }
 
-        speaker = 3;
-        face = 1;
-        pointer = -1;
+        stepId = 3;
+        leftHeroId = 1;
+        rightHeroId = -1;
         lines = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, string>>();
         lines.Add(new System.Collections.Generic.KeyValuePair<int, string>(2, LanguageManager.Instance.GetTextValue("tutorial21_dialogue2_1")));
         lines.Add(new System.Collections.Generic.KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial21_dialogue2_2")));
-        ShowDialog(speaker, face, pointer, lines);
+        ShowDialog(stepId, leftHeroId, rightHeroId, lines);
 
         if (!DialogIsClosed())
         {
