@@ -21,9 +21,9 @@ public class Panel : MonoBehaviour {
 
 	public bool NeedsRedraw(Building building){
 		if (building is BedBuilding && Building is BedBuilding){
-			BedBuilding building1 = building as BedBuilding;
-			BedBuilding building2 = Building as BedBuilding;
-			return (building1.HasSeed || building2.HasSeed) && !(building1.IsReady && building2.IsReady);
+			BedBuilding bed = building as BedBuilding;
+			BedBuilding shownBed = Building as BedBuilding;
+			return (bed.HasSeed || shownBed.HasSeed) && !(bed.IsReady && shownBed.IsReady);
 		}
 		return building != Building;
 	}

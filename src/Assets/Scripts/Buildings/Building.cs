@@ -547,13 +547,13 @@ public class Building : MonoBehaviour
         }
 
 
-        foreach (GameObject obj in cellList)
+        foreach (GameObject cell in cellList)
         {
-            obj.GetComponent<SpriteRenderer>().sortingLayerName = (canBePlaced) ? "MovingBuilding" : "NotAvaliableGrid";
+            cell.GetComponent<SpriteRenderer>().sortingLayerName = (canBePlaced) ? "MovingBuilding" : "NotAvaliableGrid";
         }
-        foreach (GameObject obj in arrowsList)
+        foreach (GameObject arrow in arrowsList)
         {
-            obj.GetComponent<SpriteRenderer>().sortingLayerName = (canBePlaced) ? "MovingBuilding" : "NotAvaliableGrid";
+            arrow.GetComponent<SpriteRenderer>().sortingLayerName = (canBePlaced) ? "MovingBuilding" : "NotAvaliableGrid";
         }
     }
 

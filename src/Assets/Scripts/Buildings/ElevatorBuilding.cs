@@ -14,9 +14,9 @@ public class ElevatorBuilding : Building
 
     private void Awake()
     {
-        var scaleObject = transform.Find("ScaleObject/Building") ?? transform.Find("Building");
+        var buildingObject = transform.Find("ScaleObject/Building") ?? transform.Find("Building");
 
-        _animation = scaleObject.gameObject.GetComponent<SkeletonAnimation>();
+        _animation = buildingObject.gameObject.GetComponent<SkeletonAnimation>();
     }
 
     public override void UpdateState()
@@ -61,11 +61,11 @@ public class ElevatorBuilding : Building
         }
     }
 
-    private void PlayAnimation(string animatinoName, bool loop)
+    private void PlayAnimation(string animationName, bool loop)
     {
         _animation.skeleton.SetToSetupPose();
         _animation.state.ClearTracks();
-        _animation.state.SetAnimation(0, animatinoName, loop);
+        _animation.state.SetAnimation(0, animationName, loop);
     }
 
     public void AnimateUp()

@@ -45,8 +45,8 @@ public class EventsBuilding : Building
     {
         get
         {
-            var obj = transform.Find("ScaleObject/Building") ?? transform.Find("Building");
-            return obj.gameObject.GetComponent<SkeletonAnimation>();
+            var buildingObject = transform.Find("ScaleObject/Building") ?? transform.Find("Building");
+            return buildingObject.gameObject.GetComponent<SkeletonAnimation>();
         }
     }
 }

@@ -26,8 +26,8 @@ public class LotteryBuilding : Building
         {
             if (_currentState != STATE_SHINING)
             {
-                var obj = transform.Find("ScaleObject/Building") ?? transform.Find("Building");
-                obj.gameObject.GetComponent<SkeletonAnimation>().state.SetAnimation(0, "ready", true);
+                var buildingObject = transform.Find("ScaleObject/Building") ?? transform.Find("Building");
+                buildingObject.gameObject.GetComponent<SkeletonAnimation>().state.SetAnimation(0, "ready", true);
                 _currentState = STATE_SHINING;
             }
         }
@@ -35,9 +35,9 @@ public class LotteryBuilding : Building
         {
             if (_currentState != STATE_IDLE)
             {
-                var t1 = transform.Find("ScaleObject/Building") ?? transform.Find("Building");
-                SkeletonAnimation t = t1.gameObject.GetComponent<SkeletonAnimation>();
-                t.state.SetAnimation(0, "idle", true);
+                var buildingObject = transform.Find("ScaleObject/Building") ?? transform.Find("Building");
+                SkeletonAnimation skeletonAnimation = buildingObject.gameObject.GetComponent<SkeletonAnimation>();
+                skeletonAnimation.state.SetAnimation(0, "idle", true);
                 _currentState = STATE_IDLE;
             }
         }

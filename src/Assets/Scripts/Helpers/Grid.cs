@@ -15,12 +15,12 @@ public class Grid
 
     public static Vector3 scrToIso(Vector3 point)
     {
-        var _temp = new Vector2(point.x + RHOMBUS_HEIGHT, -point.y);
-        var calcKy = _temp.y - Grid.kx * _temp.x;
-        var calcKx = _temp.y - ky * _temp.x;
+        var flippedPoint = new Vector2(point.x + RHOMBUS_HEIGHT, -point.y);
+        var calcKy = flippedPoint.y - Grid.kx * flippedPoint.x;
+        var calcKx = flippedPoint.y - ky * flippedPoint.x;
 
-        var pointArr = new Vector3(Mathf.Floor((calcKy - Grid.b0) / Grid.RHOMBUS_HEIGHT), -Mathf.Ceil((calcKx - Grid.b0) / Grid.RHOMBUS_HEIGHT), 0); // computing cell number
-        return pointArr;
+        var cell = new Vector3(Mathf.Floor((calcKy - Grid.b0) / Grid.RHOMBUS_HEIGHT), -Mathf.Ceil((calcKx - Grid.b0) / Grid.RHOMBUS_HEIGHT), 0); // computing cell number
+        return cell;
     }
 
     public static Vector3 isoToScr(Vector3 point)

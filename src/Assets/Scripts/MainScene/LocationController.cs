@@ -648,8 +648,8 @@ public class LocationController
             var collider = gameObject.GetComponent<PolygonCollider2D>();
             collider.enabled = isAvailable;
 
-            var extensionDict = gameObject.GetComponent<DepthPositioner>();
-            foreach (Renderer r in extensionDict.innerRenderers) {
+            var depthPositioner = gameObject.GetComponent<DepthPositioner>();
+            foreach (Renderer r in depthPositioner.innerRenderers) {
                 Helpers.SetAlpha(r, isAvailable ? 1f: 0.5f);
             } 
 
