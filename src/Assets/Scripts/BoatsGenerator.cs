@@ -753,9 +753,9 @@ public class BoatsGenerator
 
                 int notEnoughIngridientsCount = 0;
 
-                foreach (BuildingCostConfiguration itm in warehouseUpgradeCosts)
+                foreach (BuildingCostConfiguration upgradeCost in warehouseUpgradeCosts)
                 {
-                    notEnoughIngridientsCount += GameManager.instance.gameState.getItemCount(itm.item_id) >= itm.item_count ? 0 : 1;
+                    notEnoughIngridientsCount += GameManager.instance.gameState.getItemCount(upgradeCost.item_id) >= upgradeCost.item_count ? 0 : 1;
                 }
 
                 int randomValue = 85;

@@ -303,10 +303,10 @@ public class GameManager : MonoBehaviour, IStoreListener {
     }
 
     private static bool DeviceAutoRotationIsOn() {
-        using (var actClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
-            var actObj = actClass.GetStatic<AndroidJavaObject>("currentActivity");
-            var actRes = new AndroidJavaClass("android.provider.Settings$System");
-            var rotationOn = actRes.CallStatic<int>("getInt", actObj.Call<AndroidJavaObject>("getContentResolver"), "accelerometer_rotation");
+        using (var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer")) {
+            var activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            var systemSettings = new AndroidJavaClass("android.provider.Settings$System");
+            var rotationOn = systemSettings.CallStatic<int>("getInt", activity.Call<AndroidJavaObject>("getContentResolver"), "accelerometer_rotation");
 
             return rotationOn == 1;
         }
@@ -790,25 +790,25 @@ public class GameManager : MonoBehaviour, IStoreListener {
 
         int now = Helpers.GetCurrentTime();
 
-        DateTime dateTime = Helpers.SetDateHours(NOTIFICATION_DAY_1_HOURS, Helpers.GetServerDateTime().AddDays(NOTIFICATION_DAY_1));
-        int nowTime = Helpers.LocalTimeToUnixTime(dateTime);
-        NotificationHelper.CreateNotification(LanguageManager.Instance.GetTextValue("notification_title"), LanguageManager.Instance.GetTextValue("notification_return_day1"), nowTime);
+        DateTime returnDay1Date = Helpers.SetDateHours(NOTIFICATION_DAY_1_HOURS, Helpers.GetServerDateTime().AddDays(NOTIFICATION_DAY_1));
+        int returnDay1Time = Helpers.LocalTimeToUnixTime(returnDay1Date);
+        NotificationHelper.CreateNotification(LanguageManager.Instance.GetTextValue("notification_title"), LanguageManager.Instance.GetTextValue("notification_return_day1"), returnDay1Time);
 
-        DateTime dateTime2 = Helpers.SetDateHours(NOTIFICATION_DAY_2_HOURS, Helpers.GetServerDateTime().AddDays(NOTIFICATION_DAY_2));
-        int nowTime2 = Helpers.LocalTimeToUnixTime(dateTime2);
-        NotificationHelper.CreateNotification(LanguageManager.Instance.GetTextValue("notification_title"), LanguageManager.Instance.GetTextValue("notification_return_day2"), nowTime2);
+        DateTime returnDay2Date = Helpers.SetDateHours(NOTIFICATION_DAY_2_HOURS, Helpers.GetServerDateTime().AddDays(NOTIFICATION_DAY_2));
+        int returnDay2Time = Helpers.LocalTimeToUnixTime(returnDay2Date);
+        NotificationHelper.CreateNotification(LanguageManager.Instance.GetTextValue("notification_title"), LanguageManager.Instance.GetTextValue("notification_return_day2"), returnDay2Time);
 
-        DateTime dateTime3 = Helpers.SetDateHours(NOTIFICATION_DAY_3_HOURS, Helpers.GetServerDateTime().AddDays(NOTIFICATION_DAY_3));
-        int nowTime3 = Helpers.LocalTimeToUnixTime(dateTime3);
-        NotificationHelper.CreateNotification(LanguageManager.Instance.GetTextValue("notification_title"), LanguageManager.Instance.GetTextValue("notification_return_day3"), nowTime3);
+        DateTime returnDay3Date = Helpers.SetDateHours(NOTIFICATION_DAY_3_HOURS, Helpers.GetServerDateTime().AddDays(NOTIFICATION_DAY_3));
+        int returnDay3Time = Helpers.LocalTimeToUnixTime(returnDay3Date);
+        NotificationHelper.CreateNotification(LanguageManager.Instance.GetTextValue("notification_title"), LanguageManager.Instance.GetTextValue("notification_return_day3"), returnDay3Time);
 
-        DateTime dateTime4 = Helpers.SetDateHours(NOTIFICATION_DAY_4_HOURS, Helpers.GetServerDateTime().AddDays(NOTIFICATION_DAY_4));
-        int nowTime4 = Helpers.LocalTimeToUnixTime(dateTime4);
-        NotificationHelper.CreateNotification(LanguageManager.Instance.GetTextValue("notification_title"), LanguageManager.Instance.GetTextValue("notification_return_day4"), nowTime4);
+        DateTime returnDay4Date = Helpers.SetDateHours(NOTIFICATION_DAY_4_HOURS, Helpers.GetServerDateTime().AddDays(NOTIFICATION_DAY_4));
+        int returnDay4Time = Helpers.LocalTimeToUnixTime(returnDay4Date);
+        NotificationHelper.CreateNotification(LanguageManager.Instance.GetTextValue("notification_title"), LanguageManager.Instance.GetTextValue("notification_return_day4"), returnDay4Time);
 
-        DateTime dateTime5 = Helpers.SetDateHours(NOTIFICATION_DAY_5_HOURS, Helpers.GetServerDateTime().AddDays(NOTIFICATION_DAY_5));
-        int nowTime5 = Helpers.LocalTimeToUnixTime(dateTime5);
-        NotificationHelper.CreateNotification(LanguageManager.Instance.GetTextValue("notification_title"), LanguageManager.Instance.GetTextValue("notification_return_day5"), nowTime5);
+        DateTime returnDay5Date = Helpers.SetDateHours(NOTIFICATION_DAY_5_HOURS, Helpers.GetServerDateTime().AddDays(NOTIFICATION_DAY_5));
+        int returnDay5Time = Helpers.LocalTimeToUnixTime(returnDay5Date);
+        NotificationHelper.CreateNotification(LanguageManager.Instance.GetTextValue("notification_title"), LanguageManager.Instance.GetTextValue("notification_return_day5"), returnDay5Time);
 
         if (wasError) {
             Debug.Log("There was an error, close without saving");

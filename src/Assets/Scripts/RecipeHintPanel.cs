@@ -193,8 +193,8 @@ public class RecipeHintPanel : MonoBehaviour
 
             _itemName.GetComponent<Text>().text = GameConfiguration.GetTranslation(((AnimalConfiguration)itemConfiguration).name);
 
-            AnimalBuilding ab = (AnimalBuilding)building;
-            if (ab.animals.Count >= ab.animalLimit)
+            AnimalBuilding animalBuilding = (AnimalBuilding)building;
+            if (animalBuilding.animals.Count >= animalBuilding.animalLimit)
             {
                 _itemClock.SetActive(false);
                 _itemTime.SetActive(false);
@@ -218,7 +218,7 @@ public class RecipeHintPanel : MonoBehaviour
 
                 _itemCount.SetActive(true);
                 _itemCount.transform.Find("Count").GetComponent<Text>().text = LanguageManager.Instance.GetTextValue("items_panel_at_animal_house") + " ";
-                _itemCount.GetComponent<Text>().text = ab.animals.Count.ToString();
+                _itemCount.GetComponent<Text>().text = animalBuilding.animals.Count.ToString();
 
                 // Считываем ингредиенты для производства
                 List<AnimalCostConfiguration> ingredients = GameConfiguration.GetAnimalCost(((AnimalConfiguration)itemConfiguration).id, building.userBuilding.configuration.sub_type);
@@ -253,7 +253,7 @@ public class RecipeHintPanel : MonoBehaviour
         {
             _itemName.GetComponent<Text>().text = GameConfiguration.GetTranslation(((ItemConfiguration)itemConfiguration).name);
 
-            AnimalBuilding ab = (AnimalBuilding)building;
+            AnimalBuilding animalBuilding = (AnimalBuilding)building;
 
             _itemClock.SetActive(true);
             _itemTime.SetActive(true);
@@ -270,7 +270,7 @@ public class RecipeHintPanel : MonoBehaviour
 
             GameObject component = GameObject.Instantiate(_exampleRestrictionComponent, _itemsContainer.transform);
             component.SetActive(true);
-            if (ab.GetHungryAnimals().Count > 0)
+            if (animalBuilding.GetHungryAnimals().Count > 0)
             {
                 component.transform.Find("Text").GetComponent<Text>().text = LanguageManager.Instance.GetTextValue("items_panel_drag_to_animal");
             }
@@ -309,7 +309,7 @@ public class RecipeHintPanel : MonoBehaviour
 
             _mineItemsContainer.transform.Find("Text").gameObject.SetActive(true);
 
-            List<MineRewardConfiguration> mineReward = GameConfiguration.mineRewardConfiguration.list.Where(mineReward2 => mineReward2.cost_item_id == ((ItemConfiguration)itemConfiguration).id).ToList();
+            List<MineRewardConfiguration> mineReward = GameConfiguration.mineRewardConfiguration.list.Where(rewardConfiguration => rewardConfiguration.cost_item_id == ((ItemConfiguration)itemConfiguration).id).ToList();
             for (int i = 0; i < mineReward.Count; i++)
             {
                 if (mineReward[i].item_id == 3) continue;

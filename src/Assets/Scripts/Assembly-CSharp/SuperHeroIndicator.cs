@@ -254,10 +254,10 @@ public class SuperHeroIndicator : MonoBehaviour
     int SuperOrderHeroCondition()
     {
         var orderInfo = GameManager.instance.gameState.GetSuperOrder();
-        var somConfig = GameConfiguration.specialOrderConfiguration.dict[orderInfo.start_order_id];
-        var heroReputation = GameManager.instance.gameState.getItemCount(HeroConfiguration.HeroIdToHeroReputation(somConfig.restriction_hero_id), false);
+        var specialOrderConfig = GameConfiguration.specialOrderConfiguration.dict[orderInfo.start_order_id];
+        var heroReputation = GameManager.instance.gameState.getItemCount(HeroConfiguration.HeroIdToHeroReputation(specialOrderConfig.restriction_hero_id), false);
         var heroLevel = Mathf.FloorToInt(heroReputation / 100f) + 1;
-        return heroLevel < somConfig.restriction_hero_level ? 0 : 1;
+        return heroLevel < specialOrderConfig.restriction_hero_level ? 0 : 1;
     }
 
     public void Click()

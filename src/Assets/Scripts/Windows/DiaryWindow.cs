@@ -191,7 +191,7 @@ public class DiaryWindow : Window {
 		    heroReward.hero_id == heroId && heroReward.is_taken == 1 && heroReward.hero_reward_type == 1);
 
 		int letterIconIndex = 0;
-		int sameRotationCount = 0;
+		int previousAngle = 0;
 		if (takenRewardCountForHero > 0) {
 			for (var i = 0; i < takenRewardCountForHero; i++)
 			{
@@ -204,13 +204,13 @@ public class DiaryWindow : Window {
 			    takenPresent.SetActive(true);
 			    int offsetAngle = UnityEngine.Random.Range(-2, 3);
 		        int offsetIconIndex = UnityEngine.Random.Range(0, LetterPagesSprites.Count);
-			    while (offsetAngle == sameRotationCount)
+			    while (offsetAngle == previousAngle)
 			        offsetAngle = UnityEngine.Random.Range(-2, 3);
 			    while(offsetIconIndex == letterIconIndex)
 			        offsetIconIndex = UnityEngine.Random.Range(0, LetterPagesSprites.Count);	
 			    takenPresent.transform.rotation = Quaternion.Euler(0, 0, offsetAngle);
 			    takenPresent.GetComponent<Image>().sprite = LetterPagesSprites[offsetIconIndex];
-			    sameRotationCount = offsetAngle;
+			    previousAngle = offsetAngle;
 			    letterIconIndex = offsetIconIndex;
 				takenPresent.transform.Find("Text").GetComponent<Text>().text = GameConfiguration.GetTranslation(letters[0].text);
 			}

@@ -198,14 +198,14 @@ public class FinalizeWindow : Window {
 		_finalizeHeader.SetActive (true);
 		_timer.SetActive (false);
 
-		int maxCount1 = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType (6) [0].building_id).specific_1;
-		int maxCount2 = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType (6) [0].building_id + 1).specific_1;
+		int currentMaxCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType (6) [0].building_id).specific_1;
+		int nextMaxCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType (6) [0].building_id + 1).specific_1;
 		int currentItemsCount = GameManager.instance.gameState.GetWarehouseItemsCount();
 		_warehouseProgress.transform.Find ("StorageProgress/Mask").GetComponent<RectTransform> ()
-			.SetInsetAndSizeFromParentEdge (RectTransform.Edge.Left, 0, _warehouseProgress.transform.Find ("StorageProgress").transform.GetComponent<RectTransform> ().rect.width * ((float)currentItemsCount / maxCount1));
-		_warehouseProgress.transform.Find ("StorageProgress/Label").GetComponent<Text> ().text = currentItemsCount + "/" + maxCount1;
+			.SetInsetAndSizeFromParentEdge (RectTransform.Edge.Left, 0, _warehouseProgress.transform.Find ("StorageProgress").transform.GetComponent<RectTransform> ().rect.width * ((float)currentItemsCount / currentMaxCount));
+		_warehouseProgress.transform.Find ("StorageProgress/Label").GetComponent<Text> ().text = currentItemsCount + "/" + currentMaxCount;
 
-		_warehouseLabel.transform.Find ("Text").GetComponent<Text> ().text = string.Format (LanguageManager.Instance.GetTextValue ("finalize_window_kg_to_kg"), maxCount1, maxCount2);
+		_warehouseLabel.transform.Find ("Text").GetComponent<Text> ().text = string.Format (LanguageManager.Instance.GetTextValue ("finalize_window_kg_to_kg"), currentMaxCount, nextMaxCount);
 
 		int upgradeLevel = building.configuration.level;
 		if (AdsHelpers.HasVideoToPlay () && upgradeLevel == AD_UPGRADE_LEVEL) {
@@ -228,9 +228,9 @@ public class FinalizeWindow : Window {
 			Helpers.RemoveAllInactiveChildren (_itemsContainer);
 			List<BuildingCostConfiguration> conf = Helpers.GetAllItemsWithFieldValueFromList<BuildingCostConfiguration> (GameConfiguration.buildingsCost.list, "building_id", building.configuration.id + 1);
 			_callbackCost = conf;
-			foreach (BuildingCostConfiguration parkingCost in conf) {
+			foreach (BuildingCostConfiguration upgradeCost in conf) {
 				GameObject icon;
-				if (GameManager.instance.gameState.getItemCount (parkingCost.item_id) >= parkingCost.item_count) {
+				if (GameManager.instance.gameState.getItemCount (upgradeCost.item_id) >= upgradeCost.item_count) {
 					//Есть
 					icon = Instantiate (_exampleItemYes, _itemsContainer.transform);
 				} else {
@@ -238,13 +238,13 @@ public class FinalizeWindow : Window {
 					icon = Instantiate (_exampleItemNo, _itemsContainer.transform);
 				}
 				icon.SetActive (true);
-				icon.transform.Find ("Image").GetComponent<Image> ().sprite = GameManager.instance.GetImage (GameConfiguration.GetItem (parkingCost.item_id).IconName);
-				icon.transform.Find ("ItemCounter/Need").GetComponent<Text> ().text = parkingCost.item_count.ToString();
-				icon.transform.Find ("ItemCounter/Have").GetComponent<Text> ().text = GameManager.instance.gameState.getItemCount (parkingCost.item_id).ToString();
-				icon.GetComponent<ItemWithHint> ().Init (GameConfiguration.GetItem (parkingCost.item_id), icon.GetComponent<RectTransform> ());;
+				icon.transform.Find ("Image").GetComponent<Image> ().sprite = GameManager.instance.GetImage (GameConfiguration.GetItem (upgradeCost.item_id).IconName);
+				icon.transform.Find ("ItemCounter/Need").GetComponent<Text> ().text = upgradeCost.item_count.ToString();
+				icon.transform.Find ("ItemCounter/Have").GetComponent<Text> ().text = GameManager.instance.gameState.getItemCount (upgradeCost.item_id).ToString();
+				icon.GetComponent<ItemWithHint> ().Init (GameConfiguration.GetItem (upgradeCost.item_id), icon.GetComponent<RectTransform> ());;
 			}
 
-			_buttonLabel.text = string.Format(LanguageManager.Instance.GetTextValue ("finalize_window_extend_by"), maxCount2 - maxCount1); 
+			_buttonLabel.text = string.Format(LanguageManager.Instance.GetTextValue ("finalize_window_extend_by"), nextMaxCount - currentMaxCount); 
 		}
 
 	}

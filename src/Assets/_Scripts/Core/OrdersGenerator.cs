@@ -22,9 +22,9 @@ using UnityEngine.SceneManagement;
 		    int userLevel = GameManager.instance.gameState.getUserLevel ();
             
             for (
-                int c = OrdersGenerator.GetMaxOrdersCount() - GameManager.instance.gameState.ordersHolder.list.Count(order => order.pattern != 2); 
-                c > 0; 
-                c--
+                int missingOrders = OrdersGenerator.GetMaxOrdersCount() - GameManager.instance.gameState.ordersHolder.list.Count(order => order.pattern != 2); 
+                missingOrders > 0; 
+                missingOrders--
             ) 
             {
                 OrdersGenerator.GenerateAndInsertOrder();
@@ -470,15 +470,15 @@ using UnityEngine.SceneManagement;
                     continue;
                 }
 
-                var heroId = order.result.Where(item => ItemConfiguration.IsHeroReputation(item.item_id)).ToList()[0].item_id;
+                var reputationItemId = order.result.Where(item => ItemConfiguration.IsHeroReputation(item.item_id)).ToList()[0].item_id;
 
-                if (!result.ContainsKey(heroId))
+                if (!result.ContainsKey(reputationItemId))
                 {
-                    result.Add(heroId, 1);
+                    result.Add(reputationItemId, 1);
                 }
                 else
                 {
-                    result[heroId]++;
+                    result[reputationItemId]++;
                 }
             }
 
@@ -515,13 +515,13 @@ using UnityEngine.SceneManagement;
 				
 				int beds = LevelConfiguration.getCurrentLevelConfiguration().max_beds;
 				
-				int k1 = Mathf.Max(1, 
+				int itemCount = Mathf.Max(1, 
 					Mathf.Min(Mathf.RoundToInt(0.8f*beds), 
 						Mathf.FloorToInt(getXPK() / sumOfItems.Key)));
 				
 				for (int k = 0; k < resultOrder.cost.Count; k++)
 				{
-					resultOrder.cost[k].item_count = k1;
+					resultOrder.cost[k].item_count = itemCount;
 				}
 			}
 			
@@ -546,18 +546,18 @@ using UnityEngine.SceneManagement;
 				resultOrder.result.Add (result);
 			}
 			
-			int haveHeroReputationAwardOrderIndex = -1;
+			int heroReputationItemId = -1;
 
 			for (int k = 0; k < resultOrder.result.Count; k++) 
 			{
                 if (ItemConfiguration.IsHeroReputation(resultOrder.result[k].item_id))
                 {
-					haveHeroReputationAwardOrderIndex = resultOrder.result[k].item_id;
+					heroReputationItemId = resultOrder.result[k].item_id;
 					break;
 				}
 			}
 
-            if (haveHeroReputationAwardOrderIndex == -1)
+            if (heroReputationItemId == -1)
             {
                 var heroReputationResult = new UserOrderResult
                 {
@@ -696,12 +696,12 @@ using UnityEngine.SceneManagement;
 				}
 				
 
-				UserOrderCost order = new UserOrderCost {
+				UserOrderCost cost = new UserOrderCost {
 					item_id = selected.itemConfiguration.id,
 					item_count = 1
 				};
 				
-				result.Add (order);
+				result.Add (cost);
 
                 selected.currentGeneratedCount++;
 			}

@@ -227,8 +227,8 @@ public class EventWindow : Window
                 _speedUpAdButton.SetActive(true);
                 LayoutRebuilder.ForceRebuildLayoutImmediate(_speedUpAdButton.transform.parent as RectTransform);
 
-                int speedUpSeconds = Mathf.FloorToInt(System.Convert.ToInt32(GameConfiguration.GetCustomVariable("time_ad_reward")) / 60f);
-                _speedUpAdButton.transform.Find("Timer/Text").GetComponent<Text>().text = "-" + speedUpSeconds + "m";
+                int speedUpMinutes = Mathf.FloorToInt(System.Convert.ToInt32(GameConfiguration.GetCustomVariable("time_ad_reward")) / 60f);
+                _speedUpAdButton.transform.Find("Timer/Text").GetComponent<Text>().text = "-" + speedUpMinutes + "m";
 
                 UserUfo ufoToSpeedUp = _currentUfo;
                 _speedUpAdButton.GetComponent<Button>().onClick.RemoveAllListeners();
@@ -618,9 +618,9 @@ public class EventWindow : Window
 
         _loadPanelParent = box;
 
-        Vector3[] v = new Vector3[4];
-        box.transform.GetComponent<RectTransform>().GetLocalCorners(v);
-        Vector3 posInBox = new Vector3((v[1].x + v[2].x) / 2 , v[1].y, v[0].z);
+        Vector3[] corners = new Vector3[4];
+        box.transform.GetComponent<RectTransform>().GetLocalCorners(corners);
+        Vector3 posInBox = new Vector3((corners[1].x + corners[2].x) / 2 , corners[1].y, corners[0].z);
         Vector2 finalPos = Helpers.ConvertLocalGUIPointInObjectToOtherObject(box.transform.parent, posInBox + box.transform.localPosition, gameObject);
         _loadPanel.transform.localPosition = finalPos;
 
@@ -685,15 +685,15 @@ public class EventWindow : Window
 
     public void SendUfo(bool withoutPrompt = false)
     {
-        bool isUfoEmpty = false;
+        bool anyBoxLoaded = false;
 
         for (int i = 0; i < 3; i++)
         {
             if (_currentUfo.cost.Where(cost => cost.index == i).Any(cost => cost.item_count_loaded == cost.item_count && cost.index == i))
-                isUfoEmpty = true;
+                anyBoxLoaded = true;
         }
 
-        if (!isUfoEmpty && !withoutPrompt)
+        if (!anyBoxLoaded && !withoutPrompt)
         {
             GameManager.instance.GUI.showWindow("ExitWindow", new List<string>() { LanguageManager.Instance.GetTextValue("event_alert_text"), LanguageManager.Instance.GetTextValue("event_alert_button_ok"), LanguageManager.Instance.GetTextValue("event_alert_button_cancel") }, SendEventJob);
         }

@@ -7,7 +7,7 @@ using FyberPlugin;
 
 public class LogHandler : MonoBehaviour
 {
-	private static Action aux;
+	private static Action quitAction;
 
 	[HideInInspector] public string errorMessage;
 	[HideInInspector] public string logString;
@@ -78,9 +78,9 @@ public class LogHandler : MonoBehaviour
 	
 	private void HandleLogString(string errorString)
 	{
-		if (aux == null)
-			aux = () => { Application.Quit(); };
-		Action action = aux;
+		if (quitAction == null)
+			quitAction = () => { Application.Quit(); };
+		Action action = quitAction;
 		List<string> windowTexts = new List<string> { LanguageManager.Instance.GetTextValue("error_oops") };
 
 		if (errorString.IndexOf("No avaliable network") != -1)

@@ -86,8 +86,8 @@ public class LotteryWindow : Window
             _chests[i].transform.Find("Shining").gameObject.SetActive(false);
             Helpers.RemoveAllInactiveChildren(_chests[i].transform.Find("Icon").gameObject);
             _chests[i].GetComponent<Button>().onClick.RemoveAllListeners();
-            int c = i;
-            _chests[i].GetComponent<Button>().onClick.AddListener(() => { OpenChest(c);});
+            int chestIndex = i;
+            _chests[i].GetComponent<Button>().onClick.AddListener(() => { OpenChest(chestIndex);});
         }
         _chestOpened = false;
     }

@@ -107,7 +107,7 @@ public class MineWindow : Window
 					GameManager.instance.GUI.Panels["BottomItemsPanel"].GetComponent<BottomPanel>().Init(
 						_mineBuilding as Building,
 						_mineTools,
-						(object itemConfiguration1) => { TryToUseItem(itemConfiguration1 as ItemConfiguration); }
+						(object selectedTool) => { TryToUseItem(selectedTool as ItemConfiguration); }
 					);
 					GameManager.instance.GUI.HideAllPanels();
 				},
