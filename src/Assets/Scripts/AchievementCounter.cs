@@ -90,10 +90,10 @@ public class AchievementCounter
         GameManager gm = GameManager.instance;
         if (gm.atFriendsFarm) { return; }
 
-        int friendsOnFarm = GameConfiguration.GetBuilding(gm.gameState.GetBuildingsByType(6)[0].building_id).specific_1;
+        int friendsOnFarm = GameConfiguration.GetBuilding(gm.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id).specific_1;
         gm.gameState.achievementCounter.SetCount(20, friendsOnFarm);
-        gm.gameState.achievementCounter.SetCount(2, gm.gameState.GetBuildingCountWithType(3));
-        gm.gameState.achievementCounter.SetCount(11, gm.gameState.GetBuildingCountWithType(1));
+        gm.gameState.achievementCounter.SetCount(2, gm.gameState.GetBuildingCountWithType(BuildingConfiguration.BUILDING_TYPE_FACTORY));
+        gm.gameState.achievementCounter.SetCount(11, gm.gameState.GetBuildingCountWithType(BuildingConfiguration.BUILDING_TYPE_PLANT));
         // number of users friends
         gm.gameState.achievementCounter.SetCount(13, gm.userFriends.Count); 
         // number of logged in days

@@ -27,10 +27,10 @@ public class Adviser
                     {
                         switch (adviceBuilding.userBuilding.configuration.sub_type)
                         {
-                            case 210: return SmartLocalization.LanguageManager.Instance.GetTextValue("advicePopup_takeEgg");
-                            case 200: return SmartLocalization.LanguageManager.Instance.GetTextValue("advicePopup_takeMilk");
-                            case 230: return SmartLocalization.LanguageManager.Instance.GetTextValue("advicePopup_takeBacon");
-                            case 220: return SmartLocalization.LanguageManager.Instance.GetTextValue("advicePopup_takeWool");
+                            case BuildingConfiguration.BUILDING_SUBTYPE_COOP: return SmartLocalization.LanguageManager.Instance.GetTextValue("advicePopup_takeEgg");
+                            case BuildingConfiguration.BUILDING_SUBTYPE_COWSHED: return SmartLocalization.LanguageManager.Instance.GetTextValue("advicePopup_takeMilk");
+                            case BuildingConfiguration.BUILDING_SUBTYPE_PIGSTY: return SmartLocalization.LanguageManager.Instance.GetTextValue("advicePopup_takeBacon");
+                            case BuildingConfiguration.BUILDING_SUBTYPE_FOLD: return SmartLocalization.LanguageManager.Instance.GetTextValue("advicePopup_takeWool");
                         }
                         break;
                     }
@@ -162,7 +162,7 @@ public class Adviser
                 {
                     if(HasFullWarehouse())
                     {
-                        UserBuilding userBuilding = _gameState.GetBuildingsByType(6)[0];
+                        UserBuilding userBuilding = _gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0];
                         Building building = _gameManager.location.GetBuildingWithUserBuilding(userBuilding);
                         return new AdviceHolder(AdviceType.UpdateWarehouse, building);
                     }
@@ -207,7 +207,7 @@ public class Adviser
     private bool HasBedsCanBuild()
     {
         LevelConfiguration levelConfig = LevelConfiguration.getCurrentLevelConfiguration();
-        int bedsCount = _gameState.GetBuildingsByGroupType(1).Count;
+        int bedsCount = _gameState.GetBuildingsByGroupType(BuildingConfiguration.BUILDING_GROUP_TYPE_BED).Count;
 
         return bedsCount < levelConfig.max_beds;
     }
@@ -243,7 +243,7 @@ public class Adviser
 
     private bool HasFullWarehouse()
     {
-        int warehouseSize = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(6)[0].building_id).specific_1;
+        int warehouseSize = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id).specific_1;
         int warehouseCurrentCount = GameManager.instance.gameState.GetWarehouseItemsCount();
 
         return warehouseSize - warehouseCurrentCount <= 3;
@@ -252,7 +252,7 @@ public class Adviser
     private Building GetFreeBed()
     {
         _userBeds.Clear();
-        _userBeds = _gameState.GetBuildingsByGroupType(1);
+        _userBeds = _gameState.GetBuildingsByGroupType(BuildingConfiguration.BUILDING_GROUP_TYPE_BED);
 
         foreach(UserBuilding userBuilding in _userBeds)
         {
@@ -269,7 +269,7 @@ public class Adviser
     private Building GetReadyBed()
     {
         _userBeds.Clear();
-        _userBeds = _gameState.GetBuildingsByGroupType(1);
+        _userBeds = _gameState.GetBuildingsByGroupType(BuildingConfiguration.BUILDING_GROUP_TYPE_BED);
 
         foreach (UserBuilding userBuilding in _userBeds)
         {

@@ -16,8 +16,8 @@ public class BackgroundController : MonoBehaviour {
   private float mouseDownTime;
   private Vector3 mouseDownPosition;
 
-  [NonSerialized] public List<int> notMovableBuildigs = new List<int> { 0, 9, 7, 11, 10, 16, 4, 20, 21 };
-  [NonSerialized] public List<int> friendClickableBuildings = new List<int> { 9, 21 };
+  [NonSerialized] public List<int> notMovableBuildigs = new List<int> { 0, BuildingConfiguration.BUILDING_TYPE_BERTH, BuildingConfiguration.BUILDING_TYPE_DESK, BuildingConfiguration.BUILDING_TYPE_MINE, BuildingConfiguration.BUILDING_TYPE_AIRPORT, BuildingConfiguration.BUILDING_TYPE_GOOD_STALL, BuildingConfiguration.BUILDING_TYPE_TRASH, BuildingConfiguration.BUILDING_TYPE_EVENT, BuildingConfiguration.BUILDING_TYPE_ELEVATOR };
+  [NonSerialized] public List<int> friendClickableBuildings = new List<int> { BuildingConfiguration.BUILDING_TYPE_BERTH, BuildingConfiguration.BUILDING_TYPE_ELEVATOR };
     
   [Header ("Editor variables")]
   public GameObject gridLayer;
@@ -615,13 +615,13 @@ public class BackgroundController : MonoBehaviour {
   }
 
   private void UpdateBuildingAchievements(BuildingConfiguration configuration) {
-    if (configuration.type == 1) {
+    if (configuration.type == BuildingConfiguration.BUILDING_TYPE_PLANT) {
       GameManager.instance.gameState.achievementCounter.SetCount(
           11,
           GameManager.instance.gameState.GetBuildingCountWithType(configuration.type));
     }
 
-    if (configuration.type == 3) {
+    if (configuration.type == BuildingConfiguration.BUILDING_TYPE_FACTORY) {
       GameManager.instance.gameState.achievementCounter.SetCount(
           2,
           GameManager.instance.gameState.GetBuildingCountWithType(configuration.type));
@@ -653,7 +653,7 @@ public class BackgroundController : MonoBehaviour {
 
   public void MoveBuildingToStorage() {
     if (currentlySelected == null) return;
-    currentlySelected.userBuilding.position = 1; // in storage
+    currentlySelected.userBuilding.position = UserBuilding.POSITION_IN_STORAGE; // in storage
     GameManager.instance.location.buildings.Remove(currentlySelected.gameObject);
     
     GameObject.Destroy(currentlySelected.gameObject);

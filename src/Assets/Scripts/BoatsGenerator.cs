@@ -396,7 +396,7 @@ public class BoatsGenerator
         // улучшения склада
         if (newBoatRewards.Count < costBoxesCount)
         {
-            int warehouseLevel = GameManager.instance.gameState.GetBuildingsByType(6)[0].configuration.level - 1;
+            int warehouseLevel = GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].configuration.level - 1;
             if (warehouseLevel == 0)
             {
                 if (GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_ANGLE_IRON) == 0)
@@ -566,8 +566,8 @@ public class BoatsGenerator
         }
 
         // инструменты для добычи руды
-        if ((costBoxesCount < 5) && (GameManager.instance.gameState.GetBuildingsByType(11).Count > 0) &&
-            (GameManager.instance.gameState.GetBuildingsByType(11)[0].Finalized))
+        if ((costBoxesCount < 5) && (GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_MINE).Count > 0) &&
+            (GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_MINE)[0].Finalized))
         {
             int currentMineToolCount = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_MINE_PICK) +
                 GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_MINE_SQUIB) + GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_MINE_DYNAMITE);
@@ -638,7 +638,7 @@ public class BoatsGenerator
         var currentUserLevel = GameManager.instance.gameState.getUserLevel(-1);
 
         var currentBuildings = GameManager.instance.gameState.buildingsHolder.list
-            .Where(userBuilding => (userBuilding.configuration.type == 3 || userBuilding.configuration.type == 5)
+            .Where(userBuilding => (userBuilding.configuration.type == BuildingConfiguration.BUILDING_TYPE_FACTORY || userBuilding.configuration.type == BuildingConfiguration.BUILDING_TYPE_ANIMALS)
                 && userBuilding.configuration.user_level <= currentUserLevel && !userBuilding.Finalized).ToList();
 
         foreach (var building in currentBuildings)
@@ -674,11 +674,11 @@ public class BoatsGenerator
         var currentUserLevel = GameManager.instance.gameState.getUserLevel(-1);
 
         var placedBuildingGroupTypes = GameManager.instance.gameState.buildingsHolder.list
-            .Where(userBuilding => (userBuilding.configuration.type == 3 || userBuilding.configuration.type == 5) &&
+            .Where(userBuilding => (userBuilding.configuration.type == BuildingConfiguration.BUILDING_TYPE_FACTORY || userBuilding.configuration.type == BuildingConfiguration.BUILDING_TYPE_ANIMALS) &&
                 userBuilding.configuration.user_level <= currentUserLevel).Select(userBuilding => userBuilding.configuration.group_type).ToList();
 
-        var notPlacedBuildings = GameConfiguration.buildings.list.Where(buildingConfiguration => (buildingConfiguration.type == 3 ||
-            buildingConfiguration.type == 5) && buildingConfiguration.level == 1 && buildingConfiguration.user_level <= currentUserLevel &&
+        var notPlacedBuildings = GameConfiguration.buildings.list.Where(buildingConfiguration => (buildingConfiguration.type == BuildingConfiguration.BUILDING_TYPE_FACTORY ||
+            buildingConfiguration.type == BuildingConfiguration.BUILDING_TYPE_ANIMALS) && buildingConfiguration.level == 1 && buildingConfiguration.user_level <= currentUserLevel &&
                 !placedBuildingGroupTypes.Contains(buildingConfiguration.group_type)).ToList();
 
         foreach (var building in notPlacedBuildings)
@@ -740,7 +740,7 @@ public class BoatsGenerator
     {
         int currentUserLevel = GameManager.instance.gameState.getUserLevel(-1);
 
-        int warehouseLevel = GameManager.instance.gameState.GetBuildingsByType(6)[0].configuration.level - 1;
+        int warehouseLevel = GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].configuration.level - 1;
 
         List<int> warehouseLevels = new List<int>() { 7, 10, 14, 18, 22, 25, 28, 31 };
         List<int> warehouseUserLevels = new List<int>() { 1, 2, 3, 4, 5, 6, 7, 8 };
@@ -749,7 +749,7 @@ public class BoatsGenerator
         {
             if (currentUserLevel >= warehouseLevels[i] && warehouseLevel < warehouseUserLevels[i])
             {
-                List<BuildingCostConfiguration> warehouseUpgradeCosts = GameConfiguration.GetBuildingCost(GameManager.instance.gameState.GetBuildingsByType(6)[0].building_id + 1);
+                List<BuildingCostConfiguration> warehouseUpgradeCosts = GameConfiguration.GetBuildingCost(GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id + 1);
 
                 int notEnoughIngridientsCount = 0;
 

@@ -445,7 +445,7 @@ public class BottomPanel : Panel
 
 				if (!GameManager.instance.TutorialEngine.IsQuestCompleted("Tutorial_01"))
 				{
-                    List<UserBuilding> buildings = GameManager.instance.gameState.GetBuildingsByType(1);
+                    List<UserBuilding> buildings = GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_PLANT);
                     var corners = new List<Vector3>();
 
                     corners.Add(GameManager.instance.location.PlacedBuildings[
@@ -498,7 +498,7 @@ public class BottomPanel : Panel
 				}
 				else if(!GameManager.instance.TutorialEngine.IsQuestCompleted("Tutorial_03"))
 				{
-					UserBuilding userBuilding = GameManager.instance.gameState.GetBuildingsBySubType(200)[0];
+					UserBuilding userBuilding = GameManager.instance.gameState.GetBuildingsBySubType(BuildingConfiguration.BUILDING_SUBTYPE_COWSHED)[0];
 					var newPos = new Vector2();
 					RectTransformUtility.ScreenPointToLocalPointInRectangle(transform as RectTransform, Camera.main.WorldToScreenPoint(
 						GameManager.instance.location.PlacedBuildings[userBuilding].transform.parent.TransformPoint(
@@ -514,7 +514,7 @@ public class BottomPanel : Panel
                 }                
                 else if (!GameManager.instance.TutorialEngine.IsQuestCompleted("Tutorial_10"))
 				{
-					List<UserBuilding> buildings = GameManager.instance.gameState.GetBuildingsByType(1);
+					List<UserBuilding> buildings = GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_PLANT);
 					List<Vector3> corners = new List<Vector3>();
 
 					corners.Add(GameManager.instance.location.PlacedBuildings[

@@ -747,7 +747,7 @@ public class GameManager : MonoBehaviour, IStoreListener {
         }
 
         foreach (UserBuilding building in gameState.buildingsHolder.list) {
-            if (building.configuration.type == 5) {
+            if (building.configuration.type == BuildingConfiguration.BUILDING_TYPE_ANIMALS) {
                 AnimalBuilding animalBuilding = location.PlacedBuildings[building] as AnimalBuilding;
 
                 if (animalBuilding != null) {

@@ -17,7 +17,7 @@ public class Tutorial_20 : TutorialBase
 		DisableManualMapScrool();
 		DisableManualZoom();
 			
-		UserBuilding storageB = GameManager.instance.gameState.GetBuildingsByType(6)[0];
+		UserBuilding storageB = GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0];
 			
 		if (storageB.configuration.level == 1)
 		{

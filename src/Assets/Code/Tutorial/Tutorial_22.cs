@@ -40,10 +40,10 @@ public class Tutorial_22 : TutorialBase
 		
 		
 		BlockEverything();
-		Building elevatorBuilding = GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(21)[0]];
+		Building elevatorBuilding = GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_ELEVATOR)[0]];
 		GameManager.instance.background.MoveToPosition(elevatorBuilding.transform.parent.TransformPoint(elevatorBuilding.transform.localPosition));
 		MakeActionWithDelayOncePerLaunch(2, 1, () => {(elevatorBuilding as ElevatorBuilding).AnimateHalfUp();});
-		MakeActionWithDelayOncePerLaunch(3, 3, () => {PointArrowToBuildingBySubType(1387);});
+		MakeActionWithDelayOncePerLaunch(3, 3, () => {PointArrowToBuildingBySubType(BuildingConfiguration.BUILDING_SUBTYPE_ELEVATOR);});
 		
 		if (!GameManager.instance.GUI.IsWindowVisible(Wnd.TeaserDungeon))
 			return false;

@@ -48,14 +48,14 @@ public class Tutorial_26 : TutorialBase
 		
 		if (!GameManager.instance.GUI.IsWindowVisible(Wnd.EventWindow))
 		{
-			Building eventBuilding = GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(20)[0]];
+			Building eventBuilding = GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_EVENT)[0]];
 			GameManager.instance.background.MoveToPosition(eventBuilding.transform.parent.TransformPoint(eventBuilding.transform.localPosition));
 			MakeActionWithDelayOncePerLaunch(3, 0, () => 
 			{
 				(eventBuilding as EventsBuilding).PlayUFOArrive();
 				GameManager.instance.GUI.ShowTutorialPopup(LanguageManager.Instance.GetTextValue("tutorial36_hint1"), new Vector2(-160f, 230f), true);
 				
-				PointArrowToBuildingBySubType(1386);
+				PointArrowToBuildingBySubType(BuildingConfiguration.BUILDING_SUBTYPE_EVENT);
 			});
 			return false;
 		}

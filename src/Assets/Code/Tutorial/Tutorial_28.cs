@@ -36,7 +36,7 @@ public class Tutorial_28 : TutorialBase
 		if (!GameManager.instance.atDungeon)
 		{
 			GameManager.instance.GUI.ShowTutorialPopup(LanguageManager.Instance.GetTextValue("tutorial34_hint1"), new Vector2(-220f, 230f), true);
-			PointArrowToBuildingBySubType(1387);
+			PointArrowToBuildingBySubType(BuildingConfiguration.BUILDING_SUBTYPE_ELEVATOR);
 			return false;
 		}
 		

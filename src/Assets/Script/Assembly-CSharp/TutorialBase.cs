@@ -15,7 +15,7 @@ public class TutorialBase
 
     public void PointArrowToBed(bool withSeed = true, string seedName = "", bool moveCamera = true)
     {
-        List<UserBuilding> beds = GameManager.instance.gameState.GetBuildingsByType(1);
+        List<UserBuilding> beds = GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_PLANT);
         Building result = null;
         int selectedX = -1;
         int selectedY = 999;
@@ -100,7 +100,7 @@ public class TutorialBase
     public int GetEmptyBedsCount()
     {
         int result = 0;
-        var beds = GameManager.instance.gameState.GetBuildingsByType(1);
+        var beds = GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_PLANT);
         foreach (var bed in beds)
         {
             if (GameManager.instance.location.PlacedBuildings.ContainsKey(bed))
@@ -121,7 +121,7 @@ public class TutorialBase
     public int GetNonEmptyBedsCount()
     {
         int result = 0;
-        List<UserBuilding> beds = GameManager.instance.gameState.GetBuildingsByType(1);
+        List<UserBuilding> beds = GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_PLANT);
         foreach (var bed in beds)
         {
              if (GameManager.instance.location.PlacedBuildings.ContainsKey(bed))

@@ -18,7 +18,7 @@ public class Tutorial_03 : TutorialBase{
         DisableManualMapScrool();
         DisableManualZoom(); 
 
-	    while (GameConfiguration.GetAnimalsCount(1, 200) < 3)
+	    while (GameConfiguration.GetAnimalsCount(AnimalConfiguration.COW, BuildingConfiguration.BUILDING_SUBTYPE_COWSHED) < 3)
         { 
             if (GameManager.instance.GUI.IsPanelVisible("BottomItemsPanel") &&
                 GameManager.instance.GUI.Panels["BottomItemsPanel"].GetComponent<Panel>().Building is AnimalBuilding)
@@ -26,7 +26,7 @@ public class Tutorial_03 : TutorialBase{
                 GameManager.instance.GUI.ShowTutorialPopup(LanguageManager.Instance.GetTextValue("tutorial4_hint2"), new Vector2(-560, 140));
                 if (GameManager.instance.GUI.AnyGUIElementIsDragged) 
                 {
-                    PointArrowToBuildingBySubType(200);
+                    PointArrowToBuildingBySubType(BuildingConfiguration.BUILDING_SUBTYPE_COWSHED);
                 }
                 else
                 {
@@ -36,7 +36,7 @@ public class Tutorial_03 : TutorialBase{
             else
             {
                 GameManager.instance.GUI.ShowTutorialPopup(LanguageManager.Instance.GetTextValue("tutorial4_hint1"), new Vector2(-560, 140));
-                PointArrowToBuildingBySubType(200);
+                PointArrowToBuildingBySubType(BuildingConfiguration.BUILDING_SUBTYPE_COWSHED);
             }
             return false;
         }

@@ -37,14 +37,14 @@ public class Tutorial_04 : TutorialBase{
         }
         GameManager.instance.GUI.ShowTutorialPopup(LanguageManager.Instance.GetTextValue("tutorial5_hint1"), new Vector2(-560, 140));
 
-	    while (GameConfiguration.GetEatingAnimalsCount(1, 200) < 3)
+	    while (GameConfiguration.GetEatingAnimalsCount(AnimalConfiguration.COW, BuildingConfiguration.BUILDING_SUBTYPE_COWSHED) < 3)
         { 
             if (GameManager.instance.GUI.IsPanelVisible("BottomItemsPanel") &&
                 GameManager.instance.GUI.Panels["BottomItemsPanel"].GetComponent<Panel>().Building is AnimalBuilding)
             {
                 if (GameManager.instance.GUI.AnyGUIElementIsDragged)
                 {
-                    PointArrowToHungryAnimal(1, 200);
+                    PointArrowToHungryAnimal(AnimalConfiguration.COW, BuildingConfiguration.BUILDING_SUBTYPE_COWSHED);
                 }
                 else
                 {
@@ -53,7 +53,7 @@ public class Tutorial_04 : TutorialBase{
             }
             else
             {
-                PointArrowToBuildingBySubType(200);
+                PointArrowToBuildingBySubType(BuildingConfiguration.BUILDING_SUBTYPE_COWSHED);
             }
             return false;
         }

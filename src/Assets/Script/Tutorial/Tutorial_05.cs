@@ -19,7 +19,7 @@ public class Tutorial_05 : TutorialBase{
 
         GameManager.instance.GUI.ShowTutorialPopup(LanguageManager.Instance.GetTextValue("tutorial6_hint1"), new Vector2(-560, 140));
 
-        while (GameConfiguration.GetFatAnimalsCount(1, 200) < 3)
+        while (GameConfiguration.GetFatAnimalsCount(AnimalConfiguration.COW, BuildingConfiguration.BUILDING_SUBTYPE_COWSHED) < 3)
         {
             if (GameManager.instance.GUI.IsPanelVisible("SpeedUpPanel") &&
                 GameManager.instance.GUI.Panels["SpeedUpPanel"].GetComponent<Panel>().Animal != null)
@@ -28,7 +28,7 @@ public class Tutorial_05 : TutorialBase{
             }
             else
             {
-                PointArrowToEatingAnimal(1, 200);
+                PointArrowToEatingAnimal(AnimalConfiguration.COW, BuildingConfiguration.BUILDING_SUBTYPE_COWSHED);
             }
             return false;
         } 

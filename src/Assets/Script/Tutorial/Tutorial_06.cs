@@ -19,13 +19,13 @@ public class Tutorial_06 : TutorialBase{
 
         GameManager.instance.GUI.ShowTutorialPopup(LanguageManager.Instance.GetTextValue("tutorial7_hint1"), new Vector2(-560, 140));
 
-        while (GameConfiguration.GetHungryAnimalsCount(1, 200) < 3)
+        while (GameConfiguration.GetHungryAnimalsCount(AnimalConfiguration.COW, BuildingConfiguration.BUILDING_SUBTYPE_COWSHED) < 3)
         {
             if (GameManager.instance.GUI.IsPanelVisible("BottomItemsPanel"))
             {
                 if (GameManager.instance.GUI.AnyGUIElementIsDragged)
                 {
-                    PointArrowToFatAnimal(1, 200);
+                    PointArrowToFatAnimal(AnimalConfiguration.COW, BuildingConfiguration.BUILDING_SUBTYPE_COWSHED);
                 }
                 else
                 {
@@ -34,7 +34,7 @@ public class Tutorial_06 : TutorialBase{
             }
             else
             {
-                PointArrowToBuildingBySubType(200);
+                PointArrowToBuildingBySubType(BuildingConfiguration.BUILDING_SUBTYPE_COWSHED);
             }
             return false;
         }

@@ -48,7 +48,7 @@ public class FlyStorage : MonoBehaviour {
 
 	public void UpdateProgress(bool initial = false)
 	{
-		int maxCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType (6) [0].building_id).specific_1;
+		int maxCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType (BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0].building_id).specific_1;
 		int currentItemsCount = GameManager.instance.gameState.GetWarehouseItemsCount();
 		if (initial) {
 			_progressBar.SetCurrentValue ((float)currentItemsCount/(float)maxCount * 100.0f);

@@ -118,7 +118,7 @@ public class Building : MonoBehaviour
         if (!GameManager.instance.TutorialEngine.CanClick(gameObject))
             return; 
 
-        if (GameManager.instance.GUI.currentGameMode == 2)
+        if (GameManager.instance.GUI.currentGameMode == MainGUI.GAME_MODE_EDIT)
             return;
 
         // Позволяем только посещение домиков
@@ -150,7 +150,7 @@ public class Building : MonoBehaviour
                     FinalizableObject finalizableObject = GetComponent<FinalizableObject>();
                     if (finalizableObject == null)
                     {
-                        userBuilding.status = 1;
+                        userBuilding.status = UserBuilding.STATUS_FINALIZED;
                         if (this is MineBuilding)
                         {
                             ((MineBuilding)this).UpdateState();
@@ -264,7 +264,7 @@ public class Building : MonoBehaviour
         depthPositioner.updatePositions();
         hideGrid();
         updateBuilding();
-        userBuilding.position = 0;
+        userBuilding.position = UserBuilding.POSITION_ON_MAP;
 
         GameManager.instance.background.girl.MoveIfOnBlockedPlace();
     }
@@ -315,11 +315,11 @@ public class Building : MonoBehaviour
         {
             if (BuildingConfiguration.isRoad(userBuilding.configuration.type))
             {
-                return 2;
+                return LocationController.CELL_TYPE_ROAD;
             }
             else
             {
-                return 1;
+                return LocationController.CELL_TYPE_BUILDING;
             }
         }
     }

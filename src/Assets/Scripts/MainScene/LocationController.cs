@@ -104,7 +104,7 @@ public class LocationController
     public void placeBuildings() { 
         foreach (UserBuilding building in GameManager.instance.gameState.buildingsHolder.list) {
             
-            if (building.position == 1)
+            if (building.position == UserBuilding.POSITION_IN_STORAGE)
             {
                 continue;
             }
@@ -132,7 +132,7 @@ public class LocationController
             var isFenceToRemove = building.coords_x == 0 || building.coords_y == 0;
             var needToBeRemoved = (isFenceToRemove && BuildingConfiguration.isFence(buildingConfiguration.type) && GameConfiguration.IsStartBuilding(buildingConfiguration.group_type, building.coords_x, building.coords_y));
             if (isTrainStation || needToBeRemoved) {
-                if (GameManager.instance.GUI.currentGameMode != 3) {
+                if (GameManager.instance.GUI.currentGameMode != MainGUI.MODE_STARTMAP_EDIT) {
 					buildingObject.GetComponent<PolygonCollider2D>().enabled = false;
 				}
 			}
@@ -170,7 +170,7 @@ public class LocationController
 				if (!simpleGameStart) {
                     if (hideExtension) {
 						userExt.finishTime = Helpers.GetCurrentTime() - 1;
-						userExt.status = 1;
+						userExt.status = UserExtension.STATUS_READY;
 					}
 				}
                 GameManager.instance.gameState.extensionsHolder.add(userExt);
@@ -192,7 +192,7 @@ public class LocationController
                     ) - leftCorner.transform.localPosition;
 
 
-                occupyMapArea(coords, 7, 7, LocationController.CELL_TYPE_EXTENSION);
+                occupyMapArea(coords, ExtensionConfiguration.EXTENSION_SIZE, ExtensionConfiguration.EXTENSION_SIZE, LocationController.CELL_TYPE_EXTENSION);
 
                 extComponent.SetBuildingsClickable(false);
                 extensions.Add(ext);
@@ -562,25 +562,25 @@ public class LocationController
 
     public bool ExtensionIsAvaliable(Extension extension)
     {
-        for (int i = extension.coordY; i < extension.coordY + 7; i++) {
+        for (int i = extension.coordY; i < extension.coordY + ExtensionConfiguration.EXTENSION_SIZE; i++) {
             if (!IsBlocked(extension.coordX - 1, i) && !IsExtension(extension.coordX - 1, i))
             {
                 return true;
             }
 
-            if (!IsBlocked(extension.coordX + 7, i) && !IsExtension(extension.coordX + 7, i))
+            if (!IsBlocked(extension.coordX + ExtensionConfiguration.EXTENSION_SIZE, i) && !IsExtension(extension.coordX + ExtensionConfiguration.EXTENSION_SIZE, i))
             {
                 return true;
             }
         }
 
-        for (int i = extension.coordX; i < extension.coordX + 7; i++) {
+        for (int i = extension.coordX; i < extension.coordX + ExtensionConfiguration.EXTENSION_SIZE; i++) {
             if (!IsBlocked(i, extension.coordY - 1) && !IsExtension(i, extension.coordY - 1))
             {
                 return true;
             }
 
-            if (!IsBlocked(i, extension.coordY + 7) && !IsExtension(i, extension.coordY + 7))
+            if (!IsBlocked(i, extension.coordY + ExtensionConfiguration.EXTENSION_SIZE) && !IsExtension(i, extension.coordY + ExtensionConfiguration.EXTENSION_SIZE))
             {
                 return true;
             }

@@ -30,7 +30,7 @@ public class Tutorial_07 : TutorialBase
             return false;
         }
 
-        Building house = GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(7)[0]];
+        Building house = GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_DESK)[0]];
         GameManager.instance.background.MoveToPosition(house.transform.parent.TransformPoint(house.transform.localPosition), float.NaN);
         ShowComix2(2);
         house.UpdateState();

@@ -32,7 +32,7 @@ public class Tutorial_12 : TutorialBase
 
         BlockEverything();
 
-        if (GameManager.instance.gameState.GetBuildingsBySubType(400)[0].status == 0)
+        if (GameManager.instance.gameState.GetBuildingsBySubType(400)[0].status == UserBuilding.STATUS_NOT_FINALIZED)
         {
             if (GameManager.instance.GUI.IsWindowVisible("FinalizeWindow"))
             {

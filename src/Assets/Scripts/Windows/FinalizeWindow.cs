@@ -70,10 +70,10 @@ public class FinalizeWindow : Window {
 		ResetAll ();
 		if (_payload is UserBuilding) {
 			UserBuilding userBuilding = (UserBuilding)_payload;
-			if (userBuilding.configuration.type == 3 
-				|| userBuilding.configuration.type == 11
-				|| userBuilding.configuration.type == 5
-				|| userBuilding.configuration.type == 18
+			if (userBuilding.configuration.type == BuildingConfiguration.BUILDING_TYPE_FACTORY 
+				|| userBuilding.configuration.type == BuildingConfiguration.BUILDING_TYPE_MINE
+				|| userBuilding.configuration.type == BuildingConfiguration.BUILDING_TYPE_ANIMALS
+				|| userBuilding.configuration.type == BuildingConfiguration.BUILDING_TYPE_LOTTERY
 			) {
 				_titleImage.sprite = GameManager.instance.GetImage (userBuilding.configuration.IconName);
 				_titleLabel.text = GameConfiguration.GetTranslation (userBuilding.configuration.name);
@@ -106,17 +106,17 @@ public class FinalizeWindow : Window {
 				}
 
 				_buttonLabel.text = LanguageManager.Instance.GetTextValue ("finalize_window_complete");
-			} else if (userBuilding.configuration.type == 6) {
+			} else if (userBuilding.configuration.type == BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) {
 				SetWindowForWarehouse (userBuilding);
 			}
 		} else if (_payload is ExtensionConfiguration) {
 			SetWindowForExtension ((ExtensionConfiguration)_payload);
 		} else {
-			_titleImage.sprite = GameManager.instance.GetImage (GameConfiguration.GetBuilding (GameManager.instance.gameState.GetBuildingsByType (6) [0].building_id).IconName);
+			_titleImage.sprite = GameManager.instance.GetImage (GameConfiguration.GetBuilding (GameManager.instance.gameState.GetBuildingsByType (BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0].building_id).IconName);
 			_titleLabel.text = LanguageManager.Instance.GetTextValue ("finalize_window_warehouse_is_full");
 
 			_warehouseProgress.SetActive (true);
-			int maxCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType (6) [0].building_id).specific_1;
+			int maxCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType (BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0].building_id).specific_1;
 			int currentItemsCount = GameManager.instance.gameState.GetWarehouseItemsCount();
 			_warehouseProgress.transform.Find ("StorageProgress/Mask").GetComponent<RectTransform> ()
 				.SetInsetAndSizeFromParentEdge (RectTransform.Edge.Left, 0, _warehouseProgress.transform.Find ("StorageProgress").transform.GetComponent<RectTransform> ().rect.width * ((float)currentItemsCount / maxCount));
@@ -198,8 +198,8 @@ public class FinalizeWindow : Window {
 		_finalizeHeader.SetActive (true);
 		_timer.SetActive (false);
 
-		int currentMaxCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType (6) [0].building_id).specific_1;
-		int nextMaxCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType (6) [0].building_id + 1).specific_1;
+		int currentMaxCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType (BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0].building_id).specific_1;
+		int nextMaxCount = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType (BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0].building_id + 1).specific_1;
 		int currentItemsCount = GameManager.instance.gameState.GetWarehouseItemsCount();
 		_warehouseProgress.transform.Find ("StorageProgress/Mask").GetComponent<RectTransform> ()
 			.SetInsetAndSizeFromParentEdge (RectTransform.Edge.Left, 0, _warehouseProgress.transform.Find ("StorageProgress").transform.GetComponent<RectTransform> ().rect.width * ((float)currentItemsCount / currentMaxCount));
@@ -295,7 +295,7 @@ public class FinalizeWindow : Window {
     {
         int userLevel = GameManager.instance.gameState.getUserLevel();
 
-        if (userLevel >= 3 && _payload is UserBuilding && ((UserBuilding)_payload).configuration.type == 3)
+        if (userLevel >= 3 && _payload is UserBuilding && ((UserBuilding)_payload).configuration.type == BuildingConfiguration.BUILDING_TYPE_FACTORY)
         {
             List<UserHeroQuest> quests = GameManager.instance.gameState.heroQuests.list.Where(quest => quest.building_id == ((UserBuilding)_payload).configuration.id).ToList();
 

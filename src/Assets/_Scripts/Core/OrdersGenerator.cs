@@ -837,7 +837,7 @@ using UnityEngine.SceneManagement;
 
                 // обрабатываем редкий случай, когда фабрики слишком долго накапливают ресурсы
                 int maxOrderForFactoryProducts = Mathf.Min(GetMaxOrdersCount(), GameManager.instance.gameState.buildingsHolder.list.Where(
-                                (userBuilding) => userBuilding.configuration.type == 3 && userBuilding.Finalized
+                                (userBuilding) => userBuilding.configuration.type == BuildingConfiguration.BUILDING_TYPE_FACTORY && userBuilding.Finalized
                             ).Count());
                 if (items[k].ordersWithoutProductsFromThisFactory >= maxOrderForFactoryProducts)
                 {

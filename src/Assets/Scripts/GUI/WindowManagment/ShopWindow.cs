@@ -315,7 +315,7 @@ public class ShopWindow : Window {
 
                 if (currentBuildingCount == 0 || // if there are no buildings ever
                     (currentBuildingCount < maxBuildingCountEver && maxBuildingCountEver != maxBuildingCountFound)) { // if the building count of this level is reached but there are some avaliable from previous levels
-                    if (building.type != 1) {
+                    if (building.type != BuildingConfiguration.BUILDING_TYPE_PLANT) {
                         buildingPanel.transform.Find("Restriction").GetComponent<Text>().text = string.Format( LanguageManager.Instance.GetTextValue("shop_available_at"), building.user_level);
                     }
                     else {
@@ -336,7 +336,7 @@ public class ShopWindow : Window {
                     }
                 }
                 else { // building can no longer be bought
-                    buildingPanel.transform.Find("Restriction").GetComponent<Text>().text = building.type == 2 ? LanguageManager.Instance.GetTextValue("shop_already_built_tree") : LanguageManager.Instance.GetTextValue("shop_already_built");
+                    buildingPanel.transform.Find("Restriction").GetComponent<Text>().text = building.type == BuildingConfiguration.BUILDING_TYPE_TREE ? LanguageManager.Instance.GetTextValue("shop_already_built_tree") : LanguageManager.Instance.GetTextValue("shop_already_built");
                 }
             }
         }
@@ -452,19 +452,19 @@ public class ShopWindow : Window {
             }
 
             if (relevantTab == ShopWindow.TabIndexYard) {
-                if (item.type == 1 || item.type == 5) {
+                if (item.type == BuildingConfiguration.BUILDING_TYPE_PLANT || item.type == BuildingConfiguration.BUILDING_TYPE_ANIMALS) {
                     subTypes.Add(item.sub_type);
                 }
             }
-            if (relevantTab == ShopWindow.TabIndexFactories && item.type == 3) {
+            if (relevantTab == ShopWindow.TabIndexFactories && item.type == BuildingConfiguration.BUILDING_TYPE_FACTORY) {
                 subTypes.Add(item.sub_type);
-            } else if (relevantTab == ShopWindow.TabIndexTrees && item.type == 2) {
+            } else if (relevantTab == ShopWindow.TabIndexTrees && item.type == BuildingConfiguration.BUILDING_TYPE_TREE) {
                 subTypes.Add(item.sub_type);
-            } else if (relevantTab == ShopWindow.TabIndexSpecial && item.type == 18) {
+            } else if (relevantTab == ShopWindow.TabIndexSpecial && item.type == BuildingConfiguration.BUILDING_TYPE_LOTTERY) {
                 subTypes.Add(item.sub_type);
             } else if (relevantTab == ShopWindow.TabIndexDecorations) {
-                if (item.type == 13 || item.type == 14 ||
-                    item.type == 15 || item.type == 12) {
+                if (item.type == BuildingConfiguration.BUILDING_TYPE_FENCE || item.type == BuildingConfiguration.BUILDING_TYPE_ROAD ||
+                    item.type == BuildingConfiguration.BUILDING_TYPE_ROAD_CUSTOM || item.type == BuildingConfiguration.BUILDING_TYPE_DECOR) {
                     subTypes.Add(item.sub_type);
                 }
             }

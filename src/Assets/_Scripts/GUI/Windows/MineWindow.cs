@@ -103,7 +103,7 @@ public class MineWindow : Window
 						_disabledCarts.Remove(i);
 					}
 
-					GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(11)[0]].GetComponent<MineBuilding>().UpdateState();
+					GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_MINE)[0]].GetComponent<MineBuilding>().UpdateState();
 					GameManager.instance.GUI.Panels["BottomItemsPanel"].GetComponent<BottomPanel>().Init(
 						_mineBuilding as Building,
 						_mineTools,
@@ -175,7 +175,7 @@ public class MineWindow : Window
 				}
 				_carts[cartId].GetComponent<Animator>().Play("Cart" + (cartId + 1) + "_Unload");
 				_disabledCarts.Add(cartId);
-				GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(11)[0]].GetComponent<MineBuilding>().UpdateState();
+				GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_MINE)[0]].GetComponent<MineBuilding>().UpdateState();
 				if (GameManager.instance.gameState.mineRewardHolder.list.Count == 0)
 				{
 					DrawBottomPanel();
