@@ -313,10 +313,10 @@ public class GameManager : MonoBehaviour, IStoreListener {
     }
 
     private GameState GetNewestSave(GameState save1, GameState save2) {
-        if (save1.getItemCount(1) > save2.getItemCount(1)) {
+        if (save1.getItemCount(ItemConfiguration.ITEM_EXP) > save2.getItemCount(ItemConfiguration.ITEM_EXP)) {
             Debug.Log("Save1 is newer");
             return save1;
-        } else if (save2.getItemCount(1) > save1.getItemCount(1)) {
+        } else if (save2.getItemCount(ItemConfiguration.ITEM_EXP) > save1.getItemCount(ItemConfiguration.ITEM_EXP)) {
             Debug.Log("Save2 is newer");
             return save2;
         }

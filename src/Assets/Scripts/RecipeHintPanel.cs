@@ -312,7 +312,7 @@ public class RecipeHintPanel : MonoBehaviour
             List<MineRewardConfiguration> mineReward = GameConfiguration.mineRewardConfiguration.list.Where(rewardConfiguration => rewardConfiguration.cost_item_id == ((ItemConfiguration)itemConfiguration).id).ToList();
             for (int i = 0; i < mineReward.Count; i++)
             {
-                if (mineReward[i].item_id == 3) continue;
+                if (mineReward[i].item_id == ItemConfiguration.ITEM_DIAMONDS) continue;
 
                 GameObject component = GameObject.Instantiate(_exampleMineItem, _mineItemsContainer.transform);
                 component.SetActive(true);

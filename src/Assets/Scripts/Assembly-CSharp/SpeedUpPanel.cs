@@ -216,7 +216,7 @@ public class SpeedUpPanel : Panel
                 {
                     new ItemWithCount
                     {
-                        item_id = 3,
+                        item_id = ItemConfiguration.ITEM_DIAMONDS,
                         item_count = Helpers.GetSpeedUpCost(Mathf.RoundToInt(secondsLeft))
                     }
                 };

@@ -21,7 +21,7 @@ public class LotteryBuilding : Building
     {
         base.UpdateState();
 
-        if (GameManager.instance.gameState.getItemCount(5) >=
+        if (GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_TICKET) >=
             SPIN_PRICE || GameManager.instance.gameState.LotteryPayed)
         {
             if (_currentState != STATE_SHINING)

@@ -273,7 +273,7 @@ public class BuildingConfiguration : BaseIdClass {
 		get {
 			foreach(var entry in cost)
 			{
-				if (entry.item_id == 3 || entry.item_id == 2)
+				if (entry.item_id == ItemConfiguration.ITEM_DIAMONDS || entry.item_id == ItemConfiguration.ITEM_MONEY)
 				{
 					return entry;
 				}

@@ -48,7 +48,7 @@ public class LotteryGenerator
 
         ItemWithCount energyItem = new ItemWithCount
         {
-            item_id = 8,
+            item_id = ItemConfiguration.ITEM_ENERGY,
             item_count = UnityEngine.Random.Range(1, 4)
         };
 
@@ -63,7 +63,7 @@ public class LotteryGenerator
 
         ItemWithCount gemsItem = new ItemWithCount
         {
-            item_id = 3,
+            item_id = ItemConfiguration.ITEM_DIAMONDS,
             item_count = UnityEngine.Random.Range(2, 5)
         };
 
@@ -78,7 +78,7 @@ public class LotteryGenerator
 
         ItemWithCount moreGemsItem = new ItemWithCount
         {
-            item_id = 3,
+            item_id = ItemConfiguration.ITEM_DIAMONDS,
             item_count = UnityEngine.Random.Range(0, 100) >= 15
                 ? UnityEngine.Random.Range(16, 20)
                 : UnityEngine.Random.Range(8, 10)
@@ -95,7 +95,7 @@ public class LotteryGenerator
 
         ItemWithCount moneyItem = new ItemWithCount
         {
-            item_id = 2,
+            item_id = ItemConfiguration.ITEM_MONEY,
             item_count = UnityEngine.Random.Range(GameConfiguration.GetDailyReward(4).item_count * 2, GameConfiguration.GetDailyReward(4).item_count * 4)
         };
 
@@ -164,7 +164,7 @@ public class LotteryGenerator
 
         for (int i = 0; i < avaliableFarmItems.Count; i++)
         {
-            if (avaliableFarmItems[i].itemConfiguration.item_building_type == 1 || avaliableFarmItems[i].itemConfiguration.item_building_type == 2)
+            if (avaliableFarmItems[i].itemConfiguration.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_PLANT || avaliableFarmItems[i].itemConfiguration.item_building_type == ItemConfiguration.ITEM_BUILDING_TYPE_TREE)
                 avaliableFarmItems[i].weight = 0;
             else
             {

@@ -910,12 +910,12 @@ public class OrdersWindow : Window
 
 			for (int i = 0; i < _order.result.Count; i++)
 			{
-				if (_order.result[i].item_id == 1)
+				if (_order.result[i].item_id == ItemConfiguration.ITEM_EXP)
 				{
 					int exp = _order.result[i].item_count;
 					_orderExp.transform.Find("Text").GetComponent<Text>().text = exp.ToString();
 				}
-				else if (_order.result[i].item_id == 2)
+				else if (_order.result[i].item_id == ItemConfiguration.ITEM_MONEY)
 				{
 					int gold = _order.result[i].item_count;
 
@@ -1245,7 +1245,7 @@ public class OrdersWindow : Window
 		GameManager.instance.gameState.TryToBuy<ItemWithCount>(new List<ItemWithCount>() {
 			new ItemWithCount
 			{
-				item_id = 3,
+				item_id = ItemConfiguration.ITEM_DIAMONDS,
 				item_count = Helpers.GetSpeedUpCost(_order.cancel_finish_time - _currentTime)
 			}
 		}, "SpeedUp", "Order", () =>

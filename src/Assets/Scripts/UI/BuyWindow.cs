@@ -69,7 +69,7 @@ public class BuyWindow : Window
             List<int> wheatsId = new List<int>();
             for (int i = 0; i < _items.Count; i++)
             {
-                if (_items[i].item_id != 2)
+                if (_items[i].item_id != ItemConfiguration.ITEM_MONEY)
                     wheatsId.Add(i);
             }
             int randomWheat = wheatsId[Random.Range(0, wheatsId.Count)];
@@ -115,7 +115,7 @@ public class BuyWindow : Window
         bool hasOnlyWheat = true;
         for (int i = 0; i < _items.Count; i++)
         {
-            if (_items[i].item_id != 2)
+            if (_items[i].item_id != ItemConfiguration.ITEM_MONEY)
                 hasOnlyWheat = false;
         }
         if (hasOnlyWheat)

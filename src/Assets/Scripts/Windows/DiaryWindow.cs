@@ -307,7 +307,7 @@ public class DiaryWindow : Window {
 			    ScrollToEdge(false);
 	    } else {
 	        var id = currentReward.item_id;
-	        if (id == 2 || id == 3 || id == 5)
+	        if (id == ItemConfiguration.ITEM_MONEY || id == ItemConfiguration.ITEM_DIAMONDS || id == ItemConfiguration.ITEM_TICKET)
 	            GameManager.instance.GUI.normalMode.UpdateGUICounter(false, currentReward.item_id, currentReward.item_count);
 	    }
 		currentReward = null;

@@ -525,21 +525,21 @@ using UnityEngine.SceneManagement;
 				}
 			}
 			
-			bool moneyAndExpItemWasAdded = resultOrder.result.Any(result => result.item_id == 2 || result.item_id == 1);
+			bool moneyAndExpItemWasAdded = resultOrder.result.Any(result => result.item_id == ItemConfiguration.ITEM_MONEY || result.item_id == ItemConfiguration.ITEM_EXP);
 
 			if (!moneyAndExpItemWasAdded) 
 			{
 				KeyValuePair<int, int> orderValue = CalculateOrderValue(resultOrder.cost);
 
 				UserOrderResult result = new UserOrderResult {
-					item_id = 2,
+					item_id = ItemConfiguration.ITEM_MONEY,
 					item_count = orderValue.Value
 				};
 					
 				resultOrder.result.Add (result);
 					
 				result = new UserOrderResult {
-					item_id = 1,
+					item_id = ItemConfiguration.ITEM_EXP,
 					item_count = orderValue.Key
 				};
 					

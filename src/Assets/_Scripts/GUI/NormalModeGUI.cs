@@ -76,15 +76,15 @@ public class NormalModeGUI : MonoBehaviour
 
 	private void Start()
 	{
-		EventManager.StartListening("EventManager.ItemCountDecreased." + 2, OnMoneyDecreased);
-		EventManager.StartListening("EventManager.ItemCountDecreased." + 3, OnCrystalsDecreased);
-		EventManager.StartListening("EventManager.ItemCountDecreased." + 5, OnTicketsDecreased);
-		EventManager.StartListening("EventManager.ItemCountDecreased." + 8, OnEnergyDecreased);
+		EventManager.StartListening("EventManager.ItemCountDecreased." + ItemConfiguration.ITEM_MONEY, OnMoneyDecreased);
+		EventManager.StartListening("EventManager.ItemCountDecreased." + ItemConfiguration.ITEM_DIAMONDS, OnCrystalsDecreased);
+		EventManager.StartListening("EventManager.ItemCountDecreased." + ItemConfiguration.ITEM_TICKET, OnTicketsDecreased);
+		EventManager.StartListening("EventManager.ItemCountDecreased." + ItemConfiguration.ITEM_ENERGY, OnEnergyDecreased);
 
-		UpdateGUICounter(true, 2, 0);
-		UpdateGUICounter(true, 3, 0);
-		UpdateGUICounter(true, 5, 0);
-		UpdateGUICounter(true, 8, 0);
+		UpdateGUICounter(true, ItemConfiguration.ITEM_MONEY, 0);
+		UpdateGUICounter(true, ItemConfiguration.ITEM_DIAMONDS, 0);
+		UpdateGUICounter(true, ItemConfiguration.ITEM_TICKET, 0);
+		UpdateGUICounter(true, ItemConfiguration.ITEM_ENERGY, 0);
 
 		_moneySizeRebuilded = false;
 		_crystalSizeRebuilded = false;
@@ -96,22 +96,22 @@ public class NormalModeGUI : MonoBehaviour
 	{
 		if (initial)
 		{
-			if (itemId == 2)
+			if (itemId == ItemConfiguration.ITEM_MONEY)
 			{
 				_currentMoneyCount = _savedMoneyCount = _displayedMoneyCount = GameManager.instance.gameState.getItemCount(itemId, GameManager.instance.atFriendsFarm);
 				moneyLabel.text = _displayedMoneyCount.ToString();
 			}
-			else if (itemId == 3)
+			else if (itemId == ItemConfiguration.ITEM_DIAMONDS)
 			{
 				_currentCrystalsCount = _savedCrystalsCount = _displayedCrystalsCount = GameManager.instance.gameState.getItemCount(itemId, GameManager.instance.atFriendsFarm);
 				crystalsLabel.text = _displayedCrystalsCount.ToString();
 			}
-			else if (itemId == 5)
+			else if (itemId == ItemConfiguration.ITEM_TICKET)
 			{
 				_currentTicketsCount = _savedTicketsCount = _displayedTicketsCount = GameManager.instance.gameState.getItemCount(itemId, GameManager.instance.atFriendsFarm);
 				ticketsLabel.text = _displayedTicketsCount.ToString();
 			}
-			else if (itemId == 8)
+			else if (itemId == ItemConfiguration.ITEM_ENERGY)
 			{
 				_currentEnergyCount = _savedEnergyCount = _displayedEnergyCount = GameManager.instance.gameState.getItemCount(itemId, GameManager.instance.atFriendsFarm);
 				energyLabel.text = _displayedEnergyCount.ToString();
@@ -119,25 +119,25 @@ public class NormalModeGUI : MonoBehaviour
 		}
 		else
 		{
-			if (itemId == 2)
+			if (itemId == ItemConfiguration.ITEM_MONEY)
 			{
 				_savedMoneyCount = _displayedMoneyCount;
 				_currentMoneyCount += itemCount;
 				_moneyTimer = 0f;
 			}
-			else if (itemId == 3)
+			else if (itemId == ItemConfiguration.ITEM_DIAMONDS)
 			{
 				_savedCrystalsCount = _displayedCrystalsCount;
 				_currentCrystalsCount += itemCount;
 				_crystalsTimer = 0f;
 			}
-			else if (itemId == 5)
+			else if (itemId == ItemConfiguration.ITEM_TICKET)
 			{
 				_savedTicketsCount = _displayedTicketsCount;
 				_currentTicketsCount += itemCount;
 				_ticketsTimer = 0f;
 			}
-			else if (itemId == 8)
+			else if (itemId == ItemConfiguration.ITEM_ENERGY)
 			{
 				_savedEnergyCount = _displayedEnergyCount;
 				_currentEnergyCount += itemCount;
@@ -148,32 +148,32 @@ public class NormalModeGUI : MonoBehaviour
 
 	public void UpdateGUICountersToActual()
 	{
-		int currentMoneyCount = GameManager.instance.gameState.getItemCount(2, GameManager.instance.atFriendsFarm);
+		int currentMoneyCount = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_MONEY, GameManager.instance.atFriendsFarm);
 
 		if (currentMoneyCount > _currentMoneyCount)
 		{
-			UpdateGUICounter(false, 2, currentMoneyCount - _currentMoneyCount);
+			UpdateGUICounter(false, ItemConfiguration.ITEM_MONEY, currentMoneyCount - _currentMoneyCount);
 		}
 
-		int currentCrystalsCount = GameManager.instance.gameState.getItemCount(3, GameManager.instance.atFriendsFarm);
+		int currentCrystalsCount = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_DIAMONDS, GameManager.instance.atFriendsFarm);
 
 		if (currentCrystalsCount > _currentCrystalsCount)
 		{
-			UpdateGUICounter(false, 3, currentCrystalsCount - _currentCrystalsCount);
+			UpdateGUICounter(false, ItemConfiguration.ITEM_DIAMONDS, currentCrystalsCount - _currentCrystalsCount);
 		}
 
-		int currentTicketsCount = GameManager.instance.gameState.getItemCount(5, GameManager.instance.atFriendsFarm);
+		int currentTicketsCount = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_TICKET, GameManager.instance.atFriendsFarm);
 
 		if (currentTicketsCount > _currentTicketsCount)
 		{
-			UpdateGUICounter(false, 5, currentTicketsCount - _currentTicketsCount);
+			UpdateGUICounter(false, ItemConfiguration.ITEM_TICKET, currentTicketsCount - _currentTicketsCount);
 		}
 
-		int currentEnergyCount = GameManager.instance.gameState.getItemCount(8, GameManager.instance.atFriendsFarm);
+		int currentEnergyCount = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_ENERGY, GameManager.instance.atFriendsFarm);
 
 		if (currentEnergyCount > _currentEnergyCount)
 		{
-			UpdateGUICounter(false, 8, currentEnergyCount - _currentEnergyCount);
+			UpdateGUICounter(false, ItemConfiguration.ITEM_ENERGY, currentEnergyCount - _currentEnergyCount);
 		}
 	}
 
@@ -254,7 +254,7 @@ public class NormalModeGUI : MonoBehaviour
 
 	private void OnMoneyDecreased()
 	{
-		int moneyDelta = _currentMoneyCount - GameManager.instance.gameState.getItemCount(2, GameManager.instance.atFriendsFarm);
+		int moneyDelta = _currentMoneyCount - GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_MONEY, GameManager.instance.atFriendsFarm);
 
 		_currentMoneyCount -= moneyDelta;
 		_displayedMoneyCount -= moneyDelta;
@@ -265,7 +265,7 @@ public class NormalModeGUI : MonoBehaviour
 
 	private void OnCrystalsDecreased()
 	{
-		int crystalsDelta = _currentCrystalsCount - GameManager.instance.gameState.getItemCount(3, GameManager.instance.atFriendsFarm);
+		int crystalsDelta = _currentCrystalsCount - GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_DIAMONDS, GameManager.instance.atFriendsFarm);
 
 		_currentCrystalsCount -= crystalsDelta;
 		_displayedCrystalsCount -= crystalsDelta;
@@ -276,7 +276,7 @@ public class NormalModeGUI : MonoBehaviour
 
 	private void OnTicketsDecreased()
 	{
-		int ticketsDelta = _currentTicketsCount - GameManager.instance.gameState.getItemCount(5, GameManager.instance.atFriendsFarm);
+		int ticketsDelta = _currentTicketsCount - GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_TICKET, GameManager.instance.atFriendsFarm);
 
 		_currentTicketsCount -= ticketsDelta;
 		_displayedTicketsCount -= ticketsDelta;
@@ -287,7 +287,7 @@ public class NormalModeGUI : MonoBehaviour
 
 	private void OnEnergyDecreased()
 	{
-		int energyDelta = _currentEnergyCount - GameManager.instance.gameState.getItemCount(8, GameManager.instance.atFriendsFarm);
+		int energyDelta = _currentEnergyCount - GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_ENERGY, GameManager.instance.atFriendsFarm);
 
 		_currentEnergyCount -= energyDelta;
 		_displayedEnergyCount -= energyDelta;

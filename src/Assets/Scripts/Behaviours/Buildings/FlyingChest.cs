@@ -67,7 +67,7 @@ public class FlyingChest : Building {
 		if (takenChests == 0) {
 			//первый раз дофига угля
 			UserChest chest = new UserChest ();
-			chest.item_id = 3;
+			chest.item_id = ItemConfiguration.ITEM_DIAMONDS;
 			chest.item_count = 3;
 			chest.hard_paid = false;
 			chest.is_taken = false;
@@ -78,7 +78,7 @@ public class FlyingChest : Building {
 		} else if (takenChests == 1) {
 			//второй раз дофига угля за гривны
 			UserChest chest = new UserChest ();
-			chest.item_id = 3;
+			chest.item_id = ItemConfiguration.ITEM_DIAMONDS;
 			chest.item_count = 5;
 			chest.hard_paid = true;
 			chest.is_taken = false;
@@ -91,7 +91,7 @@ public class FlyingChest : Building {
 		if (rand < 20) {
 			//уголь
 			UserChest chest = new UserChest ();
-			chest.item_id = 3;
+			chest.item_id = ItemConfiguration.ITEM_DIAMONDS;
 			chest.item_count = Random.Range (4, 6);
 			chest.hard_paid = false;
 			chest.is_taken = false;
@@ -102,7 +102,7 @@ public class FlyingChest : Building {
 		} else if (rand < 30) {
 			//Скрепки
 			UserChest chest = new UserChest ();
-			chest.item_id = 2;
+			chest.item_id = ItemConfiguration.ITEM_MONEY;
 			chest.item_count = GameConfiguration.GetDailyReward (4).item_count;
 			chest.hard_paid = false;
 			chest.is_taken = false;

@@ -109,8 +109,8 @@ public class ShopWindow : Window {
         }
         this.RedrawTabIndicators();
 
-        this._coinsCounter.GetComponent<Text>().text = GameManager.instance.gameState.getItemCount(2, false).ToString();
-        this._crystalsCounter.GetComponent<Text>().text = GameManager.instance.gameState.getItemCount(3, false).ToString();
+        this._coinsCounter.GetComponent<Text>().text = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_MONEY, false).ToString();
+        this._crystalsCounter.GetComponent<Text>().text = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_DIAMONDS, false).ToString();
 
         LayoutRebuilder.ForceRebuildLayoutImmediate(this._coinsCounter.transform as RectTransform);
         LayoutRebuilder.ForceRebuildLayoutImmediate(this._crystalsCounter.transform as RectTransform);
@@ -288,7 +288,7 @@ public class ShopWindow : Window {
                         GameManager.instance.gameState.TryToBuy(buildingPriceTable, "Building", building.id.ToString(), () => {
                             placeBuilding();
 
-                            ItemWithCount item = Helpers.GetItemWithCount(buildingPriceTable, 2);
+                            ItemWithCount item = Helpers.GetItemWithCount(buildingPriceTable, ItemConfiguration.ITEM_MONEY);
                             if (BuildingConfiguration.IsDecoration(building.type) && item != null) {
                                 GameManager.instance.gameState.achievementCounter.IncrementAchievement((int)AchievementCounter.AchievementType.decoration, item.item_count);
                             }

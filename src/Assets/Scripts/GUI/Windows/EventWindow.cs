@@ -433,15 +433,15 @@ public class EventWindow : Window
             SwitchIndicator(_rewards[i].transform.Find("Indicate").gameObject, IsLineByCountLoaded(_currentUfo, i));
             if (i < 2)
             {
-                _rewards[i].transform.Find("Count1").GetComponent<Text>().text = _currentUfo.result.Where(result => result.item_id == 2 && result.index == i).ToList()[0].item_count.ToString();
-                _rewards[i].transform.Find("Count2").GetComponent<Text>().text = _currentUfo.result.Where(result => result.item_id == 8 && result.index == i).ToList()[0].item_count.ToString();
+                _rewards[i].transform.Find("Count1").GetComponent<Text>().text = _currentUfo.result.Where(result => result.item_id == ItemConfiguration.ITEM_MONEY && result.index == i).ToList()[0].item_count.ToString();
+                _rewards[i].transform.Find("Count2").GetComponent<Text>().text = _currentUfo.result.Where(result => result.item_id == ItemConfiguration.ITEM_ENERGY && result.index == i).ToList()[0].item_count.ToString();
 
-                bool hasExtra = _currentUfo.result.Any(result => result.item_id != 8 && result.item_id != 2 && result.index == i);
+                bool hasExtra = _currentUfo.result.Any(result => result.item_id != ItemConfiguration.ITEM_ENERGY && result.item_id != ItemConfiguration.ITEM_MONEY && result.index == i);
                 if (hasExtra)
                 {
                     _rewards[i].transform.Find("Count3").gameObject.SetActive(true);
                     _rewards[i].transform.Find("Icon3").gameObject.SetActive(true);
-                    UserUfoReward extraReward = _currentUfo.result.Where(result => result.item_id != 8 && result.item_id != 2 && result.index == i).ToList()[0];
+                    UserUfoReward extraReward = _currentUfo.result.Where(result => result.item_id != ItemConfiguration.ITEM_ENERGY && result.item_id != ItemConfiguration.ITEM_MONEY && result.index == i).ToList()[0];
                     _rewards[i].transform.Find("Count3").GetComponent<Text>().text = extraReward.item_count.ToString();
                     _rewards[i].transform.Find("Icon3").GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(extraReward.item_id).IconName);
                 }
@@ -885,7 +885,7 @@ public class EventWindow : Window
         int currentTime = Helpers.GetCurrentTime();
         int timeLeft = _currentUfo.cooldown_end_time - currentTime;
 
-        GameManager.instance.gameState.TryToBuy(new List<ItemWithCount>() { new ItemWithCount() { item_id = 3, item_count = Helpers.GetSpeedUpCost(timeLeft) } }, "SpeedUp", "EventWindow", () =>
+        GameManager.instance.gameState.TryToBuy(new List<ItemWithCount>() { new ItemWithCount() { item_id = ItemConfiguration.ITEM_DIAMONDS, item_count = Helpers.GetSpeedUpCost(timeLeft) } }, "SpeedUp", "EventWindow", () =>
         {
             _currentUfo.cooldown_end_time = Helpers.GetCurrentTime();
             _currentEvent.ufos.Last().start_time = Helpers.GetCurrentTime();
@@ -914,8 +914,8 @@ public class EventWindow : Window
             _loadPanelBox.item_count_loaded = _loadPanelBox.item_count;
             List<UserItem> rewardUserItems = new List<UserItem>();
 
-            rewardUserItems.Add(new UserItem(1, GameConfiguration.GetItem(_loadPanelBox.item_id).ufo_exp * _loadPanelBox.item_count));
-            rewardUserItems.Add(new UserItem(2, GameConfiguration.GetItem(_loadPanelBox.item_id).ufo_money * _loadPanelBox.item_count));
+            rewardUserItems.Add(new UserItem(ItemConfiguration.ITEM_EXP, GameConfiguration.GetItem(_loadPanelBox.item_id).ufo_exp * _loadPanelBox.item_count));
+            rewardUserItems.Add(new UserItem(ItemConfiguration.ITEM_MONEY, GameConfiguration.GetItem(_loadPanelBox.item_id).ufo_money * _loadPanelBox.item_count));
 
             GameManager.instance.gameState.AddItems(rewardUserItems, "EventWindow", 0, GameManager.instance.atFriendsFarm);
 

@@ -47,7 +47,7 @@ public class AdsWindow : Window
             .Where(condition => {
                 return (condition.payer == -1 || (condition.payer == 1 && GameManager.instance.gameState.PaySum > 0) || (condition.payer == 0 && GameManager.instance.gameState.PaySum == 0)) 
                     && (condition.ltv == -1 || (condition.ltv > 0 && GameManager.instance.gameState.PaySum >= condition.ltv))
-                    && (condition.diamonds == -1 || GameManager.instance.gameState.getItemCount(3) >= condition.diamonds)
+                    && (condition.diamonds == -1 || GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_DIAMONDS) >= condition.diamonds)
                     && (!string.IsNullOrEmpty(condition.country) ? condition.country.Equals(Application.systemLanguage.ToString()) : true);
             }).OrderByDescending(condition => condition.id)
             .ToList();

@@ -93,7 +93,7 @@ public class MineWindow : Window
 
 					for (int i = 0; i < GameManager.instance.gameState.mineRewardHolder.list.Count; i++)
 					{
-						if (GameManager.instance.gameState.mineRewardHolder.list[i].item_id == 3)
+						if (GameManager.instance.gameState.mineRewardHolder.list[i].item_id == ItemConfiguration.ITEM_DIAMONDS)
 						{
 							continue;
 						}
@@ -145,7 +145,7 @@ public class MineWindow : Window
 		{
 			foreach(UserMineReward reward in GameManager.instance.gameState.mineRewardHolder.list)
 			{
-				if (reward.item_id != 3)
+				if (reward.item_id != ItemConfiguration.ITEM_DIAMONDS)
 				{
 					rewards.Add(reward);
 
@@ -187,7 +187,7 @@ public class MineWindow : Window
 
 	private void UpdateAchievement(UserMineReward reward)
 	{
-		if (reward.item_id == 3)
+		if (reward.item_id == ItemConfiguration.ITEM_DIAMONDS)
 		{
 			GameManager.instance.gameState.achievementCounter.IncrementAchievement(
 				22,
