@@ -22,7 +22,7 @@ public class Tutorial_27 : TutorialBase
 		SpecialOrderConfiguration spCfg = GameConfiguration.specialOrderConfiguration.dict[11];
 		
 		
-		if (order.pattern != 2)
+		if (order.pattern != UserOrder.PATTERN_SUPER)
 		{
 			GameManager.instance.GUI.ShowTutorialPopup(LanguageManager.Instance.GetTextValue("tutorial27_hint1"), new Vector2(-260f, 230f), false, false, true);
 			PointArrowToGuiElement("Orders/Map/MapMask/MapRegion" + spCfg.region + "/PinPosition" + spCfg.pin + "/PinNewHero(Clone)");

@@ -46,7 +46,7 @@ public class OrdersBuilding : Building
                 _building.GetComponent<SkeletonAnimation>().skeleton.SetToSetupPose();
 
                 var readyOrdersCount = GameManager.instance.gameState.ordersHolder.list.Count(order =>
-                    order.pattern != 2 && order.finish != -1 && order.cancel_finish_time == 0 &&
+                    order.pattern != UserOrder.PATTERN_SUPER && order.finish != -1 && order.cancel_finish_time == 0 &&
                     GameManager.instance.gameState.HasItems(order.cost));
 
                 var superOrderCount = 0;

@@ -638,7 +638,7 @@ public class OrdersWindow : Window
 		{
 			pin = Instantiate(_exampleCanceledPin);
 		}
-		else if (order.pattern == 2)
+		else if (order.pattern == UserOrder.PATTERN_SUPER)
 		{
 			SpecialOrderConfiguration _config = GameConfiguration.specialOrderConfiguration.dict[order.start_order_id];
 			int _reputation = GameManager.instance.gameState.getItemCount(HeroConfiguration.HeroIdToHeroReputation(_config.restriction_hero_id));
@@ -671,7 +671,7 @@ public class OrdersWindow : Window
 		{
 			pin.transform.Find("Hero").GetComponent<Image>().sprite = GameManager.instance.GetImage("tab_her_" + Helpers.GetHeroId(order.result) + "_i");
 
-			if (order.pattern != 1 && order.pattern != 2)
+			if (order.pattern != UserOrder.PATTERN_SPECIAL && order.pattern != UserOrder.PATTERN_SUPER)
 			{
 				pin.transform.Find("Super").gameObject.SetActive(false);
 			}
@@ -874,15 +874,15 @@ public class OrdersWindow : Window
 		}
 		else
 		{
-			_textBubble.SetActive(_order.pattern == 0);
-			_specialTextBubble.SetActive(_order.pattern == 1);
-			_superTextBubble.SetActive(_order.pattern == 2);
-			_regionName.SetActive(_order.pattern == 0);
-			_specialRegionName.SetActive(_order.pattern == 1);
-			_superRegionName.SetActive(_order.pattern == 2);
-			_cityName.SetActive(_order.pattern == 0);
-			_specialCityName.SetActive(_order.pattern == 1);
-			_superCityName.SetActive(_order.pattern == 2);
+			_textBubble.SetActive(_order.pattern == UserOrder.PATTERN_NORMAL);
+			_specialTextBubble.SetActive(_order.pattern == UserOrder.PATTERN_SPECIAL);
+			_superTextBubble.SetActive(_order.pattern == UserOrder.PATTERN_SUPER);
+			_regionName.SetActive(_order.pattern == UserOrder.PATTERN_NORMAL);
+			_specialRegionName.SetActive(_order.pattern == UserOrder.PATTERN_SPECIAL);
+			_superRegionName.SetActive(_order.pattern == UserOrder.PATTERN_SUPER);
+			_cityName.SetActive(_order.pattern == UserOrder.PATTERN_NORMAL);
+			_specialCityName.SetActive(_order.pattern == UserOrder.PATTERN_SPECIAL);
+			_superCityName.SetActive(_order.pattern == UserOrder.PATTERN_SUPER);
 
 			_regionName.GetComponent<Text>().text = LanguageManager.Instance.GetTextValue(regions[_order.region].regionName);
 			_specialRegionName.GetComponent<Text>().text = LanguageManager.Instance.GetTextValue(regions[_order.region].regionName);
@@ -891,22 +891,22 @@ public class OrdersWindow : Window
 			_specialCityName.GetComponent<Text>().text = LanguageManager.Instance.GetTextValue(regions[_order.region].pins[_order.pin].cityName);
 			_superCityName.GetComponent<Text>().text = LanguageManager.Instance.GetTextValue(regions[_order.region].pins[_order.pin].cityName);
 
-			_heroAvatar.SetActive(_order.pattern == 0);
-			_specialHeroAvatar.SetActive(_order.pattern == 1);
-			_superHeroAvatar.SetActive(_order.pattern == 2);
-			_messageCircles.SetActive(_order.pattern == 0);
-			_specialMessageCircles.SetActive(_order.pattern == 1);
-			_superMessageCircles.SetActive(_order.pattern == 2);
-			_messageCaption.SetActive(_order.pattern == 0);
-			_specialMessageCaption.SetActive(_order.pattern == 1);
-			_superMessageCaption.SetActive(_order.pattern == 2);
+			_heroAvatar.SetActive(_order.pattern == UserOrder.PATTERN_NORMAL);
+			_specialHeroAvatar.SetActive(_order.pattern == UserOrder.PATTERN_SPECIAL);
+			_superHeroAvatar.SetActive(_order.pattern == UserOrder.PATTERN_SUPER);
+			_messageCircles.SetActive(_order.pattern == UserOrder.PATTERN_NORMAL);
+			_specialMessageCircles.SetActive(_order.pattern == UserOrder.PATTERN_SPECIAL);
+			_superMessageCircles.SetActive(_order.pattern == UserOrder.PATTERN_SUPER);
+			_messageCaption.SetActive(_order.pattern == UserOrder.PATTERN_NORMAL);
+			_specialMessageCaption.SetActive(_order.pattern == UserOrder.PATTERN_SPECIAL);
+			_superMessageCaption.SetActive(_order.pattern == UserOrder.PATTERN_SUPER);
 
 			_cancelOrderText.SetActive(false);
 			_specialCancelOrderText.SetActive(false);
 			_superCancelOrderText.SetActive(false);
 			_orderExp.SetActive(true);
 			_orderMoney.SetActive(true);
-			_orderSuperItem.SetActive(_order.pattern == 1);
+			_orderSuperItem.SetActive(_order.pattern == UserOrder.PATTERN_SPECIAL);
 
 			for (int i = 0; i < _order.result.Count; i++)
 			{
@@ -929,7 +929,7 @@ public class OrdersWindow : Window
 			}
 
 			// Simple order.
-			if (_order.pattern == 0 || _order.pattern == 1)
+			if (_order.pattern == UserOrder.PATTERN_NORMAL || _order.pattern == UserOrder.PATTERN_SPECIAL)
 			{
 				// Draw progress panel.
 				UserOrderResult reputationResult = _order.result.Where((UserOrderResult item) => ItemConfiguration.IsHeroReputation(item.item_id)).ToList()[0];
@@ -951,7 +951,7 @@ public class OrdersWindow : Window
 				_sendButtonActive.SetActive(true);
 				_orderCancelButton.SetActive(true);
 
-				if (_order.pattern == 0 && _order.start_order_id == 0)
+				if (_order.pattern == UserOrder.PATTERN_NORMAL && _order.start_order_id == 0)
 				{
 					_orderCancelButton.GetComponent<Button>().interactable = true;
 				}
@@ -985,8 +985,8 @@ public class OrdersWindow : Window
 				_lockedHero.SetActive(false);
 				_specialLockedHero.SetActive(false);
 				_superLockedHero.SetActive(false);
-				_heroPlace.SetActive(_order.pattern == 0);
-				_specialHeroPlace.SetActive(_order.pattern == 1);
+				_heroPlace.SetActive(_order.pattern == UserOrder.PATTERN_NORMAL);
+				_specialHeroPlace.SetActive(_order.pattern == UserOrder.PATTERN_SPECIAL);
 				_superHeroPlace.SetActive(false);
 
 				Helpers.RemoveAllInactiveChildren(_heroPlace);
@@ -994,12 +994,12 @@ public class OrdersWindow : Window
 				Helpers.RemoveAllInactiveChildren(_superHeroPlace);
 
 				GameObject _heroInstance = Instantiate(Resources.Load("Heroes/Hero" + heroId) as GameObject);
-				_heroInstance.transform.SetParent(_order.pattern == 0 ? _heroPlace.transform : _specialHeroPlace.transform, false);
+				_heroInstance.transform.SetParent(_order.pattern == UserOrder.PATTERN_NORMAL ? _heroPlace.transform : _specialHeroPlace.transform, false);
 				_heroInstance.SetActive(true);
 
 				// Randomize hero text.
 				string _heroContextMessage = null;
-				if (_order.pattern == 1)
+				if (_order.pattern == UserOrder.PATTERN_SPECIAL)
 				{
 					_heroContextMessage = GameConfiguration.GetTranslation(GameConfiguration.specialOrderConfiguration.dict[_order.start_order_id].text);
 				}
@@ -1015,8 +1015,8 @@ public class OrdersWindow : Window
 
 				if (_heroContextMessage != null)
 				{
-					_heroText.SetActive(_order.pattern == 0);
-					_specialHeroText.SetActive(_order.pattern == 1);
+					_heroText.SetActive(_order.pattern == UserOrder.PATTERN_NORMAL);
+					_specialHeroText.SetActive(_order.pattern == UserOrder.PATTERN_SPECIAL);
 					_superHeroText.SetActive(false);
 					_heroText.GetComponent<Text>().text = GameConfiguration.GetTranslation(GameConfiguration.heroConfiguration.dict[heroId].name) + ": " + _heroContextMessage;
 					_specialHeroText.GetComponent<Text>().text = GameConfiguration.GetTranslation(GameConfiguration.heroConfiguration.dict[heroId].name) + ": " + _heroContextMessage;
@@ -1174,7 +1174,7 @@ public class OrdersWindow : Window
 			_nextOrderAvailabilityTime = Helpers.GetCurrentTimeInMilliseconds() + ORDER_TRIP_TIME;
 			GameManager.instance.Truck.SendAway(GameManager.instance.gameState.ordersHolder.dict[orderId]);
 
-			if (GameManager.instance.gameState.ordersHolder.dict[orderId].pattern == 1 || GameManager.instance.gameState.ordersHolder.dict[orderId].pattern == 2)
+			if (GameManager.instance.gameState.ordersHolder.dict[orderId].pattern == UserOrder.PATTERN_SPECIAL || GameManager.instance.gameState.ordersHolder.dict[orderId].pattern == UserOrder.PATTERN_SUPER)
 			{
 				JSONObject _json = new JSONObject(GameConfiguration.GetTranslation(GameConfiguration.specialOrderConfiguration.dict[GameManager.instance.gameState.ordersHolder.dict[orderId].start_order_id].dialog));
 				var _messages = new List<KeyValuePair<int, string>>();
@@ -1188,7 +1188,7 @@ public class OrdersWindow : Window
 
 				int _left = (int)_json["left"].n == 0 ? -1 : (int)_json["left"].n;
 				int _right = (int)_json["right"].n == 0 ? -1 : (int)_json["right"].n;
-				if (GameManager.instance.gameState.ordersHolder.dict[orderId].pattern == 2)
+				if (GameManager.instance.gameState.ordersHolder.dict[orderId].pattern == UserOrder.PATTERN_SUPER)
 				{
 					GameManager.instance.GUI.ShowDialogPanel(_left, _right, _messages, () =>
 					{

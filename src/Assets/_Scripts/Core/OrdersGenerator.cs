@@ -22,7 +22,7 @@ using UnityEngine.SceneManagement;
 		    int userLevel = GameManager.instance.gameState.getUserLevel ();
             
             for (
-                int missingOrders = OrdersGenerator.GetMaxOrdersCount() - GameManager.instance.gameState.ordersHolder.list.Count(order => order.pattern != 2); 
+                int missingOrders = OrdersGenerator.GetMaxOrdersCount() - GameManager.instance.gameState.ordersHolder.list.Count(order => order.pattern != UserOrder.PATTERN_SUPER); 
                 missingOrders > 0; 
                 missingOrders--
             ) 
@@ -46,7 +46,7 @@ using UnityEngine.SceneManagement;
 
 			UserOrder specialOrder = OrdersGenerator.GetSpecialOrderModifications();
 			
-            if (specialOrder.pattern == 1) 
+            if (specialOrder.pattern == UserOrder.PATTERN_SPECIAL) 
             {
 				Debug.Log("GENERATING SPECIAL");
 				OrdersGenerator.InsertOrder(OrdersGenerator.GenerateRandomOrder(specialOrder));
@@ -78,7 +78,7 @@ using UnityEngine.SceneManagement;
 		}
         
         public static void CheckSuperOrders() {
-		    List<UserOrder> superOrders = GameManager.instance.gameState.getOrdersByPattern(2);
+		    List<UserOrder> superOrders = GameManager.instance.gameState.getOrdersByPattern(UserOrder.PATTERN_SUPER);
 
 			if (superOrders.Count > 0) {
 				return;
@@ -139,7 +139,7 @@ using UnityEngine.SceneManagement;
 			List<SpecialOrderRewardConfiguration> specialOrderResults = Helpers.GetAllItemsWithFieldValueFromList<SpecialOrderRewardConfiguration> (GameConfiguration.specialOrderRewardConfiguration.list, "special_order_id", startOrderId);
 
 			UserOrder order = new UserOrder {
-				pattern = 2, 
+				pattern = UserOrder.PATTERN_SUPER, 
 				start_order_id = startOrderId,
 				region = specialOrders [0].region - 1, 
 				pin = specialOrders [0].pin - 1
@@ -233,7 +233,7 @@ using UnityEngine.SceneManagement;
                 }
             }
 
-            if (order.pattern != 2) {
+            if (order.pattern != UserOrder.PATTERN_SUPER) {
                 int randomSelectedRegion = candidatesAvailableRegions [UnityEngine.Random.Range (0, candidatesAvailableRegions.Count)];
                 order.region = randomSelectedRegion;
 
@@ -341,14 +341,14 @@ using UnityEngine.SceneManagement;
 			int userLevel = GameManager.instance.gameState.getUserLevel();
 			
 			UserOrder defaultOrder = new UserOrder {
-				pattern = 0
+				pattern = UserOrder.PATTERN_NORMAL
 			};
 			
 			if (userLevel < 6) {
 				return defaultOrder;
 			}
 			
-			List<UserOrder> specialOrders = GameManager.instance.gameState.getOrdersByPattern(1);
+			List<UserOrder> specialOrders = GameManager.instance.gameState.getOrdersByPattern(UserOrder.PATTERN_SPECIAL);
 
 			if (specialOrders.Count > 0) {
 				return defaultOrder;
@@ -402,7 +402,7 @@ using UnityEngine.SceneManagement;
 				return defaultOrder;
 			}
 
-			defaultOrder.pattern = 1;
+			defaultOrder.pattern = UserOrder.PATTERN_SPECIAL;
 			defaultOrder.start_order_id = startOrderId;
 			
 			List<SpecialOrderConfiguration> startOrderConfigurations = Helpers.GetAllItemsWithFieldValueFromList<SpecialOrderConfiguration> (GameConfiguration.specialOrderConfiguration.list, "id", startOrderId);
@@ -464,7 +464,7 @@ using UnityEngine.SceneManagement;
 
             foreach (var order in GameManager.instance.gameState.ordersHolder.list)
             {
-                if (order.pattern == 2)
+                if (order.pattern == UserOrder.PATTERN_SUPER)
                 {
                     // исключаем супер-заказы
                     continue;
@@ -929,7 +929,7 @@ using UnityEngine.SceneManagement;
                             in GameManager.instance.gameState.ordersHolder.list 
                             where 
                                    order.start_order_id == region.order_id 
-                                   && order.pattern == 2
+                                   && order.pattern == UserOrder.PATTERN_SUPER
                             select order
                         ).Count() > 0
                     )
