@@ -91,13 +91,13 @@ public class AchievementCounter
         if (gm.atFriendsFarm) { return; }
 
         int friendsOnFarm = GameConfiguration.GetBuilding(gm.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id).specific_1;
-        gm.gameState.achievementCounter.SetCount(20, friendsOnFarm);
-        gm.gameState.achievementCounter.SetCount(2, gm.gameState.GetBuildingCountWithType(BuildingConfiguration.BUILDING_TYPE_FACTORY));
-        gm.gameState.achievementCounter.SetCount(11, gm.gameState.GetBuildingCountWithType(BuildingConfiguration.BUILDING_TYPE_PLANT));
+        gm.gameState.achievementCounter.SetCount(AchievementConfiguration.ACHIEVEMENT_TYPE_WAREHOUSE, friendsOnFarm);
+        gm.gameState.achievementCounter.SetCount(AchievementConfiguration.ACHIEVEMENT_TYPE_FACTORIES, gm.gameState.GetBuildingCountWithType(BuildingConfiguration.BUILDING_TYPE_FACTORY));
+        gm.gameState.achievementCounter.SetCount(AchievementConfiguration.ACHIEVEMENT_TYPE_BEDS, gm.gameState.GetBuildingCountWithType(BuildingConfiguration.BUILDING_TYPE_PLANT));
         // number of users friends
-        gm.gameState.achievementCounter.SetCount(13, gm.userFriends.Count); 
+        gm.gameState.achievementCounter.SetCount(AchievementConfiguration.ACHIEVEMENT_TYPE_FRIENDS, gm.userFriends.Count); 
         // number of logged in days
-        gm.gameState.achievementCounter.SetCount(14, gm.gameState.CurrentDailyDay);
-        gm.gameState.achievementCounter.SetCount(25, OrdersGenerator.GetUnlockedRegions(false).Count);
+        gm.gameState.achievementCounter.SetCount(AchievementConfiguration.ACHIEVEMENT_TYPE_DAILY, gm.gameState.CurrentDailyDay);
+        gm.gameState.achievementCounter.SetCount(AchievementConfiguration.ACHIEVEMENT_TYPE_WORLD_MAP, OrdersGenerator.GetUnlockedRegions(false).Count);
     }
 }

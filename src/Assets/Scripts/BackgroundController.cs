@@ -617,13 +617,13 @@ public class BackgroundController : MonoBehaviour {
   private void UpdateBuildingAchievements(BuildingConfiguration configuration) {
     if (configuration.type == BuildingConfiguration.BUILDING_TYPE_PLANT) {
       GameManager.instance.gameState.achievementCounter.SetCount(
-          11,
+          AchievementConfiguration.ACHIEVEMENT_TYPE_BEDS,
           GameManager.instance.gameState.GetBuildingCountWithType(configuration.type));
     }
 
     if (configuration.type == BuildingConfiguration.BUILDING_TYPE_FACTORY) {
       GameManager.instance.gameState.achievementCounter.SetCount(
-          2,
+          AchievementConfiguration.ACHIEVEMENT_TYPE_FACTORIES,
           GameManager.instance.gameState.GetBuildingCountWithType(configuration.type));
     }
   }

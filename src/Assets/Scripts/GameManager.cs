@@ -537,7 +537,7 @@ public class GameManager : MonoBehaviour, IStoreListener {
 
     private void UpdateFirendsAchievement() {
         if (gameState.achievementCounter == null) return;
-        gameState.achievementCounter.SetCount(13, userFriends.Count);
+        gameState.achievementCounter.SetCount(AchievementConfiguration.ACHIEVEMENT_TYPE_FRIENDS, userFriends.Count);
     }
 
     private void GetServerFriends(string facebookFriendsIds, Action callback) {

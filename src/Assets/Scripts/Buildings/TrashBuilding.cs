@@ -29,7 +29,7 @@ public class TrashBuilding : Building
                                 FlyingIcon.AnimateIcons(finalizeReward, transform);
                                 RemoveBuilding();
 
-                                GameManager.instance.gameState.achievementCounter.IncrementAchievement(21, 1);
+                                GameManager.instance.gameState.achievementCounter.IncrementAchievement(AchievementConfiguration.ACHIEVEMENT_TYPE_CUT_TREES, 1);
 
                                 GameManager.instance.GUI.HideAllPanels();
                             }, true, false);

@@ -190,14 +190,14 @@ public class MineWindow : Window
 		if (reward.item_id == ItemConfiguration.ITEM_DIAMONDS)
 		{
 			GameManager.instance.gameState.achievementCounter.IncrementAchievement(
-				22,
+				AchievementConfiguration.ACHIEVEMENT_TYPE_MINE_DIAMONDS,
 				reward.item_count
 			);
 		}
 		else
 		{
 			GameManager.instance.gameState.achievementCounter.IncrementAchievement(
-				16,
+				AchievementConfiguration.ACHIEVEMENT_TYPE_MINER,
 				reward.item_count
 			);
 		}
