@@ -925,7 +925,7 @@ public class GameManager : MonoBehaviour, IStoreListener {
         GUI.UpdateDiaryIndicator();
 
         int level = gameState.getUserLevel();
-        if (atFriendsFarm || level < 3) {
+        if (atFriendsFarm || level < FlyingChest.CHEST_FLY_START_LEVEL) {
             GUI.FlyingChest.SetActive(false);
         }
 

@@ -15,6 +15,6 @@ public class TeaserDungeonWindow : Window
     public override void Init(object payload, Action callback)
     {
         base.Init(payload, callback);
-        _restrictionText.GetComponent<Text>().text = string.Format(LanguageManager.Instance.GetTextValue("teaser_dungeon_restriction_text"), 8);
+        _restrictionText.GetComponent<Text>().text = string.Format(LanguageManager.Instance.GetTextValue("teaser_dungeon_restriction_text"), ElevatorBuilding.ELEVATOR_LEVEL);
     }
 }

@@ -27,7 +27,7 @@ public class ElevatorBuilding : Building
         {
             var userLevel = GameManager.instance.gameState.getUserLevel();
 
-            if (userLevel >= 8)
+            if (userLevel >= ELEVATOR_LEVEL)
             {
                 PlayAnimation("UpIdle", true);
             }
@@ -48,14 +48,14 @@ public class ElevatorBuilding : Building
 
         var userLevel = GameManager.instance.gameState.getUserLevel();
 
-        if (userLevel >= 8)
+        if (userLevel >= ELEVATOR_LEVEL)
         {
             TutorialBase.RemoveArrow();
 
             GameManager.instance.GUI.HideTutorialPopup();
             GameManager.instance.GoToDungeon();
         }
-        else if (userLevel >= 6)
+        else if (userLevel >= ELEVATOR_HALF_UP_LEVEL)
         {
             GameManager.instance.GUI.showWindow("TeaserDungeon");
         }

@@ -119,7 +119,7 @@ public class LotteryGenerator
         };
         
         int startedExtensionsCount = GameManager.instance.gameState.GetStartedExtensionsCount();
-        if (startedExtensionsCount >= 5)
+        if (startedExtensionsCount >= BoatsGenerator.ExtensionsCountWithoutTools)
         {
             availableBuildingItems.AddRange(new List<int>
             {
@@ -129,7 +129,7 @@ public class LotteryGenerator
             });
         }
 
-        if (userLevel >= 15)
+        if (userLevel >= MineBuilding.MINE_LEVEL)
         {
             availableBuildingItems.AddRange(new List<int>
             {

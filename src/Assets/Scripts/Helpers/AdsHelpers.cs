@@ -47,7 +47,7 @@ public static class AdsHelpers
     public static bool CanAccelerateCraft()
     {
         var adsConditions = GameConfiguration.adsConditions.list[0];
-        var COOLDOWN_TIME = 900; //15 минут
+        var COOLDOWN_TIME = GameConfiguration.CRAFT_SPEEDUP_AD_COOLDOWN; //15 минут
 
         bool cooldown = Helpers.GetCurrentTime() - GameManager.instance.gameState.craftForAdTime > COOLDOWN_TIME;
         if (cooldown)

@@ -120,7 +120,7 @@ public class BuyWindow : Window
         }
         if (hasOnlyWheat)
             return false;
-        bool isNewDay = Helpers.GetCurrentTime() - GameManager.instance.gameState.firstBuyForAdTime > 86400;
+        bool isNewDay = Helpers.GetCurrentTime() - GameManager.instance.gameState.firstBuyForAdTime > GameConfiguration.SECONDS_IN_DAY;
         if (isNewDay)
         {
             GameManager.instance.gameState.buyForAdCount = 0;

@@ -38,7 +38,7 @@ public class RateMeWindow : Window
         }
         // Обычная инициализация
         int curTime = Helpers.GetCurrentTime();
-        if (GameManager.instance.gameState.heroChests.list.Count(chest => chest.is_taken) > 0 && curTime >= GameManager.instance.gameState.RateMeLastTime + 86400)
+        if (GameManager.instance.gameState.heroChests.list.Count(chest => chest.is_taken) > 0 && curTime >= GameManager.instance.gameState.RateMeLastTime + GameConfiguration.SECONDS_IN_DAY)
         {
             GameManager.instance.GUI.GetComponent<MainGUI>().StartCoroutine("ScheduleRateMeWindow");
         }

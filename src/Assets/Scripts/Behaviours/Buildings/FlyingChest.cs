@@ -41,7 +41,7 @@ public class FlyingChest : Building {
 
 	public override void OnClick(bool fromSwype = false, string swypeType = "", int swypeItemId = 0) {
 		int userLevel = GameManager.instance.gameState.getUserLevel ();
-		if (userLevel >= 7) {
+		if (userLevel >= CHEST_LEVEL) {
 			Destroy (gameObject);
 			GameManager.instance.GUI.showWindow ("BubbleChest", _chest, delegate {
 			});
@@ -87,7 +87,7 @@ public class FlyingChest : Building {
 			chest.time_opened = -1;
 			return chest;
 		}
-		int rand = Random.Range (0, userLevel < 15 ? 80 : 100);
+		int rand = Random.Range (0, userLevel < MineBuilding.MINE_LEVEL ? 80 : 100);
 		if (rand < 20) {
 			//уголь
 			UserChest chest = new UserChest ();
@@ -126,12 +126,12 @@ public class FlyingChest : Building {
 				ItemConfiguration.ITEM_NAILS,
 				ItemConfiguration.ITEM_PAINT
 			};
-			if (startedExtensionsCount > 5) {
+			if (startedExtensionsCount > BoatsGenerator.ExtensionsCountWithoutTools) {
 				items.Add (ItemConfiguration.ITEM_GLOVES);
 				items.Add (ItemConfiguration.ITEM_SEKATEORS);
 				items.Add (ItemConfiguration.ITEM_GOGGLE);
 			}
-			if (userLevel >= 15) {
+			if (userLevel >= MineBuilding.MINE_LEVEL) {
 				items.Add (ItemConfiguration.ITEM_MINE_DYNAMITE);
 				items.Add (ItemConfiguration.ITEM_MINE_SQUIB);
 			}

@@ -54,7 +54,7 @@ public class ChestWindow : Window
             var nowDay = Helpers.GetTodayUnixTime();
             var takenCount = GameManager.instance.gameState.heroChests.list.Count(heroChest => heroChest.is_taken);
 
-            if (AdsHelpers.HasVideoToPlay(true) && takenCount <= 3 && GameManager.instance.gameState.chestsForAdCount < 3)
+            if (AdsHelpers.HasVideoToPlay(true) && takenCount <= 3 && GameManager.instance.gameState.chestsForAdCount < GameConfiguration.FOR_AD_CHEST_COUNT)
             {
                 SetPayChest(true);
             }
@@ -87,7 +87,7 @@ public class ChestWindow : Window
         _payChestHeader.SetActive(true);
         _payChestText.gameObject.SetActive(true);
         _payChestText.text = LanguageManager.Instance.GetTextValue(forAd ? "bubble_chest_desc_ad" : "bubble_chest_desc");
-        _payChestButton.transform.Find("Count").GetComponent<Text>().text = 3.ToString();
+        _payChestButton.transform.Find("Count").GetComponent<Text>().text = GameConfiguration.OPEN_CHEST_COST.ToString();
 
         _payChestChest.GetComponent<SkeletonGraphic>().Skeleton.SetToSetupPose();
         _payChestChest.GetComponent<SkeletonGraphic>().AnimationState.SetAnimation(0, "Idle", true);
@@ -174,7 +174,7 @@ public class ChestWindow : Window
 
     public void BuyChest()
     {
-        var items = new List<ItemWithCount> { new ItemWithCount { item_id = (int)ItemType.Diamond, item_count = 3 } };
+        var items = new List<ItemWithCount> { new ItemWithCount { item_id = (int)ItemType.Diamond, item_count = GameConfiguration.OPEN_CHEST_COST } };
         GameManager.instance.gameState.TryToBuy(items, "Chest", "0", OpenChestWithAnimation, true);
     }
 
