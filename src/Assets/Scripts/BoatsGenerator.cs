@@ -95,7 +95,7 @@ public class BoatsGenerator
             boatType = UnityEngine.Random.Range(0, 100) >= 50 ? BoatTypeQintT2 : BoatTypeQintT1;
         }
 
-        List<GeneratorItem> fittableItems = GeneratorItem.PrepareFittableItems(2);
+        List<GeneratorItem> fittableItems = GeneratorItem.PrepareFittableItems(GeneratorItem.PRIORITY_BOATS);
 
         int boxesWithSeedsCount = GetBoxesCountWithSeeds();
 

@@ -857,10 +857,10 @@ public class GameManager : MonoBehaviour, IStoreListener {
 
     private void ReadyGUIUpdate() {
         if (atDungeon) {
-            GUI.normalMode.UpdateForLocation(2);
+            GUI.normalMode.UpdateForLocation(MainGUI.LOCATION_DUNGEON);
         }
         else {
-            GUI.normalMode.UpdateForLocation(1);
+            GUI.normalMode.UpdateForLocation(MainGUI.LOCATION_MAP);
 
             if (buildingFromDungeon != 0) {
                 GUI.setEditMode();

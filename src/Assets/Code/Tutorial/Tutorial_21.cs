@@ -24,7 +24,7 @@ public class Tutorial_21 : TutorialBase
 		if (GameManager.instance.GUI.AnyWindowIsVisible())
 			return false;
 		
-		GameManager.instance.GUI.normalMode.superHeroIndicator.SetState(4);
+		GameManager.instance.GUI.normalMode.superHeroIndicator.SetState(SuperHeroIndicator.STATE_BLOCKED);
 		int stepId = 1, leftHeroId = 2, rightHeroId = -1;
 		List<KeyValuePair<int, string>> list = new List<KeyValuePair<int, string>>();
 		list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("superHeroFigure_dialogue1")));
@@ -35,13 +35,13 @@ public class Tutorial_21 : TutorialBase
 		if (!DialogIsClosed())
 			return false;
 		
-		ShowWindowOnce(2, "HeroShare", 2);
+		ShowWindowOnce(2, "HeroShare", HeroConfiguration.HERO_TYPHOON);
 		
 		OrdersGenerator.GenerateAndInsertOrder();
 		
 		GameManager.instance.GUI.OnCloseAllWindows = delegate() 
 		{
-			GameManager.instance.GUI.normalMode.superHeroIndicator.AnimateEntrance(9, 0);
+			GameManager.instance.GUI.normalMode.superHeroIndicator.AnimateEntrance(HeroConfiguration.HERO_STORM, 0);
 		};
 			
 		RemoveArrow();

@@ -28,7 +28,7 @@ public class Tutorial_01 : TutorialBase{
             return false;
         }
         stepId = 2;
-        ShowWindowOnce(stepId, "TutorAnimWindow", 1);
+        ShowWindowOnce(stepId, "TutorAnimWindow", TutorialAnimationWindow.STATE_PLANT);
         if (GameManager.instance.GUI.IsWindowVisible("TutorAnimWindow"))
         {
             return false;

@@ -30,7 +30,7 @@ public class Tutorial_04 : TutorialBase{
         }
 
         stepId = 2;
-        ShowWindowOnce(stepId, "TutorAnimWindow", 3);
+        ShowWindowOnce(stepId, "TutorAnimWindow", TutorialAnimationWindow.STATE_FEED);
         if (GameManager.instance.GUI.IsWindowVisible("TutorAnimWindow"))
         {
             return false;

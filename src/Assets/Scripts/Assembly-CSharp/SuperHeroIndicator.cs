@@ -264,7 +264,7 @@ public class SuperHeroIndicator : MonoBehaviour
     {
         if (_heroId == (int) UserOrderType.Typhoon && _currentState == STATE_TYPHOON_COUNTING)
         {
-            GameManager.instance.GUI.showWindow("TeaserWindow", 1, (() =>
+            GameManager.instance.GUI.showWindow("TeaserWindow", TeaserWindow.TEASER_TYPHOON, (() =>
             {
             }));
         }

@@ -62,7 +62,7 @@ public class AnimalBuilding : Building {
             GameManager.instance.gameState.animalsHolder.add(userAnimal);
         }
         Animal animalController = animal.GetComponent<Animal>();
-        animalController.setState(2);
+        animalController.setState(Animal.HUNGRY);
         animalController.userAnimal = userAnimal;
         animal.name = userAnimal.id + " " + animalConfiguration.image;
         animals.Add(animalController);

@@ -160,7 +160,7 @@ public class LotteryGenerator
                 chests.Add(randomItem);
         }
 
-        List<GeneratorItem> avaliableFarmItems = GeneratorItem.PrepareFittableItems(1);
+        List<GeneratorItem> avaliableFarmItems = GeneratorItem.PrepareFittableItems(GeneratorItem.PRIORITY_ORDERS);
 
         for (int i = 0; i < avaliableFarmItems.Count; i++)
         {

@@ -45,7 +45,7 @@ public class Tutorial_10 : TutorialBase
             return false;
         }
 
-        ShowWindowOnce(2, "TutorAnimWindow", 2);
+        ShowWindowOnce(2, "TutorAnimWindow", TutorialAnimationWindow.STATE_CROP);
 
         if (GameManager.instance.GUI.IsWindowVisible("TutorAnimWindow"))
         {

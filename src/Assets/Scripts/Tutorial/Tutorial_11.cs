@@ -23,7 +23,7 @@ public class Tutorial_11 : TutorialBase
             {
                 if (GameManager.instance.GUI.IsWindowVisible("ShopWindow"))
                 {
-                    if (GameManager.instance.GUI.GetWindow("ShopWindow").GetComponent<ShopWindow>().GetActiveTabNumber() == 1)
+                    if (GameManager.instance.GUI.GetWindow("ShopWindow").GetComponent<ShopWindow>().GetActiveTabNumber() == ShopWindow.TabIndexYard)
                     {
                         GameManager.instance.GUI.HideTutorialPopup();
                         PointArrowToGuiElement("ShopWindow/ShopTab2");

@@ -47,7 +47,7 @@ public class Tutorial_16 : TutorialBase
         GameManager.instance.GUI.HideAllPanels();
         GameManager.instance.GUI.HideTutorialPopup();
         GameManager.instance.gameState.typhoonTimer = Helpers.GetCurrentTime();
-        GameManager.instance.GUI.normalMode.superHeroIndicator.AnimateEntrance(2, 0);
+        GameManager.instance.GUI.normalMode.superHeroIndicator.AnimateEntrance(HeroConfiguration.HERO_TYPHOON, 0);
         return true;
     }
 }

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public class DiaryWindow : Window {
-	public static List<int> HERO_ORDER = new List<int> { 1, 2, 9, 4, 7, 5, 8, 3, 6 };
+	public static List<int> HERO_ORDER = new List<int> { HeroConfiguration.HERO_STEEL, HeroConfiguration.HERO_TYPHOON, HeroConfiguration.HERO_STORM, HeroConfiguration.HERO_WINDBREAK, HeroConfiguration.HERO_HOROLOGIST, HeroConfiguration.HERO_WILDIVY, HeroConfiguration.HERO_QUARTZ, HeroConfiguration.HERO_SCRIPT, HeroConfiguration.HERO_SENSEI };
 	private List<GameObject> _inactiveTabs = new List<GameObject>();
 	private List<GameObject> _activeTabs = new List<GameObject>();
 	private List<GameObject> _indicators = new List<GameObject>();
@@ -139,7 +139,7 @@ public class DiaryWindow : Window {
 				    heroReward.hero_id == HERO_ORDER[i] && heroReward.is_taken == 0);
 				
 				_indicators[i].SetActive(true);
-				_indicators[i].GetComponent<ButtonIndicator>().setState(countNotTakenRewards <= 0 ? 2 : 0, 2, 
+				_indicators[i].GetComponent<ButtonIndicator>().setState(countNotTakenRewards <= 0 ? ButtonIndicator.STATE_DISABLED : ButtonIndicator.STATE_RED, ButtonIndicator.CONTENT_STATE_NUMBER, 
 					countNotTakenRewards);
 			}
 		}
@@ -188,7 +188,7 @@ public class DiaryWindow : Window {
 
 
 		var takenRewardCountForHero = GameManager.instance.gameState.heroRewards.list.Count(heroReward =>
-		    heroReward.hero_id == heroId && heroReward.is_taken == 1 && heroReward.hero_reward_type == 1);
+		    heroReward.hero_id == heroId && heroReward.is_taken == 1 && heroReward.hero_reward_type == UserHeroRewards.REWARD_TYPE_LETTER);
 
 		int letterIconIndex = 0;
 		int previousAngle = 0;
@@ -242,7 +242,7 @@ public class DiaryWindow : Window {
 
 			_flyingPresent.transform.SetAsLastSibling();
 			currentReward = notTakenHeroReward[0];
-			if (currentReward.hero_reward_type == 2) {
+			if (currentReward.hero_reward_type == UserHeroRewards.REWARD_TYPE_ITEM) {
 				GameManager.instance.gameState.AddItems(new List<UserHeroRewards>(){currentReward});
 				_flyingPresent.transform.Find("Content").GetComponent<Image>().sprite =
 					GameManager.instance.GetImage(GameConfiguration.GetItem(currentReward.item_id).IconName);
@@ -300,9 +300,9 @@ public class DiaryWindow : Window {
 
 		Destroy(_flyingPresent);
 		_flyingPresent = null;
-	    if (currentReward.hero_reward_type == 1) {
+	    if (currentReward.hero_reward_type == UserHeroRewards.REWARD_TYPE_LETTER) {
 		    var takenRewardCountForHero = GameManager.instance.gameState.heroRewards.list.Count(heroReward =>
-			    heroReward.hero_id == heroId && heroReward.is_taken == 1 && heroReward.hero_reward_type == 1);
+			    heroReward.hero_id == heroId && heroReward.is_taken == 1 && heroReward.hero_reward_type == UserHeroRewards.REWARD_TYPE_LETTER);
 		    if (takenRewardCountForHero > 2)
 			    ScrollToEdge(false);
 	    } else {

@@ -665,7 +665,7 @@ using UnityEngine.SceneManagement;
 		{
 			List<UserOrderCost> result = new List<UserOrderCost>();
 
-            List<GeneratorItem> fittableItems = GeneratorItem.PrepareFittableItems(1);
+            List<GeneratorItem> fittableItems = GeneratorItem.PrepareFittableItems(GeneratorItem.PRIORITY_ORDERS);
 
 			float xpNeed = LevelConfiguration.getCurrentLevelConfiguration().order_need_xp;
 

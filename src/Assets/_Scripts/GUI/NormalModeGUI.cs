@@ -300,7 +300,7 @@ public class NormalModeGUI : MonoBehaviour
 	{
 		switch (location)
 		{
-			case 2:
+			case MainGUI.LOCATION_DUNGEON:
 				friendsButton.gameObject.SetActive(true);
 				editorButton.gameObject.SetActive(false);
 				eventButton.gameObject.SetActive(false);
@@ -320,7 +320,7 @@ public class NormalModeGUI : MonoBehaviour
 				ticketsCounter.SetActive(false);
 				GameManager.instance.GUI.FriendsIndicator.gameObject.SetActive(false);
 			break;
-			case 1:
+			case MainGUI.LOCATION_MAP:
 				friendsButton.gameObject.SetActive(true);
 				editorButton.gameObject.SetActive(true);
 				eventButton.gameObject.SetActive(GameManager.instance.gameState.HasActiveEvent);

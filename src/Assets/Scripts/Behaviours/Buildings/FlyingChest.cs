@@ -46,7 +46,7 @@ public class FlyingChest : Building {
 			GameManager.instance.GUI.showWindow ("BubbleChest", _chest, delegate {
 			});
 		} else {
-			GameManager.instance.GUI.showWindow ("TeaserWindow", 7, delegate {
+			GameManager.instance.GUI.showWindow ("TeaserWindow", TeaserWindow.TEASER_CHEST, delegate {
 			});
 		}
 		AnalyticsProcessor.TrackBalloonsTap ();

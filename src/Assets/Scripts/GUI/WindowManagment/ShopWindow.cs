@@ -423,7 +423,7 @@ public class ShopWindow : Window {
 
     public void OpenMoneyBank()
     {
-        GameManager.instance.GUI.showWindow("Bank", 0, delegate
+        GameManager.instance.GUI.showWindow("Bank", BankWindow.TAB_GOLD, delegate
         {
 
         });
@@ -431,7 +431,7 @@ public class ShopWindow : Window {
 
     public void OpenCrystalsBank()
     {
-        GameManager.instance.GUI.showWindow("Bank", 1, delegate
+        GameManager.instance.GUI.showWindow("Bank", BankWindow.TAB_CRYSTALS, delegate
         {
 
         });
