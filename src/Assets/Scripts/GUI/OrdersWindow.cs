@@ -614,7 +614,7 @@ public class OrdersWindow : Window
 	/// </summary>
 	public void RedrawPins()
 	{
-		СlearPinPositions();
+		ClearPinPositions();
 		foreach (int orderId in GameManager.instance.gameState.ordersHolder.dict.Keys)
 		{
 			if (GameManager.instance.gameState.ordersHolder.dict[orderId].finish != -1)
@@ -1257,7 +1257,7 @@ public class OrdersWindow : Window
 	/// <summary>
 	/// Clears the pin positions
 	/// </summary>
-	private void СlearPinPositions()
+	private void ClearPinPositions()
 	{
 		_pins.Clear();
 		for (int i = 0; i < regions.Count; i++)
