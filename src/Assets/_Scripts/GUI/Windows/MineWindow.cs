@@ -62,7 +62,7 @@ public class MineWindow : Window
 	private void DrawBottomPanel()
 	{
 		GameManager.instance.GUI.ShowBottomPanel(
-			_mineBuilding as Building,
+			_mineBuilding,
 			_mineTools,
 			(object itemConfiguration) => { TryToUseItem(itemConfiguration as ItemConfiguration); }
 		);
@@ -105,7 +105,7 @@ public class MineWindow : Window
 
 					GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_MINE)[0]].GetComponent<MineBuilding>().UpdateState();
 					GameManager.instance.GUI.Panels["BottomItemsPanel"].GetComponent<BottomPanel>().Init(
-						_mineBuilding as Building,
+						_mineBuilding,
 						_mineTools,
 						(object selectedTool) => { TryToUseItem(selectedTool as ItemConfiguration); }
 					);
