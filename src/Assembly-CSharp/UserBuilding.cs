@@ -50,7 +50,7 @@ public class UserBuilding : BaseIdClass
 		coords_x = x;
 		coords_y = y;
 		start_time = Helpers.GetCurrentTime ();
-		status = notFinalizableBuildings.IndexOf (buildingConfiguration.type) == -1 ? 0 : 1;
+		status = notFinalizableBuildings.IndexOf (buildingConfiguration.type) == -1 ? STATUS_NOT_FINALIZED : STATUS_FINALIZED;
 	}
 
 	public BuildingConfiguration configuration {
@@ -58,12 +58,12 @@ public class UserBuilding : BaseIdClass
 	}
 
 	public static List<int> notFinalizableBuildings = new List<int> {
-		1,
-		12,
-		13,
-		2,
-		14,
-		15
+		BuildingConfiguration.BUILDING_TYPE_PLANT,
+		BuildingConfiguration.BUILDING_TYPE_DECOR,
+		BuildingConfiguration.BUILDING_TYPE_FENCE,
+		BuildingConfiguration.BUILDING_TYPE_TREE,
+		BuildingConfiguration.BUILDING_TYPE_ROAD,
+		BuildingConfiguration.BUILDING_TYPE_ROAD_CUSTOM
 	};
 
 	public bool CanFinalize {
@@ -86,7 +86,7 @@ public class UserBuilding : BaseIdClass
 					return false;
 			}
 
-			if (configuration.type == 11 && GameManager.instance.gameState.getUserLevel () < 15)
+			if (configuration.type == BuildingConfiguration.BUILDING_TYPE_MINE && GameManager.instance.gameState.getUserLevel () < MineBuilding.MINE_LEVEL)
 				return false;
 
 			return true;

@@ -94,14 +94,14 @@ public class WarehouseWindow : Window
 
 	public void IncreaseCapacity ()
 	{
-		GameManager.instance.GUI.showWindow ("FinalizeWindow", GameManager.instance.gameState.GetBuildingsByType (6) [0], () => {
-			GameManager.instance.gameState.GetBuildingsByType (6) [0].building_id++;
+		GameManager.instance.GUI.showWindow ("FinalizeWindow", GameManager.instance.gameState.GetBuildingsByType (BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0], () => {
+			GameManager.instance.gameState.GetBuildingsByType (BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0].building_id++;
 			RedrawItems ();
 			SetCapacityProgress ();
-			GameManager.instance.location.PlacedBuildings [GameManager.instance.gameState.GetBuildingsByType (6) [0]].UpdateState ();
+			GameManager.instance.location.PlacedBuildings [GameManager.instance.gameState.GetBuildingsByType (BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0]].UpdateState ();
 
-			var storageCapacity = (int)GameConfiguration.GetBuilding (GameManager.instance.gameState.GetBuildingsByType (6) [0].building_id).specific_1;
-			GameManager.instance.gameState.achievementCounter.SetCount (20, storageCapacity);
+			var storageCapacity = GameConfiguration.GetBuilding (GameManager.instance.gameState.GetBuildingsByType (BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0].building_id).specific_1;
+			GameManager.instance.gameState.achievementCounter.SetCount (AchievementConfiguration.ACHIEVEMENT_TYPE_WAREHOUSE, storageCapacity);
 			UpdateIndicator ();
 			AnalyticsProcessor.TrackWarehouseCapacityIncrease ();
 		});
@@ -109,14 +109,14 @@ public class WarehouseWindow : Window
 
 	private void UpdateIndicator ()
 	{
-		UserBuilding storageCapacity = GameManager.instance.gameState.GetBuildingsByType (6) [0];
-		List<BuildingCostConfiguration> nextCapacityCost = GameConfiguration.GetBuildingCost (storageCapacity.configuration.id + 1);
+		UserBuilding warehouse = GameManager.instance.gameState.GetBuildingsByType (BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0];
+		List<BuildingCostConfiguration> nextCapacityCost = GameConfiguration.GetBuildingCost (warehouse.configuration.id + 1);
 		_indicator.SetActive (GameManager.instance.gameState.HasItems<BuildingCostConfiguration> (nextCapacityCost, false));
 	}
 
 	private void SetCapacityProgress ()
 	{
-		float maxCapacity = GameConfiguration.GetBuilding (GameManager.instance.gameState.GetBuildingsByType (6) [0].building_id).specific_1;
+		float maxCapacity = GameConfiguration.GetBuilding (GameManager.instance.gameState.GetBuildingsByType (BuildingConfiguration.BUILDING_TYPE_WAREHOUSE) [0].building_id).specific_1;
 		float currentCapacity = GameManager.instance.gameState.GetWarehouseItemsCount ();
 
 		_capacityProgressFiller.GetComponent<RectTransform> ().SetInsetAndSizeFromParentEdge (RectTransform.Edge.Left, 0, _capacityProgress.transform.GetComponent<RectTransform> ().rect.width * (currentCapacity / maxCapacity));
@@ -206,9 +206,9 @@ public class WarehouseWindow : Window
 			_sellPanel.GetComponent<RectTransform> ().pivot = new Vector2 (1, _sellPanel.GetComponent<RectTransform> ().pivot.y);
 			Vector3[] fourCorners = new Vector3[4];
 			item.transform.GetComponent<RectTransform> ().GetLocalCorners (fourCorners);
-			Vector3 topRight = new Vector3 (fourCorners [0].x, (fourCorners [2].y + fourCorners [3].y) / 2, fourCorners [0].z);
-			var worldPoint = Helpers.ConvertLocalGUIPointInObjectToOtherObject (item.transform.parent, topRight + item.transform.localPosition, this.gameObject);
-			_sellPanel.transform.localPosition = worldPoint;
+			Vector3 sideMiddle = new Vector3 (fourCorners [0].x, (fourCorners [2].y + fourCorners [3].y) / 2, fourCorners [0].z);
+			var localPoint = Helpers.ConvertLocalGUIPointInObjectToOtherObject (item.transform.parent, sideMiddle + item.transform.localPosition, this.gameObject);
+			_sellPanel.transform.localPosition = localPoint;
 		} else {
 			_sellPanel.transform.Find ("ArrowLeft").gameObject.SetActive (true);
 			_sellPanel.transform.Find ("ArrowRight").gameObject.SetActive (false);
@@ -216,9 +216,9 @@ public class WarehouseWindow : Window
 			_sellPanel.GetComponent<RectTransform> ().pivot = new Vector2 (0, _sellPanel.GetComponent<RectTransform> ().pivot.y);
 			Vector3[] fourCorners = new Vector3[4];
 			item.transform.GetComponent<RectTransform> ().GetLocalCorners (fourCorners);
-			Vector3 topRight = new Vector3 (fourCorners [2].x, (fourCorners [2].y + fourCorners [3].y) / 2, fourCorners [0].z);
-			var worldPoint = Helpers.ConvertLocalGUIPointInObjectToOtherObject (item.transform.parent, topRight + item.transform.localPosition, this.gameObject);
-			_sellPanel.transform.localPosition = worldPoint;
+			Vector3 sideMiddle = new Vector3 (fourCorners [2].x, (fourCorners [2].y + fourCorners [3].y) / 2, fourCorners [0].z);
+			var localPoint = Helpers.ConvertLocalGUIPointInObjectToOtherObject (item.transform.parent, sideMiddle + item.transform.localPosition, this.gameObject);
+			_sellPanel.transform.localPosition = localPoint;
 
 		}
 
@@ -260,7 +260,7 @@ public class WarehouseWindow : Window
 	{
 		if (_currentlySelectedItemConfiguration.sell_price * _sellingCount == 0)
 			return;
-		List<ItemWithCount> earned = new List<ItemWithCount> { new ItemWithCount { item_id = 2, item_count = (int)(_currentlySelectedItemConfiguration.sell_price * _sellingCount) } };
+		List<ItemWithCount> earned = new List<ItemWithCount> { new ItemWithCount { item_id = ItemConfiguration.ITEM_MONEY, item_count = _currentlySelectedItemConfiguration.sell_price * _sellingCount } };
 		GameManager.instance.gameState.AddItems<ItemWithCount> (earned, "Warehouse", 0, false);
 		FlyingIcon.AnimateIcons<ItemWithCount> (earned, _currentlySelectedItem.transform);
 		GameManager.instance.gameState.decreaseWarehouse (_currentlySelectedItemConfiguration.id, _sellingCount);
