@@ -51,14 +51,14 @@ public class CollectionProgress : MonoBehaviour {
             if(reward == null) {
                 return;
             }
-            if(reward.reward_type == 2) {
+            if(reward.reward_type == CollectionRewardConfiguration.TYPE_BUILDING) {
                 // place building somewhere
                 UserBuilding newBuilding = GameManager.instance.gameState.AddBuildingToStorage(reward.reward_id);
                 GameManager.instance.gameState.SetRewardTaken(reward.id);
                 UpdateProgress(_room);
                 GameManager.instance.GoToMainScene(newBuilding.id);
                 
-            } else if(reward.reward_type == 1) {
+            } else if(reward.reward_type == CollectionRewardConfiguration.TYPE_ITEM) {
                 List<ItemWithCount> rewardedItems = new List<ItemWithCount>() {
                      new ItemWithCount() { item_id = reward.reward_id, item_count = reward.reward_count }
                 };
@@ -75,7 +75,7 @@ public class CollectionProgress : MonoBehaviour {
         for(int i = 0; i < CollectionRoom.REWARD_COUNT; i++) {
             Image star = _stars[i];
             bool starIsActive = LastRewardCollected || i < CollectedRewardsCount;
-            ((Graphic)star).color = starIsActive ? new Color(1, 1, 1, 1) : new Color(0.15f, 0.15f, 0.15f, 0.5f);
+            star.color = starIsActive ? new Color(1, 1, 1, 1) : new Color(0.15f, 0.15f, 0.15f, 0.5f);
         }
     }
 

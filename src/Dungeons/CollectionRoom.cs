@@ -74,21 +74,21 @@ public class CollectionRoom : MonoBehaviour {
 
     public void UpdateRoom() {
         switch(_userRoom.status) {
-            case 1:
+            case UserRoom.STATUS_CLOSED:
                 _backgroundDecorated.SetActive(false);
                 _backgroundEmpty.SetActive(false);
                 _backgroundClosed.SetActive(true);
                 _collectionCase.SetActive(false);
                 UpdateClosedRoom();
                 break;
-            case 3:
+            case UserRoom.STATUS_EMPTY:
                 _backgroundDecorated.SetActive(false);
                 _backgroundEmpty.SetActive(true);
                 _backgroundClosed.SetActive(false);
                 _collectionCase.SetActive(false);
                 UpdateEmptyRoom();
                 break;
-            case 2:
+            case UserRoom.STATUS_OPENED:
                 _backgroundDecorated.SetActive(true);
                 _backgroundEmpty.SetActive(false);
                 _backgroundClosed.SetActive(false);
@@ -118,7 +118,7 @@ public class CollectionRoom : MonoBehaviour {
         _closedContinentName.text = string.Format(LanguageManager.Instance.GetTextValue("dungeon_unlock_room_text"),
                                                     GameConfiguration.GetTranslation(_userRoom.Configuration.name),
                                                     LanguageManager.Instance.GetTextValue(Region.regionsNameKeys[_userRoom.Configuration.Region]));
-        _closedCost.text = _userRoom.Configuration.ItemCost(8).item_count.ToString();
+        _closedCost.text = _userRoom.Configuration.ItemCost(ItemConfiguration.ITEM_ENERGY).item_count.ToString();
         _openButton.onClick.RemoveAllListeners();
         _openButton.onClick.AddListener(UnlockRoom);
     }
@@ -130,10 +130,10 @@ public class CollectionRoom : MonoBehaviour {
 
     private void UnlockRoom() {
         List<RoomCostConfiguration> roomCosts = new List<RoomCostConfiguration>() {
-            _userRoom.Configuration.ItemCost(8)
+            _userRoom.Configuration.ItemCost(ItemConfiguration.ITEM_ENERGY)
         };
         GameManager.instance.gameState.TryToBuy(roomCosts, "Unknown", _userRoom.id.ToString(), () => {
-            _userRoom.status = 3;
+            _userRoom.status = UserRoom.STATUS_EMPTY;
             _openButton.onClick.RemoveAllListeners();
             _closeAnimator.enabled = true;
             _backgroundEmpty.SetActive(true);
@@ -146,18 +146,18 @@ public class CollectionRoom : MonoBehaviour {
         _emptyContinentName.text = string.Format(LanguageManager.Instance.GetTextValue("dungeon_unlock_room_text"),
                                                     GameConfiguration.GetTranslation(_userRoom.Configuration.name),
                                                     LanguageManager.Instance.GetTextValue(Region.regionsNameKeys[_userRoom.Configuration.Region]));
-        _emptyCost.text = _userRoom.Configuration.ItemCost(2).item_count.ToString();
+        _emptyCost.text = _userRoom.Configuration.ItemCost(ItemConfiguration.ITEM_MONEY).item_count.ToString();
         _decorateButton.onClick.RemoveAllListeners();
         _decorateButton.onClick.AddListener(DecorateRoom);
     }
 
     private void DecorateRoom() {
         List<RoomCostConfiguration> roomCosts = new List<RoomCostConfiguration>() {
-            _userRoom.Configuration.ItemCost(2)
+            _userRoom.Configuration.ItemCost(ItemConfiguration.ITEM_MONEY)
         };
         GameManager.instance.gameState.TryToBuy(roomCosts, "Unknown", _userRoom.id.ToString(), () => {
             Debug.Log("Decorate Room");
-            _userRoom.status = 2;
+            _userRoom.status = UserRoom.STATUS_OPENED;
             _decorationAnimator.enabled = true;
             _caseAnimator.enabled = true;
             UpdateRoom();
@@ -176,7 +176,7 @@ public class CollectionRoom : MonoBehaviour {
             }
         }
 
-        if(maxReward != null && maxReward.reward_type == 2) {
+        if(maxReward != null && maxReward.reward_type == CollectionRewardConfiguration.TYPE_BUILDING) {
             GameManager.instance.GUI.ShowCollectionPrizeWindow(maxReward.reward_id);
         }
     }
