@@ -337,11 +337,11 @@ public class CheatsWindow : Window
 
     public static void DeleteLocalSave()
     {
-        string saveFolder = Application.persistentDataPath + "/gameState.save";
-        if (File.Exists(saveFolder))
+        string savePath = Application.persistentDataPath + "/gameState.save";
+        if (File.Exists(savePath))
         {
             Debug.Log("Save has been deleted");
-            File.Delete(saveFolder);
+            File.Delete(savePath);
         }
     }
 

@@ -55,7 +55,7 @@ public class TreeBuilding : Building
             FlyingIcon.AnimateIcons(reward, transform);
 
             int gotRewardCount = Helpers.GetValuableItemCount(reward);
-            GameManager.instance.gameState.achievementCounter.IncrementAchievement(19, gotRewardCount);
+            GameManager.instance.gameState.achievementCounter.IncrementAchievement(AchievementConfiguration.ACHIEVEMENT_TYPE_TREES, gotRewardCount);
 
             userTree.growCount++;
             if (userTree.growCount < maxGrowCount)
