@@ -77,9 +77,9 @@ public class FriendsWindow : Window
                var facebookSprite = GameManager.instance.facebookPictures[facebookId];
 
                //Set it on each of those
-               foreach(GameObject filled in _unfilledFacebookPictures[facebookId])
+               foreach(GameObject avatar in _unfilledFacebookPictures[facebookId])
                {
-                  filled.GetComponent<Image>().sprite = facebookSprite;
+                  avatar.GetComponent<Image>().sprite = facebookSprite;
                }
 
                _unfilledFacebookPictures.Remove(facebookId);
@@ -115,7 +115,7 @@ public class FriendsWindow : Window
       //Its because we dont know, when activity picture will be loaded
       _unfilledFacebookPictures = new Dictionary<string, List<GameObject>>();
 
-      Int32 activeFBFriends = 0;
+      Int32 shownCardsCount = 0;
 
       //First we show facebook connect panel only on MY FRIENDS tab
       if(_currentActiveTab == TAB_MY_FRIENDS && FacebookHelpers.CanConnect())
@@ -123,7 +123,7 @@ public class FriendsWindow : Window
          _currentFBTab = Instantiate(_fbButtonExample, _scrollViewContainer.transform);
          _currentFBTab.SetActive(true);
 
-         activeFBFriends++;
+         shownCardsCount++;
       }
       else
       {
@@ -138,12 +138,12 @@ public class FriendsWindow : Window
             JSONObject neighbourAsJson = new JSONObject();
             neighbourAsJson.AddField("id", -100);
             drawBasicFriendPanel(neighbourAsJson);
-            ++activeFBFriends;
+            ++shownCardsCount;
          }
          for (int i = 0; i < GameManager.instance.userFriends.Count; i++)
          {
             drawBasicFriendPanel(GameManager.instance.userFriends[i]);
-            activeFBFriends++;
+            shownCardsCount++;
          }
 
          _bottomText.gameObject.SetActive(false);
@@ -154,7 +154,7 @@ public class FriendsWindow : Window
          for (int i = 0; i < GameManager.instance.inRequests.Count; i++)
          {
             drawBasicFriendPanel(GameManager.instance.inRequests[i]);
-            activeFBFriends++;
+            shownCardsCount++;
          }
 
          for (int i = 0; i < GameManager.instance.randomFriends.Count; i++)
@@ -169,13 +169,13 @@ public class FriendsWindow : Window
                continue;
 
             drawBasicFriendPanel(GameManager.instance.randomFriends[i]);
-            activeFBFriends++;
+            shownCardsCount++;
          }
 
          for (int i = 0; i < GameManager.instance.outRequests.Count; i++)
          {
             drawBasicFriendPanel(GameManager.instance.outRequests[i]);
-            activeFBFriends++;
+            shownCardsCount++;
          }
 
          _bottomText.gameObject.SetActive(true);
@@ -189,7 +189,7 @@ public class FriendsWindow : Window
          for (int i = 0; i < helpToMe.Count; i++)
          {
             drawBasicFriendPanel(helpToMe[i]);
-            activeFBFriends++;
+            shownCardsCount++;
          }
          
          _bottomText.gameObject.SetActive(false);
@@ -202,7 +202,7 @@ public class FriendsWindow : Window
          for (int i = 0; i < helpReward.Count; i++)
          {
             drawBasicFriendPanel(helpReward[i]);
-            activeFBFriends++;
+            shownCardsCount++;
          }
 
          List<JSONObject> myRequests = GameManager.instance.friendsHelpRequests.Where(help => help["out_user_id"].i == 0).GroupBy(help => help["in_user_id"].i).Select(Enumerable.First).ToList();
@@ -212,11 +212,11 @@ public class FriendsWindow : Window
          {
             String friendId = helpReward[i]["id"].i.ToString();
             //Check is this friend in my request list
-            if(GameManager.instance.helpRewards.Any(inFriend => inFriend["id"].i.ToString() == friendId))
+            if(GameManager.instance.helpRewards.Any(reward => reward["id"].i.ToString() == friendId))
                continue;
 
             drawBasicFriendPanel(helpReward[i]);
-            activeFBFriends++;
+            shownCardsCount++;
          }
          
          _bottomText.gameObject.SetActive(false);
@@ -224,7 +224,7 @@ public class FriendsWindow : Window
       }
 
       //Draw "no more" text
-      if (activeFBFriends == 0)
+      if (shownCardsCount == 0)
       {
          _noFriendsText.gameObject.SetActive(true);
          if(_currentActiveTab == TAB_MY_FRIENDS)
@@ -264,13 +264,13 @@ public class FriendsWindow : Window
          if(currentTime != _prevCurrentTime)
          {
             _prevCurrentTime = currentTime;
-            if(currentTime >= GameManager.instance.lastFriendsTime + 600)
+            if(currentTime >= GameManager.instance.lastFriendsTime + GameManager.FRIENDS_UPDATE_TIME)
             {
                _bottomText.text = LanguageManager.Instance.GetTextValue("friend_panel_refreshing");
             }
             else
             {
-               _bottomText.text = LanguageManager.Instance.GetTextValue("friend_panel_refresh_in") + Helpers.SecondsToHHMMSS(GameManager.instance.lastFriendsTime + 600 - currentTime);
+               _bottomText.text = LanguageManager.Instance.GetTextValue("friend_panel_refresh_in") + Helpers.SecondsToHHMMSS(GameManager.instance.lastFriendsTime + GameManager.FRIENDS_UPDATE_TIME - currentTime);
             }
          }
       }
@@ -308,8 +308,8 @@ public class FriendsWindow : Window
 
       if (neighbourTutorialCount > 0)
       {
-         _activeTabs[TAB_MY_FRIENDS - 1].transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(0, 2, neighbourTutorialCount);
-         _inactiveTabs[TAB_MY_FRIENDS - 1].transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(0, 2, neighbourTutorialCount);
+         _activeTabs[TAB_MY_FRIENDS - 1].transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(ButtonIndicator.STATE_RED, ButtonIndicator.CONTENT_STATE_NUMBER, neighbourTutorialCount);
+         _inactiveTabs[TAB_MY_FRIENDS - 1].transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(ButtonIndicator.STATE_RED, ButtonIndicator.CONTENT_STATE_NUMBER, neighbourTutorialCount);
       }
 
       //RANDOM_FRIENDS
@@ -320,8 +320,8 @@ public class FriendsWindow : Window
 
       if (inRequestsCount > 0)
       {
-         _activeTabs[TAB_RANDOM_FRIENDS - 1].transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(0, 2, inRequestsCount);
-         _inactiveTabs[TAB_RANDOM_FRIENDS - 1].transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(0, 2, inRequestsCount);
+         _activeTabs[TAB_RANDOM_FRIENDS - 1].transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(ButtonIndicator.STATE_RED, ButtonIndicator.CONTENT_STATE_NUMBER, inRequestsCount);
+         _inactiveTabs[TAB_RANDOM_FRIENDS - 1].transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(ButtonIndicator.STATE_RED, ButtonIndicator.CONTENT_STATE_NUMBER, inRequestsCount);
       }
 
 
@@ -333,8 +333,8 @@ public class FriendsWindow : Window
 
       if (helpedInRequestCount > 0)
       {
-         _activeTabs[TAB_HELPED - 1].transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(0, 2, helpedInRequestCount);
-         _inactiveTabs[TAB_HELPED - 1].transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(0, 2, helpedInRequestCount);
+         _activeTabs[TAB_HELPED - 1].transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(ButtonIndicator.STATE_RED, ButtonIndicator.CONTENT_STATE_NUMBER, helpedInRequestCount);
+         _inactiveTabs[TAB_HELPED - 1].transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(ButtonIndicator.STATE_RED, ButtonIndicator.CONTENT_STATE_NUMBER, helpedInRequestCount);
       }
 
 
@@ -349,8 +349,8 @@ public class FriendsWindow : Window
 
       if (helpRewardedCount > 0)
       {
-         _activeTabs[TAB_NEEDS_HELP - 1].transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(0, 2, helpRewardedCount);
-         _inactiveTabs[TAB_NEEDS_HELP - 1].transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(0, 2, helpRewardedCount);
+         _activeTabs[TAB_NEEDS_HELP - 1].transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(ButtonIndicator.STATE_RED, ButtonIndicator.CONTENT_STATE_NUMBER, helpRewardedCount);
+         _inactiveTabs[TAB_NEEDS_HELP - 1].transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(ButtonIndicator.STATE_RED, ButtonIndicator.CONTENT_STATE_NUMBER, helpRewardedCount);
       }
    }
 
@@ -370,9 +370,9 @@ public class FriendsWindow : Window
       
       SocialHelpers.SetUserpic(friendObject, friend.transform.Find("Avatar").gameObject, _unfilledFacebookPictures);
       
-      friend.transform.Find("NeighborLevel/Text").GetComponent<Text>().text = friendId == "-100" ? "50" : GameManager.instance.alwaysMyGameState.getUserLevel(Convert.ToInt32(friendObject["exp"].i), false).ToString();
+      friend.transform.Find("NeighborLevel/Text").GetComponent<Text>().text = friendId == SocialHelpers.TUTORIAL_NEIGHBOUR_ID ? "50" : GameManager.instance.alwaysMyGameState.getUserLevel(Convert.ToInt32(friendObject["exp"].i), false).ToString();
 
-      if (friendId == "-100" && !GameManager.instance.TutorialEngine.IsQuestCompleted("Tutorial_24") ||
+      if (friendId == SocialHelpers.TUTORIAL_NEIGHBOUR_ID && !GameManager.instance.TutorialEngine.IsQuestCompleted("Tutorial_24") ||
          GameManager.instance.helpsToMe.Any(help => help["id"].i.ToString() == friendId && help["accepted"].i == 0) || 
          GameManager.instance.friendsHelpRequests.Any(help => help["id"].i.ToString() == friendId && help["out_user_id"].i == 0))
       {
@@ -434,8 +434,8 @@ public class FriendsWindow : Window
 
       friend.transform.Find("GreenButtonBig").GetComponent<Button>().onClick.RemoveAllListeners();
 
-      List<JSONObject> helpRewards = GameManager.instance.helpRewards.Where(userFriend => userFriend["id"].i.ToString() == friendId).ToList();
-      Boolean neighbourTutorialCondition = friendId == "-100" && GameManager.instance.alwaysMyGameState.TutorialNeighbourHelped && !GameManager.instance.alwaysMyGameState.TutorialNeighbourRewardTaken;
+      List<JSONObject> helpRewards = GameManager.instance.helpRewards.Where(helpReward => helpReward["id"].i.ToString() == friendId).ToList();
+      Boolean neighbourTutorialCondition = friendId == SocialHelpers.TUTORIAL_NEIGHBOUR_ID && GameManager.instance.alwaysMyGameState.TutorialNeighbourHelped && !GameManager.instance.alwaysMyGameState.TutorialNeighbourRewardTaken;
 
       friend.transform.Find("Avatar/Tickets").gameObject.SetActive(helpRewards.Count > 0 || neighbourTutorialCondition);
 
@@ -466,9 +466,9 @@ public class FriendsWindow : Window
 
                Int32 reward = 1;
                List<UserItem> receivedItems = new List<UserItem>() {
-                        new UserItem(5, reward)
+                        new UserItem(ItemConfiguration.ITEM_TICKET, reward)
                      };
-               GameManager.instance.alwaysMyGameState.achievementCounter.IncrementAchievement(18, reward);
+               GameManager.instance.alwaysMyGameState.achievementCounter.IncrementAchievement(AchievementConfiguration.ACHIEVEMENT_TYPE_TICKETS, reward);
                GameManager.instance.alwaysMyGameState.AddItems(receivedItems, "Boat", 0, false);
 
                FlyingIcon.AnimateIcons(receivedItems, friend.transform.Find("Avatar"));
@@ -478,7 +478,7 @@ public class FriendsWindow : Window
          
          friend.transform.Find("GreenButtonBig/Text").GetComponent<Text>().text = LanguageManager.Instance.GetTextValue("friend_panel_get");
       }
-      else if (friendId == "-100" || GameManager.instance.userFriends.Any(userFriend => userFriend["id"].i.ToString() == friendId))
+      else if (friendId == SocialHelpers.TUTORIAL_NEIGHBOUR_ID || GameManager.instance.userFriends.Any(userFriend => userFriend["id"].i.ToString() == friendId))
       {
          friend.transform.Find("GreenButtonBig").gameObject.SetActive(friendId != GameManager.instance.friendId);
          friend.transform.Find("Added").gameObject.SetActive(false);
@@ -488,7 +488,7 @@ public class FriendsWindow : Window
             TutorialBase.RemoveArrow();
             GameManager.instance.GUI.HideTutorialPopup();
             Debug.Log("To friend " + friendId);
-            GameManager.instance.GUI.showWindow("FriendVisitWindow", 1, null);
+            GameManager.instance.GUI.showWindow("FriendVisitWindow", FriendVisitWindow.TO_FRIEND, null);
             GameManager.instance.ServerActions.GetUserLocation(friendId, delegate (DownloadHandler downloadHandler) {
                GameManager.instance.changeUser(friendId, friendObject, downloadHandler.text, true);
             });
@@ -503,8 +503,8 @@ public class FriendsWindow : Window
          friend.transform.Find("TextComment").gameObject.SetActive(false);
          friend.transform.Find("GreenButtonBig").GetComponent<Button>().onClick.AddListener(() =>
          {
-            GameManager.instance.userFriends.Add(GameManager.instance.inRequests.Where(randomFriend => randomFriend["id"].i.ToString() == friendId).ToList()[0]);
-            GameManager.instance.inRequests.RemoveAll(randomFriend => randomFriend["id"].i.ToString() == friendId);
+            GameManager.instance.userFriends.Add(GameManager.instance.inRequests.Where(inRequest => inRequest["id"].i.ToString() == friendId).ToList()[0]);
+            GameManager.instance.inRequests.RemoveAll(inRequest => inRequest["id"].i.ToString() == friendId);
             GameManager.instance.ServerActions.AddFriend(friendId, delegate (DownloadHandler downloadHandler) {});
             if (_currentActiveTab == TAB_RANDOM_FRIENDS)
             {
@@ -539,17 +539,17 @@ public class FriendsWindow : Window
             {
                myRequest = GameManager.instance.randomFriends.Where(randomFriend => randomFriend["id"].i.ToString() == friendId).ToList()[0];
             }
-            else if (GameManager.instance.friendsHelpRequests.Any(randomFriend => randomFriend["id"].i.ToString() == friendId))
+            else if (GameManager.instance.friendsHelpRequests.Any(helpRequest => helpRequest["id"].i.ToString() == friendId))
             {
-               myRequest = GameManager.instance.friendsHelpRequests.Where(randomFriend => randomFriend["id"].i.ToString() == friendId).ToList()[0];
+               myRequest = GameManager.instance.friendsHelpRequests.Where(helpRequest => helpRequest["id"].i.ToString() == friendId).ToList()[0];
             }
-            else if (GameManager.instance.helpsToMe.Any(randomFriend => randomFriend["id"].i.ToString() == friendId))
+            else if (GameManager.instance.helpsToMe.Any(help => help["id"].i.ToString() == friendId))
             {
-               myRequest = GameManager.instance.helpsToMe.Where(randomFriend => randomFriend["id"].i.ToString() == friendId).ToList()[0];
+               myRequest = GameManager.instance.helpsToMe.Where(help => help["id"].i.ToString() == friendId).ToList()[0];
             }
             else
             {
-               myRequest = GameManager.instance.helpRewards.Where(randomFriend => randomFriend["id"].i.ToString() == friendId).ToList()[0];
+               myRequest = GameManager.instance.helpRewards.Where(helpReward => helpReward["id"].i.ToString() == friendId).ToList()[0];
             }
 
             myRequest.AddField("out_user_id", GameManager.instance.saveHolder.UserDBId);
@@ -564,7 +564,7 @@ public class FriendsWindow : Window
             GameManager.instance.ServerActions.AddFriend(friendId, delegate (DownloadHandler downloadHandler) {
                if (downloadHandler.text == "1")
                {
-                  GameManager.instance.userFriends.Add(GameManager.instance.outRequests.Where(randomFriend => randomFriend["id"].i.ToString() == friendId).ToList()[0]);
+                  GameManager.instance.userFriends.Add(GameManager.instance.outRequests.Where(outRequest => outRequest["id"].i.ToString() == friendId).ToList()[0]);
                   GameManager.instance.outRequests.RemoveAll(outRequest => outRequest["id"].i.ToString() == friendId);
                   GameManager.instance.inRequests.RemoveAll(inRequest => inRequest["id"].i.ToString() == friendId);
 
@@ -582,7 +582,7 @@ public class FriendsWindow : Window
 
    void UpdateFriendsAchievements()
    {
-      GameManager.instance.alwaysMyGameState.achievementCounter.SetCount(13, GameManager.instance.userFriends.Count);
+      GameManager.instance.alwaysMyGameState.achievementCounter.SetCount(AchievementConfiguration.ACHIEVEMENT_TYPE_FRIENDS, GameManager.instance.userFriends.Count);
    }
    //Invate via FB diallog
    public void FBInvite()
