@@ -27,7 +27,7 @@ public class DocksWindow : Window
 
     void Awake(){
 		_ships = new List<GameObject> { transform.Find("Mask/Ship1").gameObject, transform.Find("Mask/Ship2").gameObject, transform.Find("Mask/Ship3").gameObject };
-		_shipStates = new List<int> { 0, 0, 0 };
+		_shipStates = new List<int> { SHIP_STATE_LOAD, SHIP_STATE_LOAD, SHIP_STATE_LOAD };
 
 		_speedUpShipButtons = new List<GameObject> {
 			transform.Find("SpeedUp1/GreenButton").gameObject,
@@ -130,7 +130,7 @@ public class DocksWindow : Window
 					_speedUpShipButtons[userBoat.index].SetActive(false);
 					_speedUpAdShipButtons[userBoat.index].SetActive(false);
 
-					GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
+					GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
 
 					FillResultBoxes(_ships[userBoat.index], userBoat);
 
@@ -292,10 +292,10 @@ public class DocksWindow : Window
 
 			box.transform.Find("Item").GetComponent<Image>().sprite = GameManager.instance.GetImage(GameConfiguration.GetItem(userBoatCost.item_id).IconName);
 			box.transform.Find("Item/ItemCounter/Need").GetComponent<Text>().text = userBoatCost.need_item_count.ToString();
-			Text item2Text = box.transform.Find("Item/ItemCounter/Have").GetComponent<Text>();
+			Text haveText = box.transform.Find("Item/ItemCounter/Have").GetComponent<Text>();
 
 			int itemCount = GameManager.instance.gameState.getItemCount(userBoatCost.item_id, GameManager.instance.atFriendsFarm);
-			item2Text.text = itemCount.ToString();
+			haveText.text = itemCount.ToString();
 			bool enough = userBoatCost.need_item_count <= GameManager.instance.gameState.getItemCount(userBoatCost.item_id, GameManager.instance.atFriendsFarm);
 			box.transform.Find("Item/ItemCounter/Have").GetComponent<Text>().color = enough ? Color.white : Helpers.RedColor();
 
@@ -303,7 +303,7 @@ public class DocksWindow : Window
 			int level = GameManager.instance.alwaysMyGameState.getUserLevel(-1, false);
 
 			if (GameManager.instance.atFriendsFarm) {
-				if (level >= 7) {
+				if (level >= FriendsWindow.HELP_LEVEL) {
 					// only boxes that hasent been helped, and first neighbour box
 					Func<JSONObject, bool> requestPredicate = (request) =>
 						request["id"].i.ToString() == GameManager.instance.friendId
@@ -312,7 +312,7 @@ public class DocksWindow : Window
 						&& request["help_sub_id"].i.ToString() == i.ToString();
 					List<JSONObject> requests = GameManager.instance.friendsHelpRequests.Where(requestPredicate).ToList();
 
-					bool firstHelpRequest = (GameManager.instance.friendId == "-100" && !GameManager.instance.alwaysMyGameState.TutorialNeighbourHelped && i == 0 && userBoat.index == 1);
+					bool firstHelpRequest = (GameManager.instance.friendId == SocialHelpers.TUTORIAL_NEIGHBOUR_ID && !GameManager.instance.alwaysMyGameState.TutorialNeighbourHelped && i == 0 && userBoat.index == 1);
 
 					if (requests.Count > 0 || firstHelpRequest) {
 						if (firstHelpRequest || (requests.Count > 0 && requests[0]["out_user_id"].i == 0)) {
@@ -369,9 +369,9 @@ public class DocksWindow : Window
 		_loadPanel.transform.Find("TextDescription").GetComponent<Text>().text = GameConfiguration.GetTranslation(GameConfiguration.GetItem(userBoat.cost[boxIndex].item_id).description);
 
 		if (!GameManager.instance.atFriendsFarm) {
-			bool canSendToFriends = checkBoatHelpRequests(userBoat);
-			_loadPanel.transform.Find("GreenButtonHelp").gameObject.SetActive(!canSendToFriends);
-			_loadPanel.transform.Find("HelpRequestSent").gameObject.SetActive(canSendToFriends);
+			bool helpRequested = checkBoatHelpRequests(userBoat);
+			_loadPanel.transform.Find("GreenButtonHelp").gameObject.SetActive(!helpRequested);
+			_loadPanel.transform.Find("HelpRequestSent").gameObject.SetActive(helpRequested);
 		} else {
 			_loadPanel.transform.Find("GreenButtonHelp").gameObject.SetActive(false);
 			_loadPanel.transform.Find("HelpRequestSent").gameObject.SetActive(false);
@@ -396,16 +396,16 @@ public class DocksWindow : Window
 		return false;
 	}
 
-	private JSONObject getBoxHelpRequest(int boatIndex, int boxIndex) {
+	private JSONObject getBoxHelpRequest(int boatId, int boxIndex) {
 		List<JSONObject> outgoingHelpRequests = GameManager.instance.myHelpRequests.Where((JSONObject helpRequest) =>
 			helpRequest["help_type"].str == "boat"
-			&& helpRequest["help_id"].i.ToString() == boatIndex.ToString()
+			&& helpRequest["help_id"].i.ToString() == boatId.ToString()
 			&& helpRequest["help_sub_id"].i.ToString() == boxIndex.ToString()
 		).ToList();
 
 		List<JSONObject> incomingHelpRequests = GameManager.instance.helpsToMe.Where((JSONObject helpRequest) =>
 			helpRequest["help_type"].str == "boat"
-			&& helpRequest["help_id"].i.ToString() == boatIndex.ToString()
+			&& helpRequest["help_id"].i.ToString() == boatId.ToString()
 			&& helpRequest["help_sub_id"].i.ToString() == boxIndex.ToString()
 		).ToList();
 
@@ -463,7 +463,7 @@ public class DocksWindow : Window
 					GameManager.instance.ServerActions.HelpUser(outHelpRequests[0]["id"].i.ToString(), "boat", _loadPanelUserBoat.id.ToString(), _loadPanelBoxIndex.ToString(), (handler) => {});
 				}
 
-				if (GameManager.instance.friendId == "-100") {
+				if (GameManager.instance.friendId == SocialHelpers.TUTORIAL_NEIGHBOUR_ID) {
 					GameManager.instance.alwaysMyGameState.TutorialNeighbourHelped = true;
 					closeWindow(false);
 				}
@@ -489,7 +489,7 @@ public class DocksWindow : Window
 			_ships[_loadPanelUserBoat.index].transform.Find("ShipBack/Mask/BoxesGroup/Boxes/BoxesX" + _loadPanelUserBoat.cost.Count + "/ShipBox" + (_loadPanelBoxIndex+1)).GetComponent<Button>().onClick.RemoveAllListeners();
 
 			userBoatCost.item_count = userBoatCost.need_item_count;
-			List<UserItem> boatExpItems = new List<UserItem> { new UserItem(1, GameConfiguration.GetItem(userBoatCost.item_id).boats_exp * userBoatCost.item_count) };
+			List<UserItem> boatExpItems = new List<UserItem> { new UserItem(ItemConfiguration.ITEM_EXP, GameConfiguration.GetItem(userBoatCost.item_id).boats_exp * userBoatCost.item_count) };
 
 			GameManager.instance.gameState.AddItems(boatExpItems, "Boat", 0, GameManager.instance.atFriendsFarm);
 			FlyingIcon.AnimateIcons(boatExpItems, _ships[_loadPanelUserBoat.index].transform.Find("ShipBack/Mask/BoxesGroup/Boxes/BoxesX" + _loadPanelUserBoat.cost.Count + "/ShipBox" + (_loadPanelBoxIndex+1)));
@@ -521,24 +521,24 @@ public class DocksWindow : Window
 			userBoat.start_time = startTime;
 
 			LevelConfiguration levelConfiguration = LevelConfiguration.getCurrentLevelConfiguration();
-			int sendTtime = levelConfiguration.boat_send_time;
-			sendTtime += Mathf.RoundToInt(UnityEngine.Random.Range(-sendTtime * 0.2f, sendTtime * 0.2f));
+			int sendTime = levelConfiguration.boat_send_time;
+			sendTime += Mathf.RoundToInt(UnityEngine.Random.Range(-sendTime * 0.2f, sendTime * 0.2f));
 
 			if (GameManager.instance.gameState.HasActiveSubscriptions()) {
-				sendTtime = SubscriptionConfiguration.SpeedUpProduction(sendTtime);
+				sendTime = SubscriptionConfiguration.SpeedUpProduction(sendTime);
 			}
 
-			userBoat.finish_time = startTime + sendTtime;
+			userBoat.finish_time = startTime + sendTime;
 			_ships[userBoat.index].GetComponent<Animator>().Play("Ship" + (userBoat.index + 1) + "_load");
 
 			_shipStates[userBoat.index] = SHIP_STATE_DISPATCHING;
 
-			GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
+			GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
 
 			GameManager.instance.GUI.UpdateIndicators();
 
 			GameManager.instance.gameState.BoatsSendCount++;
-			GameManager.instance.gameState.achievementCounter.IncrementAchievement(3, 1);
+			GameManager.instance.gameState.achievementCounter.IncrementAchievement(AchievementConfiguration.ACHIEVEMENT_TYPE_BOATS, 1);
 
 			AnalyticsProcessor.TrackBoatSend(userBoat.was_help);
 
@@ -552,7 +552,7 @@ public class DocksWindow : Window
 		foreach (UserBoat userBoat in GameManager.instance.gameState.boatsHolder.list) {
 			if (userBoat.start_time > 0 && currentTime >= userBoat.finish_time && userBoat.result.Count == 0) {
 				BoatsGenerator.GenerateBoatReward(userBoat);
-				GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
+				GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
 				GameManager.instance.GUI.UpdateIndicators();
 				GameManager.instance.TutorialEngine.Process();
 			}
@@ -567,7 +567,7 @@ public class DocksWindow : Window
 		int currentTime = Helpers.GetCurrentTime();
 		UserBoat userBoat = GameManager.instance.gameState.boatsHolder.list.Where(boat => boat.index == shipIndex).ToList()[0];
 
-		GameManager.instance.gameState.TryToBuy(new List<ItemWithCount>() { new ItemWithCount { item_id = 3, item_count = Helpers.GetSpeedUpCost(userBoat.finish_time - currentTime) } }, "SpeedUp", "Boat", () => {
+		GameManager.instance.gameState.TryToBuy(new List<ItemWithCount>() { new ItemWithCount { item_id = ItemConfiguration.ITEM_DIAMONDS, item_count = Helpers.GetSpeedUpCost(userBoat.finish_time - currentTime) } }, "SpeedUp", "Boat", () => {
 			userBoat.finish_time = Helpers.GetCurrentTime();
 			if (userBoat.result.Count == 0) {
 				BoatsGenerator.GenerateBoatReward(userBoat);
@@ -577,7 +577,7 @@ public class DocksWindow : Window
 			_ships[userBoat.index].GetComponent<Animator>().Play("Ship"+ (userBoat.index+1) +"_arrive");
 			_shipStates[userBoat.index] = SHIP_STATE_ARRIVING;
 
-			GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
+			GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
 
 			FillResultBoxes(_ships[userBoat.index], userBoat);
 
@@ -620,7 +620,7 @@ public class DocksWindow : Window
 
 		FillOrderBoxes(_ships[shipIndex], GameManager.instance.gameState.boatsHolder.list.Where(boat => boat.index == shipIndex).ToList()[0]);
 
-		GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
+		GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().ChangeBoatState(userBoat.index);
 
 		GameManager.instance.GUI.UpdateIndicators();
 		GameManager.instance.TutorialEngine.Process();
@@ -642,10 +642,10 @@ public class DocksWindow : Window
 			_shipStates[GameManager.instance.gameState.BoughtBoats - 1] = SHIP_STATE_LOAD;
 			FillOrderBoxes(_ships[GameManager.instance.gameState.BoughtBoats - 1], GameManager.instance.gameState.boatsHolder.list.Last());
 
-			GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].GetComponent<DockBuilding>().RedrawBoats();
+			GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].GetComponent<DockBuilding>().RedrawBoats();
 			GameManager.instance.GUI.UpdateIndicators();
 
-			GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(9)[0]].UpdateState();
+			GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0]].UpdateState();
 			GameManager.instance.TutorialEngine.Process();
 		}, true, false);
 	}
