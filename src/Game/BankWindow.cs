@@ -276,7 +276,7 @@ public class BankWindow : Window {
         AdsHelpers.PlayVideo(() => {
           var listOfItemWithdCount = new List<ItemWithCount>();
           listOfItemWithdCount.Add(new ItemWithCount{
-            item_id = 3, 
+            item_id = ItemConfiguration.ITEM_DIAMONDS, 
             item_count = Convert.ToInt32(GameConfiguration.GetCustomVariable("bank_ad_reward"))
           });
 
@@ -305,7 +305,7 @@ public class BankWindow : Window {
       _slots[slotIndex].transform.Find("TextProduct/TextCount").GetComponent<Text>().text = 
         itemPackResults[itemPackIndex].item_count.ToString();
       _slots[slotIndex].transform.Find("TextProduct/TextCurrency").GetComponent<Text>().text = 
-        itemPackResults[itemPackIndex].item_id == 2 ? 
+        itemPackResults[itemPackIndex].item_id == ItemConfiguration.ITEM_MONEY ? 
           SmartLocalization.LanguageManager.Instance.GetTextValue ("bank_count_coins"): 
           SmartLocalization.LanguageManager.Instance.GetTextValue ("bank_count_crystal");
 
