@@ -55,7 +55,7 @@ public class TeaserWindow : Window
         if ((int) payload == TEASER_TYPHOON)
         {
             _typhoon.SetActive(true);
-            _typhoonTimer.GetComponent<Text>().text = string.Format(LanguageManager.Instance.GetTextValue("teaser_window_hero_1"), 6);
+            _typhoonTimer.GetComponent<Text>().text = string.Format(LanguageManager.Instance.GetTextValue("teaser_window_hero_1"), SuperHeroIndicator.TYPHOON_LEVEL);
             _mine.SetActive(false);
             _airport.SetActive(false);
             _goodStall.SetActive(false);
@@ -66,7 +66,7 @@ public class TeaserWindow : Window
         else if ((int) payload == TEASER_MINE)
         {
             _mine.SetActive(true);
-            _mineRestriction.GetComponent<Text>().text = string.Format(LanguageManager.Instance.GetTextValue("shop_available_at"), 15);
+            _mineRestriction.GetComponent<Text>().text = string.Format(LanguageManager.Instance.GetTextValue("shop_available_at"), MineBuilding.MINE_LEVEL);
             _typhoon.SetActive(false);
             _airport.SetActive(false);
             _goodStall.SetActive(false);
@@ -108,7 +108,7 @@ public class TeaserWindow : Window
         else if ((int) payload == TEASER_DOCK)
         {
             _dock.SetActive(true);
-            _dockRestriction.GetComponent<Text>().text = string.Format(LanguageManager.Instance.GetTextValue("shop_available_at"), 5);
+            _dockRestriction.GetComponent<Text>().text = string.Format(LanguageManager.Instance.GetTextValue("shop_available_at"), DockBuilding.BOATS_LEVEL);
             _typhoon.SetActive(false);
             _mine.SetActive(false);
             _airport.SetActive(false);
@@ -119,7 +119,7 @@ public class TeaserWindow : Window
         else if ((int) payload == TEASER_CHEST)
         {
             _chest.SetActive(true);
-            _chestRestriction.GetComponent<Text>().text = string.Format(LanguageManager.Instance.GetTextValue("shop_available_at"), 7);
+            _chestRestriction.GetComponent<Text>().text = string.Format(LanguageManager.Instance.GetTextValue("shop_available_at"), FlyingChest.CHEST_LEVEL);
             _typhoon.SetActive(false);
             _mine.SetActive(false);
             _airport.SetActive(false);
