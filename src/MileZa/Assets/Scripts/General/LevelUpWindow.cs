@@ -48,7 +48,7 @@ public class LevelUpWindow : Window {
 
 		LevelConfiguration previousLevelConfiguration = GameConfiguration.levels.dict [level.id - 1];
 		if (level.max_beds > previousLevelConfiguration.max_beds) {
-			BuildingConfiguration bedConfiguration = GameConfiguration.buildings.list.Where (building => building.type == (int)Building.BEDS).ToList()[0];
+			BuildingConfiguration bedConfiguration = GameConfiguration.buildings.list.Where (building => building.type == Building.BEDS).ToList()[0];
 			itemsToShow[bedConfiguration.IconName] = new KeyValuePair<bool, int>(true, level.max_beds - previousLevelConfiguration.max_beds);
 			allItemsConfigurations.Add (bedConfiguration);
 			if (!GameManager.instance.gameState.UnwatchedBuildingGroupTypes.Contains (bedConfiguration.group_type))
@@ -56,7 +56,7 @@ public class LevelUpWindow : Window {
 		}
 
 		foreach (BuildingConfiguration building in buildingList) {
-			if (building.type == (int)Building.HERO_HOUSE && level.id >= 3) {
+			if (building.type == Building.HERO_HOUSE && level.id >= 3) {
                 GameManager.instance.gameState.heroQuests.add(new UserHeroQuest { hero_id = HeroConfiguration.HeroReputationToHeroId (OrdersGenerator.GetRandomHeroItemId ()), building_id = building.id, is_shown = 0 });
             }
 			if (!GameManager.instance.gameState.UnwatchedBuildingGroupTypes.Contains (building.group_type) 
@@ -71,7 +71,7 @@ public class LevelUpWindow : Window {
 
 				allItemsConfigurations.Add (building);
 
-				if (building.type == (int)Building.SHOP && AnimalConfiguration.buildingAnimal.ContainsKey(building.sub_type)) {
+				if (building.type == Building.SHOP && AnimalConfiguration.buildingAnimal.ContainsKey(building.sub_type)) {
 					int minLevel = GameConfiguration.buildings.list.Where(buildingConfiguration => buildingConfiguration.sub_type == building.sub_type).Min(buildingConfiguration => buildingConfiguration.user_level);
 					if (building.user_level > minLevel) {
 						AnimalConfiguration animalConfiguration = GameConfiguration.GetAnimal(AnimalConfiguration.buildingAnimal[building.sub_type]);
@@ -112,7 +112,7 @@ public class LevelUpWindow : Window {
 		}
 		int itemsProcessed = 0;
 		foreach (var pair in itemsToShow) {
-			GameObject newItem = Instantiate(_itemExample, _scrollViewContent.transform) as GameObject;
+			GameObject newItem = Instantiate(_itemExample, _scrollViewContent.transform);
 			newItem.SetActive(true);
 			newItem.GetComponent<Image>().sprite = GameManager.instance.GetImage(pair.Key);
 			newItem.GetComponent<ItemWithHint>().Init(allItemsConfigurations[itemsProcessed], newItem.GetComponent<RectTransform>());
