@@ -73,11 +73,11 @@ public class ResetScript : MonoBehaviour
     {
         int currentLevel = GameManager.instance.gameState.getUserLevel();
 
-        int needExp = GameConfiguration.levels.dict[currentLevel + 1].exp - GameManager.instance.gameState.getItemCount(1);
+        int needExp = GameConfiguration.levels.dict[currentLevel + 1].exp - GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_EXP);
 
         List<UserOrderResult> rewards = new List<UserOrderResult>
         {
-            new UserOrderResult { item_id = 1, item_count = needExp }
+            new UserOrderResult { item_id = ItemConfiguration.ITEM_EXP, item_count = needExp }
         };
 
         GameManager.instance.gameState.AddItems(rewards);
@@ -88,11 +88,11 @@ public class ResetScript : MonoBehaviour
     {
         int currentLevel = GameManager.instance.gameState.getUserLevel();
 
-        int needExp = GameConfiguration.levels.dict[currentLevel + 5].exp - GameManager.instance.gameState.getItemCount(1);
+        int needExp = GameConfiguration.levels.dict[currentLevel + 5].exp - GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_EXP);
 
         List<UserOrderResult> rewards = new List<UserOrderResult>
         {
-            new UserOrderResult { item_id = 1, item_count = needExp }
+            new UserOrderResult { item_id = ItemConfiguration.ITEM_EXP, item_count = needExp }
         };
 
         GameManager.instance.gameState.AddItems(rewards);
@@ -103,7 +103,7 @@ public class ResetScript : MonoBehaviour
     {
         List<UserOrderResult> rewards = new List<UserOrderResult>
         {
-            new UserOrderResult { item_id = 2, item_count = 5000 }
+            new UserOrderResult { item_id = ItemConfiguration.ITEM_MONEY, item_count = 5000 }
         };
 
         GameManager.instance.gameState.AddItems(rewards);
@@ -114,7 +114,7 @@ public class ResetScript : MonoBehaviour
     {
         List<UserOrderResult> rewards = new List<UserOrderResult>
         {
-            new UserOrderResult { item_id = 3, item_count = 100 }
+            new UserOrderResult { item_id = ItemConfiguration.ITEM_DIAMONDS, item_count = 100 }
         };
 
         GameManager.instance.gameState.AddItems(rewards);
