@@ -39,14 +39,14 @@ public class BedBuilding : Building
                 List<SeedConfiguration> panelList = new List<SeedConfiguration>();
                 List<SeedConfiguration> seedConfigurations = GameConfiguration.seedConfiguration.list.OrderBy(seedConfiguration => seedConfiguration.user_level).ToList();
                 bool hasLocked = false;
-                foreach (SeedConfiguration badConfuguration in seedConfigurations)
+                foreach (SeedConfiguration seedConfiguration in seedConfigurations)
                 {
-                    if (badConfuguration.user_level > userLevel && hasLocked)
+                    if (seedConfiguration.user_level > userLevel && hasLocked)
                     {
                         continue;
                     }
-                    panelList.Add(badConfuguration);
-                    if (badConfuguration.user_level > userLevel)
+                    panelList.Add(seedConfiguration);
+                    if (seedConfiguration.user_level > userLevel)
                     {
                         hasLocked = true;
                     }

@@ -234,14 +234,14 @@ public class CraftBuilding : Building
             .OrderBy(recipeConfiguration => recipeConfiguration.user_level)
             .ToList();
         bool hasLocked = false;
-        foreach (RecipeConfiguration badConfuguration in recipeConfigurations)
+        foreach (RecipeConfiguration recipeConfiguration in recipeConfigurations)
         {
-            if (badConfuguration.user_level > userLevel && hasLocked)
+            if (recipeConfiguration.user_level > userLevel && hasLocked)
             {
                 continue;
             }
-            panelList.Add(badConfuguration);
-            if (badConfuguration.user_level > userLevel)
+            panelList.Add(recipeConfiguration);
+            if (recipeConfiguration.user_level > userLevel)
             {
                 hasLocked = true;
             }
