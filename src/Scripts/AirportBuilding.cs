@@ -6,7 +6,7 @@ public class AirportBuilding : Building
 
     public override void OnClick(bool fromSwype = false, string swypeType = "", int swypeItemId = 0)
     {
-        GameManager.instance.GUI.showWindow("TeaserWindow", 3, () =>
+        GameManager.instance.GUI.showWindow("TeaserWindow", TeaserWindow.TEASER_AIRPORT, () =>
         {
             return;
         });

@@ -20,7 +20,7 @@ public class ElevatorIndicator : MonoBehaviour
 
     void Start()
     {
-        _label.text = string.Format(LanguageManager.Instance.GetTextValue("gui_elevator_coundown"), 8);
+        _label.text = string.Format(LanguageManager.Instance.GetTextValue("gui_elevator_coundown"), ElevatorBuilding.ELEVATOR_LEVEL);
     }
 
     private void OnClick()
@@ -31,6 +31,6 @@ public class ElevatorIndicator : MonoBehaviour
     public void Check()
     {
         var level = GameManager.instance.gameState.getUserLevel(-1, false);
-        gameObject.SetActive(level >= 6 && level<8 && GameManager.instance.gameState.RememberedTutorialsSteps.Contains("Tutorial_22_1"));
+        gameObject.SetActive(level >= ElevatorBuilding.ELEVATOR_HALF_UP_LEVEL && level<ElevatorBuilding.ELEVATOR_LEVEL && GameManager.instance.gameState.RememberedTutorialsSteps.Contains("Tutorial_22_1"));
     }
 }

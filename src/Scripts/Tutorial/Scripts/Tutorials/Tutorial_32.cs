@@ -36,7 +36,7 @@ public class Tutorial_LeadToDungeonAfterEvent : TutorialBase
     if (!GameManager.instance.atDungeon)
     {
       GameManager.instance.GUI.ShowTutorialPopup(LanguageManager.Instance.GetTextValue("tutorial42_hint1"), new Vector2(-220.0f, 230.0f), true, false);
-      PointArrowToBuildingBySubType(1387, true);
+      PointArrowToBuildingBySubType(BuildingConfiguration.BUILDING_SUBTYPE_ELEVATOR, true);
       return false;
     }
 
