@@ -21,10 +21,10 @@ public class AchievementWindow : Window {
         SetButtons();
 
 		int firstCardInPage = _page * CARDS_COUNT;
-		int previewCardInPage = _page * CARDS_COUNT + CARDS_COUNT;
+		int firstCardInNextPage = _page * CARDS_COUNT + CARDS_COUNT;
 		int totalCardCount = AchievementConfiguration.achievements.Length;
 
-		for (int i = firstCardInPage; i < previewCardInPage; i++) {
+		for (int i = firstCardInPage; i < firstCardInNextPage; i++) {
 			int cardNumber = i % CARDS_COUNT;
 			bool cardVisible = i < totalCardCount;
 			cards[cardNumber].gameObject.SetActive(cardVisible);

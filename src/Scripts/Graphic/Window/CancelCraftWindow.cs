@@ -41,7 +41,7 @@ public class CancelCraftWindow : Window {
 		List<RecipeIngredientConfiguration> recipeCost = GameConfiguration.GetRecipeCost(_craft.recipe_id);
 		ItemConfiguration craftItem = GameConfiguration.GetItem(_craft.recipe_id);
 		_title.text =  GameConfiguration.GetTranslation(craftItem.name);
-		_cancelCost.text = 1.ToString();
+		_cancelCost.text = GameConfiguration.CANCEL_CRAFT_COST.ToString();
 		_craftItem.sprite = GameManager.instance.GetImage(craftItem.IconName);
 
 		for (int i = 0; i < costCards.Count; i++) {
