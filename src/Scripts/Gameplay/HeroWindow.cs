@@ -96,14 +96,14 @@ public class HeroWindow : Window {
 	public void Click() {
 		if (_currentState == STATE_QUEST) {
 			closeWindow (true);
-			GameManager.instance.GUI.QueueWindow ("ShopWindow", 2, () => {
+			GameManager.instance.GUI.QueueWindow ("ShopWindow", ShopWindow.TabIndexFactories, () => {
 			});
 		} else if (_currentState == STATE_QUEST_REWARD) {
-			var _rewards = new List<ItemWithCount>();
-			_rewards.Add(new ItemWithCount() { item_id = 3, item_count = 1});
+			var rewards = new List<ItemWithCount>();
+			rewards.Add(new ItemWithCount() { item_id = ItemConfiguration.ITEM_DIAMONDS, item_count = 1});
 
-			GameManager.instance.gameState.AddItems (_rewards, "Building");
-			FlyingIcon.AnimateIcons (_rewards, _questReward.transform.Find("BubbleQuest/Reward/ImageReward"));
+			GameManager.instance.gameState.AddItems (rewards, "Building");
+			FlyingIcon.AnimateIcons (rewards, _questReward.transform.Find("BubbleQuest/Reward/ImageReward"));
 
 			var buildingId = _heroQuest.building_id;
 			
@@ -111,12 +111,12 @@ public class HeroWindow : Window {
 				GameManager.instance.gameState.heroQuests.delete (_heroQuest);
 			}
 
-			var questForBuildingIds = GameManager.instance.gameState.heroQuests.list.Where(quest => quest.building_id == buildingId).ToList();
-			while (questForBuildingIds.Count > 0) {
-				if (GameManager.instance.gameState.heroQuests.list.Contains (questForBuildingIds [0])) {
-					GameManager.instance.gameState.heroQuests.delete (questForBuildingIds [0]);
+			var questsForBuilding = GameManager.instance.gameState.heroQuests.list.Where(quest => quest.building_id == buildingId).ToList();
+			while (questsForBuilding.Count > 0) {
+				if (GameManager.instance.gameState.heroQuests.list.Contains (questsForBuilding [0])) {
+					GameManager.instance.gameState.heroQuests.delete (questsForBuilding [0]);
 				}
-				questForBuildingIds.RemoveAt (0);
+				questsForBuilding.RemoveAt (0);
 			}
 			
 			closeWindow (true);

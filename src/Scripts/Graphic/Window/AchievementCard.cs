@@ -105,8 +105,8 @@ public class AchievementCard : MonoBehaviour {
 	}
 	
 	private void SetReward(AchievementConfiguration achievement) {
-		_crystalLabel.text = Helpers.GetItemWithCount<AchievementRewardConfiguration>(achievement.Reward, 3).item_count.ToString();
-		_experienceLabel.text = Helpers.GetItemWithCount<AchievementRewardConfiguration>(achievement.Reward, 1).item_count.ToString();
+		_crystalLabel.text = Helpers.GetItemWithCount<AchievementRewardConfiguration>(achievement.Reward, ItemConfiguration.ITEM_DIAMONDS).item_count.ToString();
+		_experienceLabel.text = Helpers.GetItemWithCount<AchievementRewardConfiguration>(achievement.Reward, ItemConfiguration.ITEM_EXP).item_count.ToString();
 	}
 
     private bool CanTakeReward {
@@ -117,7 +117,7 @@ public class AchievementCard : MonoBehaviour {
 
     private bool IsMaxLevel {
         get {
-            return MaxTakenAchievement != null && MaxTakenAchievement.Configuration.level == 4;
+            return MaxTakenAchievement != null && MaxTakenAchievement.Configuration.level == AchievementConfiguration.MAX_ACHIEVEMENT_LEVEL;
         }
     }
 
