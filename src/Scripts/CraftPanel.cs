@@ -121,7 +121,7 @@ public class CraftPanel : Panel
 
         int presentCraftAmount = callerBuilding.specific_1;
 
-        bool caffCreated = false;
+        bool activeCraftCreated = false;
         bool emptyCreated = false;
 
         craftCards = new List<CraftCard> ();
@@ -135,7 +135,7 @@ public class CraftPanel : Panel
                 if (craft.finish_time <= now)
                 {// ready
 
-                    GameObject readyCraft = Instantiate (_exampleReadyCraft, transform) as GameObject;
+                    GameObject readyCraft = Instantiate (_exampleReadyCraft, transform);
                     readyCraft.name = GameConfiguration.GetItem (craft.recipe_id).image + "_ready";
                     readyCraft.SetActive (true);
 
@@ -151,9 +151,9 @@ public class CraftPanel : Panel
                     }
 
 
-                    int tempI = i;
+                    int craftIndex = i;
 
-                    UserCraft userCraft = Building.userBuilding.crafts[tempI];
+                    UserCraft userCraft = Building.userBuilding.crafts[craftIndex];
                     RecipeConfiguration recipe = GameConfiguration.recipeConfiguration.dict [userCraft.recipe_id];
                     List<RecipeResultConfiguration> recipeReward = GameConfiguration.GetRecipeResult (recipe.id);
 
@@ -175,12 +175,12 @@ public class CraftPanel : Panel
                     card.takeCallback = takeCallback;
                     card.panel = this;
                     card.canTake = GameManager.instance.gameState.CanCollect (recipeReward, false);
-                } else if (!caffCreated)
+                } else if (!activeCraftCreated)
                 {// not ready, first time
 
-                    caffCreated = true;
+                    activeCraftCreated = true;
 
-                    GameObject unreadyCraft = Instantiate (_exampleActiveCraft, transform) as GameObject;
+                    GameObject unreadyCraft = Instantiate (_exampleActiveCraft, transform);
                     unreadyCraft.name = GameConfiguration.GetItem (craft.recipe_id).image + "_active";
                     unreadyCraft.SetActive (true);
 
@@ -202,7 +202,7 @@ public class CraftPanel : Panel
                     craftCard.cancelButton.onClick.RemoveAllListeners ();
                     craftCard.cancelButton.onClick.AddListener (delegate {
                         GameManager.instance.GUI.ShowCancelCraftWindow (craft, delegate {
-                            GameManager.instance.gameState.TryToBuy (Helpers.CrystalsToCost (1), CustomGAVariables.SOURCE_CRAFT, "Craft_CANCEL_CRAFT_" + craft.recipe_id,
+                            GameManager.instance.gameState.TryToBuy (Helpers.CrystalsToCost (GameConfiguration.CANCEL_CRAFT_COST), CustomGAVariables.SOURCE_CRAFT, "Craft_CANCEL_CRAFT_" + craft.recipe_id,
                                 () =>
                                 {
                                     CancelCraft (craft);
@@ -221,15 +221,15 @@ public class CraftPanel : Panel
 
                     unreadyCraft.transform.Find ("Image").GetComponent<Image> ().sprite = GameManager.instance.GetImage (GameConfiguration.GetItem (craft.recipe_id).IconName);
 
-                    int tempI = i;
+                    int craftIndex = i;
                     craftCard.finishButton.onClick.AddListener (() => {
-                        int timeDiff = Building.userBuilding.crafts [tempI].finish_time - Helpers.GetCurrentTime();
+                        int timeDiff = Building.userBuilding.crafts [craftIndex].finish_time - Helpers.GetCurrentTime();
 
                         GameManager.instance.gameState.TryToBuy (Helpers.CrystalsToCost (Helpers.GetSpeedUpCost (timeDiff)), CustomGAVariables.SOURCE_SPEED_UP, "Craft_" + Building.userBuilding.configuration.group_type,
                             () =>
                             {
-                                Building.userBuilding.crafts [tempI].finish_time = Helpers.GetCurrentTime ();
-                                for (int key = tempI; key < Building.userBuilding.crafts.Count; key++)
+                                Building.userBuilding.crafts [craftIndex].finish_time = Helpers.GetCurrentTime ();
+                                for (int key = craftIndex; key < Building.userBuilding.crafts.Count; key++)
                                 {
                                     Building.userBuilding.crafts [key].finish_time -= timeDiff;
                                 }
@@ -246,7 +246,7 @@ public class CraftPanel : Panel
                         craftCard.finishForAdButton.onClick.AddListener (delegate {
                             AdsHelpers.PlayVideo (() => {
                                 float percent = Convert.ToInt32 (GameConfiguration.GetCustomVariable ("craft_speedup_percent")) / 100.0f;
-                                int diff = (int)((Building.userBuilding.crafts [tempI].finish_time - Helpers.GetCurrentTime ()) * percent);
+                                int diff = (int)((Building.userBuilding.crafts [craftIndex].finish_time - Helpers.GetCurrentTime ()) * percent);
 
                                 if (GameManager.instance.gameState.craftForAdCount == 0)
                                 {
@@ -254,13 +254,13 @@ public class CraftPanel : Panel
                                 }
                                 GameManager.instance.gameState.craftForAdCount++;
 
-                                Building.userBuilding.crafts [tempI].finish_time -= diff;
+                                Building.userBuilding.crafts [craftIndex].finish_time -= diff;
 
                                 for (int key = 0; key < Building.userBuilding.crafts.Count; key++)
                                 {
                                     UserCraft tempCraft = Building.userBuilding.crafts [key];
 
-                                    if (key != tempI && !tempCraft.IsReady)
+                                    if (key != craftIndex && !tempCraft.IsReady)
                                     {
                                         Building.userBuilding.crafts [key].start_time -= diff;
                                         Building.userBuilding.crafts [key].finish_time -= diff;
@@ -282,7 +282,7 @@ public class CraftPanel : Panel
                 } else
                 {// not ready, not first time
 
-                    GameObject pausedCraft = Instantiate (_examplePauseCraft, transform) as GameObject;
+                    GameObject pausedCraft = Instantiate (_examplePauseCraft, transform);
                     pausedCraft.SetActive (true);
 
                     CraftCard craftCard = pausedCraft.GetComponent<CraftCard> ();
@@ -304,7 +304,7 @@ public class CraftPanel : Panel
                     craftCard.cancelButton.onClick.RemoveAllListeners ();
                     craftCard.cancelButton.onClick.AddListener (delegate {
                         GameManager.instance.GUI.ShowCancelCraftWindow (craft, delegate {
-                            GameManager.instance.gameState.TryToBuy (Helpers.CrystalsToCost (1), CustomGAVariables.SOURCE_CRAFT, "Craft_CANCEL_CRAFT_" + craft.recipe_id,
+                            GameManager.instance.gameState.TryToBuy (Helpers.CrystalsToCost (GameConfiguration.CANCEL_CRAFT_COST), CustomGAVariables.SOURCE_CRAFT, "Craft_CANCEL_CRAFT_" + craft.recipe_id,
                                 () =>
                                 {
                                     CancelCraft (craft);
@@ -317,14 +317,14 @@ public class CraftPanel : Panel
             } else if (presentCraftAmount > i)
             {// craft empty
 
-                GameObject emptyCraft = Instantiate (_exampleEmptyCraft, transform) as GameObject;
+                GameObject emptyCraft = Instantiate (_exampleEmptyCraft, transform);
                 emptyCraft.name = "empty";
                 emptyCraft.SetActive (true);
             } else if (!emptyCreated)
             {// buy next craft
                 emptyCreated = true;
                 BuildingConfiguration newBuilding = GameConfiguration.GetNextLevelBuilding (GameConfiguration.GetBuilding (Building.userBuilding.building_id));
-                GameObject buyCraft = Instantiate (_exampleBuyCraft, transform) as GameObject;
+                GameObject buyCraft = Instantiate (_exampleBuyCraft, transform);
                 buyCraft.SetActive (true);
                 GameObject buyButton = buyCraft.transform.Find ("Buy").gameObject;
                 GameObject videoButton = buyCraft.transform.Find ("VideoAd").gameObject;
@@ -360,7 +360,7 @@ public class CraftPanel : Panel
                 }
             } else
             {// no craft, not paid
-                GameObject buyCraft = Instantiate (_exampleBuyLockedCraft, transform) as GameObject;
+                GameObject buyCraft = Instantiate (_exampleBuyLockedCraft, transform);
                 buyCraft.SetActive (true);
             }
         }
@@ -391,14 +391,14 @@ public class CraftPanel : Panel
     {
         int itemsCount = Helpers.GetValuableItemCount(recipeReward);
 
-        if (configuration.group_type == 560)
+        if (configuration.group_type == BuildingConfiguration.BUILDING_GROUP_TYPE_FC_16)
         {
-            GameManager.instance.gameState.achievementCounter.IncrementAchievement(17, itemsCount);
+            GameManager.instance.gameState.achievementCounter.IncrementAchievement(AchievementConfiguration.ACHIEVEMENT_TYPE_JEWELRY, itemsCount);
         }
 
-        if (configuration.type == 3)
+        if (configuration.type == BuildingConfiguration.BUILDING_TYPE_FACTORY)
         {
-            GameManager.instance.gameState.achievementCounter.IncrementAchievement(6, itemsCount);
+            GameManager.instance.gameState.achievementCounter.IncrementAchievement(AchievementConfiguration.ACHIEVEMENT_TYPE_PRODUCTS, itemsCount);
         }
     }
 
@@ -416,8 +416,8 @@ public class CraftPanel : Panel
     {
         bool crafting = cancelCraft.start_time <= Helpers.GetCurrentTime ();
 
-        RecipeConfiguration cr = GameConfiguration.GetRecipe (cancelCraft.recipe_id);
-        int offset = !crafting ? cr.time : cancelCraft.finish_time - Helpers.GetCurrentTime ();
+        RecipeConfiguration recipe = GameConfiguration.GetRecipe (cancelCraft.recipe_id);
+        int offset = !crafting ? recipe.time : cancelCraft.finish_time - Helpers.GetCurrentTime ();
         int index = -1;
 
         for (int j = 0; j < 6; j++)
