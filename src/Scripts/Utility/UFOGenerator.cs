@@ -84,17 +84,17 @@ public class UFOGenerator
 		}
 		if (currentTime >= userEvent.ufos.Last().finish_time && userEvent.ufos.Count < UfoCount)
 		{
-			UserUfo newUfo2 = GenerateUFO();
+			UserUfo nextUfo = GenerateUFO();
 
-			newUfo2.start_time = userEvent.ufos.Last().cooldown_end_time;
-			newUfo2.finish_time = newUfo2.start_time + (int)UfoStayTime;
-			newUfo2.cooldown_end_time = newUfo2.finish_time + (int)UfoFlyTime;
+			nextUfo.start_time = userEvent.ufos.Last().cooldown_end_time;
+			nextUfo.finish_time = nextUfo.start_time + (int)UfoStayTime;
+			nextUfo.cooldown_end_time = nextUfo.finish_time + (int)UfoFlyTime;
 
-			userEvent.ufos.Add(newUfo2);
+			userEvent.ufos.Add(nextUfo);
 
 			if (userEvent.ufos.Count >= UfoCount)
 			{
-				userEvent.end_time = newUfo2.finish_time;
+				userEvent.end_time = nextUfo.finish_time;
 			}
 		}
 	}
@@ -180,7 +180,7 @@ public class UFOGenerator
 				chosenItems.Add(producedItems[j]);
 			}
 
-			GeneratorItem chosenItem = chosenItems.Count > 0 ? Helpers.GetRandomByWeight(chosenItems) : new GeneratorItem(100, 3);
+			GeneratorItem chosenItem = chosenItems.Count > 0 ? Helpers.GetRandomByWeight(chosenItems) : new GeneratorItem(ItemConfiguration.ITEM_WEAT, 3);
 
 			float xpPartForChosenItem = LevelConfiguration.getCurrentLevelConfiguration().order_need_xp / 3.0f / (float)neededItemsCount;
 
@@ -260,7 +260,7 @@ public class UFOGenerator
 					seedF *= UnityEngine.Random.Range(1.0f, 1.8f); // доп. рандом для растений, т.к. все значения в ъгрядках находятся в одном диапазоне 0,15-0,25, что приводит к постоянному однотипному заказу
 
 				int maxBeds = LevelConfiguration.getCurrentLevelConfiguration().max_beds;
-				int maxOrderItems = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(6)[0].building_id).specific_1;
+				int maxOrderItems = GameConfiguration.GetBuilding(GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id).specific_1;
 
 				if (itemCountRequired > Mathf.FloorToInt(seedF * maxBeds))
 				{
@@ -313,7 +313,7 @@ public class UFOGenerator
 				result.result.Add(new UserUfoReward
 				{
 					index = i,
-					item_id = 2,
+					item_id = ItemConfiguration.ITEM_MONEY,
 					item_count = itemMoney * (i+1),
 				});
 			}
@@ -321,7 +321,7 @@ public class UFOGenerator
 			result.result.Add(new UserUfoReward
 			{
 				index = i,
-				item_id = 8,
+				item_id = ItemConfiguration.ITEM_ENERGY,
 				item_count = System.Convert.ToInt32(GameConfiguration.GetCustomVariable("event_ufo_energy_" + (i + 1))),
 			});
 
@@ -353,16 +353,16 @@ public class UFOGenerator
 		{
 			result.Add(new UserUfoReward
 			{
-				item_id = 3,
+				item_id = ItemConfiguration.ITEM_DIAMONDS,
 				item_count = 1,
 			});
 		}
 		else if (level >= 15 && randVal < 75)
 		{
-			List<int> intgredientIds = new List<int>(){ItemConfiguration.ITEM_IRON_INGOT, ItemConfiguration.ITEM_BRONZE_INGOT, ItemConfiguration.ITEM_SILVER_INGOT, ItemConfiguration.ITEM_GOLD_INGOT};
+			List<int> ingotIds = new List<int>(){ItemConfiguration.ITEM_IRON_INGOT, ItemConfiguration.ITEM_BRONZE_INGOT, ItemConfiguration.ITEM_SILVER_INGOT, ItemConfiguration.ITEM_GOLD_INGOT};
 			result.Add(new UserUfoReward
 			{
-				item_id = intgredientIds[UnityEngine.Random.Range(0, intgredientIds.Count)],
+				item_id = ingotIds[UnityEngine.Random.Range(0, ingotIds.Count)],
 				item_count = UnityEngine.Random.Range(1,3),
 			});
 		}
@@ -379,7 +379,7 @@ public class UFOGenerator
 		{
 			result.Add(new UserUfoReward
 			{
-				item_id = 2,
+				item_id = ItemConfiguration.ITEM_MONEY,
 				item_count = Mathf.FloorToInt(GameConfiguration.GetDailyReward(4).item_count * UnityEngine.Random.Range(1.4f, 1.7f)),
 			});
 		}
@@ -416,7 +416,7 @@ public class UFOGenerator
 			ItemConfiguration.ITEM_BRICK,
 			ItemConfiguration.ITEM_ROOF_TILES,
 			ItemConfiguration.ITEM_BOLT,
-			3
+			ItemConfiguration.ITEM_DIAMONDS
 		};	
 			
 		return new ItemWithCount() { item_id = tokenId[UnityEngine.Random.Range(0,tokenId.Count)], item_count = 1};
