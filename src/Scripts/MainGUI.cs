@@ -150,8 +150,7 @@ public class MainGUI : MonoBehaviour
         {
             Debug.Log("WINDOW NAME " + windowName);
             GameObject newWindow =
-                Instantiate(Resources.Load<GameObject>("Windows/" + windowName) as GameObject, this.transform) as
-                    GameObject;
+                Instantiate(Resources.Load<GameObject>("Windows/" + windowName), this.transform);
             newWindow.name = windowName;
             Windows.Add(windowName, newWindow);
         }
@@ -305,7 +304,7 @@ public class MainGUI : MonoBehaviour
         normalMode.diaryButton.transform.Find("Diary_Button_Hero").gameObject.SetActive(true);
         Helpers.RemoveAllInactiveChildren(normalMode.diaryButton.transform.Find("Diary_Button_Hero/HeroMask").gameObject);
         GameObject hero =
-            Instantiate(Resources.Load("Heroes/Hero" + heroId) as GameObject) as GameObject;
+            Instantiate(Resources.Load("Heroes/Hero" + heroId) as GameObject);
         hero.transform.SetParent(normalMode.diaryButton.transform.Find("Diary_Button_Hero/HeroMask"), false);
         hero.SetActive(true);
 
@@ -944,9 +943,7 @@ public class MainGUI : MonoBehaviour
         if (!Windows.ContainsKey(windowName))
         {
             window =
-                Instantiate(Resources.Load<GameObject>("Windows/" + windowName) as GameObject, this.transform)
-                    as
-                    GameObject;
+                Instantiate(Resources.Load<GameObject>("Windows/" + windowName), this.transform);
             Windows.Add(windowName, window);
             window.name = windowName;
             window.SetActive(false);
@@ -1261,9 +1258,7 @@ public class MainGUI : MonoBehaviour
         backgroundOverlay.SetActive(true);
         normalMode.gameObject.SetActive(false);
         var newWindow =
-                Instantiate(Resources.Load<GameObject>("Windows/Comix1") as GameObject, this.transform)
-                    as
-                    GameObject;
+                Instantiate(Resources.Load<GameObject>("Windows/Comix1"), this.transform);
         newWindow.name = COMIX_1;
         newWindow.SetActive(true);
     }
@@ -1273,9 +1268,7 @@ public class MainGUI : MonoBehaviour
         backgroundOverlay.SetActive(true);
         normalMode.gameObject.SetActive(false);
         var newWindow =
-                Instantiate(Resources.Load<GameObject>("Windows/Comix2") as GameObject, this.transform)
-                    as
-                    GameObject;
+                Instantiate(Resources.Load<GameObject>("Windows/Comix2"), this.transform);
         newWindow.name = COMIX_2;
         newWindow.SetActive(true);
     }
@@ -1285,9 +1278,7 @@ public class MainGUI : MonoBehaviour
         backgroundOverlay.SetActive(true);
         normalMode.gameObject.SetActive(false);
         var newWindow =
-                Instantiate(Resources.Load<GameObject>("Windows/Comix3") as GameObject, this.transform)
-                    as
-                    GameObject;
+                Instantiate(Resources.Load<GameObject>("Windows/Comix3"), this.transform);
         newWindow.name = COMIX_3;
         newWindow.SetActive(true);
     }
@@ -1295,9 +1286,7 @@ public class MainGUI : MonoBehaviour
     public void ShowComix0()
     {
         var newWindow =
-                Instantiate(Resources.Load<GameObject>( "Windows/Comix0" ) as GameObject, this.transform)
-                    as
-                    GameObject;
+                Instantiate(Resources.Load<GameObject>( "Windows/Comix0" ), this.transform);
         newWindow.name = COMIX_0;
         newWindow.SetActive(true);
     }
