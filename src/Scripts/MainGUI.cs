@@ -223,7 +223,7 @@ public class MainGUI : MonoBehaviour
     // Обработка нажатия кнопки "Домой"
     public void OnHomeButtonClick()
     {
-        GameManager.instance.GUI.showWindow(WINDOW_FRIEND_VISIT, LOCATION_DUNGEON, null);
+        GameManager.instance.GUI.showWindow(WINDOW_FRIEND_VISIT, FriendVisitWindow.BACK_HOME, null);
         GameManager.instance.changeUser(null, null, GameManager.instance.saveHolder.save, false);
         TutorialBase.RemoveArrow();
         GameManager.instance.GUI.HideTutorialPopup();
@@ -283,13 +283,13 @@ public class MainGUI : MonoBehaviour
 
     public void UFOButtonClick()
     {
-        GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(20)[0]].
+        GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_EVENT)[0]].
             ProcessTouch(false, string.Empty, 0);
     }
 
     public void ElevatorButtonClick()
     {
-        GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(21)[0]].
+        GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_ELEVATOR)[0]].
                 ProcessTouch(false, string.Empty, 0);
     }
 
@@ -333,8 +333,8 @@ public class MainGUI : MonoBehaviour
         DiaryIndicator.gameObject.SetActive(GameManager.instance.gameState.heroRewards.list.Count(heroReward => heroReward.is_taken == 0) > 0);
 
         DiaryIndicator.GetComponent<ButtonIndicator>().setState(
-            0,
-            2,
+            ButtonIndicator.STATE_RED,
+            ButtonIndicator.CONTENT_STATE_NUMBER,
             GameManager.instance.gameState.heroRewards.list.Count(heroReward => heroReward.is_taken == 0)
         );
     }
@@ -349,8 +349,8 @@ public class MainGUI : MonoBehaviour
         DiaryIndicator.gameObject.SetActive(GameManager.instance.gameState.heroRewards.list.Count(heroReward => heroReward.is_taken == 0) > 0);
 
         DiaryIndicator.GetComponent<ButtonIndicator>().setState(
-            0,
-            2,
+            ButtonIndicator.STATE_RED,
+            ButtonIndicator.CONTENT_STATE_NUMBER,
             GameManager.instance.gameState.heroRewards.list.Count(heroReward => heroReward.is_taken == 0)
         );
     }
@@ -376,7 +376,7 @@ public class MainGUI : MonoBehaviour
         if (GameManager.instance.gameState.UnwatchedBuildingGroupTypes.Count > 0)
         {
             ShopIndicator.GetComponent<ButtonIndicator>().setState(
-                0,
+                ButtonIndicator.STATE_RED,
                 (int)ButtonIndicator.IndicatorType.DisappearedOnRead,
                 GameManager.instance.gameState.UnwatchedBuildingGroupTypes.Count
             );
@@ -401,7 +401,7 @@ public class MainGUI : MonoBehaviour
             if (GameManager.instance.Truck.IsWaitingForUnLoading())
             {
                 OrdersIndicator.setState(
-                    1,
+                    ButtonIndicator.STATE_GREEN,
                     (int) ButtonIndicator.IndicatorType.Timer,
                     0
                 );
@@ -409,31 +409,31 @@ public class MainGUI : MonoBehaviour
             else
             {
                 OrdersIndicator.setState(
-                    1,
+                    ButtonIndicator.STATE_GREEN,
                     (int)ButtonIndicator.IndicatorType.TriggeredOnCount,
                     readyOrders + isSuperOrderReady
                 );
             }
 
-            GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(7)[0]]
+            GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_DESK)[0]]
                 .SetBuildingIndicator(true);
         }
         else
         {
             OrdersIndicator.gameObject.SetActive(false);
-            GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(7)[0]]
+            GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_DESK)[0]]
                 .SetBuildingIndicator(false);
         }
 
         // Склад
-        GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(7)[0]].UpdateState();
-        GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(8)[0]].UpdateState();
+        GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_DESK)[0]].UpdateState();
+        GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_HOUSE)[0]].UpdateState();
 
         // Грузовик
         GameManager.instance.Truck.UpdateState();
 
         // Подсветка дома Кото
-        UserBuilding kotoBuilding = GameManager.instance.gameState.GetBuildingsByType(6)[0];
+        UserBuilding kotoBuilding = GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0];
         List<BuildingCostConfiguration> nextLvl = GameConfiguration.GetBuildingCost(kotoBuilding.configuration.id + 1);
         GameManager.instance.location.PlacedBuildings[kotoBuilding].SetBuildingIndicator(
                 !GameManager.instance.atFriendsFarm &&
@@ -443,7 +443,7 @@ public class MainGUI : MonoBehaviour
         );
 
         // Кнопка причала на основном экране
-        UserBuilding dockBuilding = GameManager.instance.gameState.GetBuildingsByType(9)[0];
+        UserBuilding dockBuilding = GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_BERTH)[0];
 
             bool boatsFinished =
                 GameManager.instance.gameState.boatsHolder.list.Any(userBoat => userBoat.start_time <= 0 && userBoat.cost.Any(userBoatCost => userBoatCost.item_count == 0 && GameManager.instance.gameState.getItemCount(userBoatCost.item_id) >= userBoatCost.need_item_count));
@@ -470,7 +470,7 @@ public class MainGUI : MonoBehaviour
         if (dockGotSomeHelp)
         {
             BoatsIndicator.gameObject.SetActive(true);
-            BoatsIndicator.setState(1, (int)ButtonIndicator.IndicatorType.TriggeredOnCount, 1);
+            BoatsIndicator.setState(ButtonIndicator.STATE_GREEN, (int)ButtonIndicator.IndicatorType.TriggeredOnCount, 1);
         }
         else
         {
@@ -479,7 +479,7 @@ public class MainGUI : MonoBehaviour
 
         if (!GameManager.instance.atFriendsFarm)
         {
-            GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(20)[0]].UpdateState();
+            GameManager.instance.location.PlacedBuildings[GameManager.instance.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_EVENT)[0]].UpdateState();
 
             normalMode.eventButton.gameObject.SetActive(GameManager.instance.gameState.HasActiveEvent);
             if (GameManager.instance.gameState.HasActiveEvent)
@@ -493,7 +493,7 @@ public class MainGUI : MonoBehaviour
                 {
                     EventIndicator.gameObject.SetActive(true);
                     EventIndicator.setState(
-                        1,
+                        ButtonIndicator.STATE_GREEN,
                         (int)ButtonIndicator.IndicatorType.TriggeredOnCount,
                         1
                     );
@@ -508,11 +508,11 @@ public class MainGUI : MonoBehaviour
                 EventIndicator.gameObject.SetActive(false);
             }
 
-            normalMode.dungeonButton.gameObject.SetActive(currentUserLevel >= 8);
+            normalMode.dungeonButton.gameObject.SetActive(currentUserLevel >= ElevatorBuilding.ELEVATOR_LEVEL);
             int notTakenCollectionRewards = GameManager.instance.gameState.GetCollectionNotTakenRewards();
             DungeonIndicator.gameObject.SetActive(notTakenCollectionRewards > 0);
             DungeonIndicator.setState(
-                1,
+                ButtonIndicator.STATE_GREEN,
                 (int)ButtonIndicator.IndicatorType.TriggeredOnCount,
                 notTakenCollectionRewards
             );
@@ -525,7 +525,7 @@ public class MainGUI : MonoBehaviour
         else
         {
             normalMode.friendsButton.gameObject.SetActive(true);
-            int neighborInteractions = currentUserLevel < 7 ||
+            int neighborInteractions = currentUserLevel < FriendsWindow.HELP_LEVEL ||
                                             (GameManager.instance.alwaysMyGameState.TutorialNeighbourHelped &&
                                                 GameManager.instance.alwaysMyGameState.TutorialNeighbourRewardTaken)
                                         ? 0
@@ -548,7 +548,7 @@ public class MainGUI : MonoBehaviour
             if (neighborInteractions + incomingRequestsCount + helpsCount + readyFriendCrops > 0)
             {
                 FriendsIndicator.setState(
-                    0,
+                    ButtonIndicator.STATE_RED,
                     (int)ButtonIndicator.IndicatorType.TriggeredOnCount,
                     neighborInteractions + incomingRequestsCount + helpsCount + readyFriendCrops
                 );
@@ -575,7 +575,7 @@ public class MainGUI : MonoBehaviour
             _heroQuestIndicator.SetActive(true);
             _heroQuestIndicator.transform.Find("HeroPortrait").GetComponent<Image>().sprite =
                 GameManager.instance.GetImage("tab_her_" + quests[0].hero_id + "_i");
-            _heroQuestIndicator.transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(0, 0, 0);
+            _heroQuestIndicator.transform.Find("Indicator").GetComponent<ButtonIndicator>().setState(ButtonIndicator.STATE_RED, ButtonIndicator.CONTENT_STATE_ALERT, 0);
         }
         else
         {
@@ -600,7 +600,7 @@ public class MainGUI : MonoBehaviour
     public void UpdateExpBar(bool initial = false, int expCount = 0)
     {
         if (initial)
-            CurrentExpBarValue = GameManager.instance.gameState.getItemCount(1, GameManager.instance.atFriendsFarm);
+            CurrentExpBarValue = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_EXP, GameManager.instance.atFriendsFarm);
 
         CurrentExpBarValue += expCount;
 
@@ -645,7 +645,7 @@ public class MainGUI : MonoBehaviour
                 UpdateIndicators();
                 CheckActions();
 
-                if (userLevelBefore + 1 == 3)
+                if (userLevelBefore + 1 == global::FlyingChest.CHEST_FLY_START_LEVEL)
                 {
                     FlyingChest.SetActive(true);
                 }
@@ -965,7 +965,7 @@ public class MainGUI : MonoBehaviour
 
         GameManager.instance.TutorialEngine.Process();
 
-        var analyticsAdditionalParam = windowName.Equals(WINDOW_BANK) ? ((int)payload == 1 ? "Crystals" : "Coins") : null;
+        var analyticsAdditionalParam = windowName.Equals(WINDOW_BANK) ? ((int)payload == BankWindow.TAB_CRYSTALS ? "Crystals" : "Coins") : null;
         AnalyticsProcessor.TrackWindowOpen(windowName, analyticsAdditionalParam);
     }
     
@@ -980,12 +980,12 @@ public class MainGUI : MonoBehaviour
 
     public void ShowBankWithGold()
     {
-        showWindow(WINDOW_BANK, 0, delegate { });
+        showWindow(WINDOW_BANK, BankWindow.TAB_GOLD, delegate { });
     }
 
     public void ShowBankWithCrystals()
     {
-        showWindow(WINDOW_BANK, 1, delegate { });
+        showWindow(WINDOW_BANK, BankWindow.TAB_CRYSTALS, delegate { });
     }
 
     public void ShowEnergyWindow(object payload)
@@ -1347,7 +1347,7 @@ public class MainGUI : MonoBehaviour
     {
         Debug.Log("SET GUI FOR FRIEND");
         JSONObject currentFriend;
-        if (GameManager.instance.friendId == "-100")
+        if (GameManager.instance.friendId == SocialHelpers.TUTORIAL_NEIGHBOUR_ID)
         {
             currentFriend = new JSONObject();
             currentFriend.AddField("id", GameManager.instance.friendId);
@@ -1377,7 +1377,7 @@ public class MainGUI : MonoBehaviour
         );
         normalMode.friend.transform.Find("AddFriendButton").gameObject.SetActive(false);
         normalMode.friend.transform.Find("FriendAvatar/FriendLevel/Lable_FriendLevel").GetComponent<Text>().text =
-                GameManager.instance.friendId == "-100" ? "50" : GameManager.instance.gameState.getUserLevel(Convert.ToInt32(currentFriend["exp"].i), false).ToString();
+                GameManager.instance.friendId == SocialHelpers.TUTORIAL_NEIGHBOUR_ID ? "50" : GameManager.instance.gameState.getUserLevel(Convert.ToInt32(currentFriend["exp"].i), false).ToString();
 
         LayoutRebuilder.ForceRebuildLayoutImmediate(
             normalMode.friend.transform.Find("FriendName") as RectTransform);
@@ -1397,11 +1397,11 @@ public class MainGUI : MonoBehaviour
         normalMode.homeButton.gameObject.SetActive(true);
         normalMode.eventButton.gameObject.SetActive(false);
         normalMode.dungeonButton.gameObject.SetActive(
-            !GameManager.instance.atDungeon && GameManager.instance.gameState.getUserLevel(-1, false) >= 8
+            !GameManager.instance.atDungeon && GameManager.instance.gameState.getUserLevel(-1, false) >= ElevatorBuilding.ELEVATOR_LEVEL
         );
 
         normalMode.homeButtonSmall.gameObject.SetActive(
-            GameManager.instance.atDungeon && GameManager.instance.gameState.getUserLevel(-1, false) >= 8
+            GameManager.instance.atDungeon && GameManager.instance.gameState.getUserLevel(-1, false) >= ElevatorBuilding.ELEVATOR_LEVEL
         );
 
         GameManager.instance.GUI.DungeonIndicator.gameObject.SetActive(false);
