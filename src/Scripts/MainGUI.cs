@@ -607,16 +607,16 @@ public class MainGUI : MonoBehaviour
         ProgressBarBehaviour progressBar = _expBar.GetComponent<ProgressBarBehaviour>();
         int userLevelBefore = Convert.ToInt32(_expBar.transform.Find("Image/Lable_Level").GetComponent<Text>().text);
         int userLevel = GameManager.instance.gameState.getUserLevel(CurrentExpBarValue, GameManager.instance.atFriendsFarm);
-        LevelConfiguration userLevelObj = GameConfiguration.levels.dict[userLevel + 1];
-        LevelConfiguration userLevelObjCompare = GameConfiguration.levels.dict[userLevel];
+        LevelConfiguration nextLevelConfiguration = GameConfiguration.levels.dict[userLevel + 1];
+        LevelConfiguration currentLevelConfiguration = GameConfiguration.levels.dict[userLevel];
 
-        float expToNextLevel = userLevelObj.exp - userLevelObjCompare.exp;
+        float expToNextLevel = nextLevelConfiguration.exp - currentLevelConfiguration.exp;
 
         if (initial)
         {
             _expBar.transform.Find("Image/Lable_Level").GetComponent<Text>().text = userLevel.ToString();
             progressBar.SetMaximumTextValue(expToNextLevel);
-            progressBar.SetFillerSizeAsPercentage((CurrentExpBarValue - userLevelObjCompare.exp) / expToNextLevel * 100);
+            progressBar.SetFillerSizeAsPercentage((CurrentExpBarValue - currentLevelConfiguration.exp) / expToNextLevel * 100);
             return;
         }
 
@@ -657,7 +657,7 @@ public class MainGUI : MonoBehaviour
             };
         }
         else
-            progressBar.SetFillerSizeAsPercentage((CurrentExpBarValue - userLevelObjCompare.exp) / expToNextLevel * 100);
+            progressBar.SetFillerSizeAsPercentage((CurrentExpBarValue - currentLevelConfiguration.exp) / expToNextLevel * 100);
     }
 
     // Перейти в режим редактирования
