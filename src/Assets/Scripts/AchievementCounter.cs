@@ -90,8 +90,8 @@ public class AchievementCounter
         GameManager gm = GameManager.instance;
         if (gm.atFriendsFarm) { return; }
 
-        int friendsOnFarm = GameConfiguration.GetBuilding(gm.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id).specific_1;
-        gm.gameState.achievementCounter.SetCount(AchievementConfiguration.ACHIEVEMENT_TYPE_WAREHOUSE, friendsOnFarm);
+        int warehouseCapacity = GameConfiguration.GetBuilding(gm.gameState.GetBuildingsByType(BuildingConfiguration.BUILDING_TYPE_WAREHOUSE)[0].building_id).specific_1;
+        gm.gameState.achievementCounter.SetCount(AchievementConfiguration.ACHIEVEMENT_TYPE_WAREHOUSE, warehouseCapacity);
         gm.gameState.achievementCounter.SetCount(AchievementConfiguration.ACHIEVEMENT_TYPE_FACTORIES, gm.gameState.GetBuildingCountWithType(BuildingConfiguration.BUILDING_TYPE_FACTORY));
         gm.gameState.achievementCounter.SetCount(AchievementConfiguration.ACHIEVEMENT_TYPE_BEDS, gm.gameState.GetBuildingCountWithType(BuildingConfiguration.BUILDING_TYPE_PLANT));
         // number of users friends
