@@ -40,7 +40,7 @@ public class LotteryWindow : Window
         base.Init(payload, callback);
 
         _openButton.transform.Find("Count").GetComponent<Text>().text = LotteryBuilding.SPIN_PRICE.ToString();
-        _ticketsCount.GetComponent<Text>().text = GameManager.instance.gameState.getItemCount(LotteryBuilding.SPIN_PRICE).ToString();
+        _ticketsCount.GetComponent<Text>().text = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_TICKET).ToString();
         _tapCatcher.SetActive(false);
 
         PrepareChests();
@@ -63,8 +63,8 @@ public class LotteryWindow : Window
 
     public void OpenCurtains()
     {
-        GameManager.instance.gameState.TryToBuy(new List<ItemWithCount> { new ItemWithCount { item_id = LotteryBuilding.SPIN_PRICE, item_count = LotteryBuilding.SPIN_PRICE } }, "Lottery", "0", () => {
-            _ticketsCount.GetComponent<Text>().text = GameManager.instance.gameState.getItemCount(LotteryBuilding.SPIN_PRICE).ToString();
+        GameManager.instance.gameState.TryToBuy(new List<ItemWithCount> { new ItemWithCount { item_id = ItemConfiguration.ITEM_TICKET, item_count = LotteryBuilding.SPIN_PRICE } }, "Lottery", "0", () => {
+            _ticketsCount.GetComponent<Text>().text = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_TICKET).ToString();
             _playAgainButton.SetActive(false);
             _openButton.SetActive(false);
             GameManager.instance.gameState.LotteryChests = LotteryGenerator.GeneraterateLotteryChests();
@@ -122,7 +122,7 @@ public class LotteryWindow : Window
         GameManager.instance.gameState.AddItems(new List<ItemWithCount> { GameManager.instance.gameState.LotteryChests[0] }, "Lottery");
 
         AnimateChestsOpening(0, _chests[chestIndex], true);
-        _ticketsCount.GetComponent<Text>().text = GameManager.instance.gameState.getItemCount(LotteryBuilding.SPIN_PRICE).ToString();
+        _ticketsCount.GetComponent<Text>().text = GameManager.instance.gameState.getItemCount(ItemConfiguration.ITEM_TICKET).ToString();
     }
 
     public void AnimateChestsOpening(int chestIndex, GameObject chest, bool openedByUser = false)
