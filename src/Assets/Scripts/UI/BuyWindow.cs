@@ -66,22 +66,22 @@ public class BuyWindow : Window
     {
         AdsHelpers.PlayVideo(() =>
         {
-            List<int> wheatsId = new List<int>();
+            List<int> itemIndices = new List<int>();
             for (int i = 0; i < _items.Count; i++)
             {
                 if (_items[i].item_id != ItemConfiguration.ITEM_MONEY)
-                    wheatsId.Add(i);
+                    itemIndices.Add(i);
             }
-            int randomWheat = wheatsId[Random.Range(0, wheatsId.Count)];
+            int randomIndex = itemIndices[Random.Range(0, itemIndices.Count)];
 
-            UserItem userItemToCheck = _items[randomWheat];
+            UserItem userItemToCheck = _items[randomIndex];
             GameManager.instance.gameState.addWarehouse(userItemToCheck.item_id, 1);
 
             userItemToCheck.item_count -= 1;
 
             if (userItemToCheck.item_count == 0)
             {
-                _items.RemoveAt(randomWheat);
+                _items.RemoveAt(randomIndex);
             }
             IncreaseForAdCount();
 
@@ -112,13 +112,13 @@ public class BuyWindow : Window
     bool CanBuyForAd()
     {
         //buy without one wheat
-        bool hasOnlyWheat = true;
+        bool hasOnlyMoney = true;
         for (int i = 0; i < _items.Count; i++)
         {
             if (_items[i].item_id != ItemConfiguration.ITEM_MONEY)
-                hasOnlyWheat = false;
+                hasOnlyMoney = false;
         }
-        if (hasOnlyWheat)
+        if (hasOnlyMoney)
             return false;
         bool isNewDay = Helpers.GetCurrentTime() - GameManager.instance.gameState.firstBuyForAdTime > GameConfiguration.SECONDS_IN_DAY;
         if (isNewDay)
