@@ -35,7 +35,7 @@ public class Tutorial_29 : TutorialBase
 		List<KeyValuePair<int, string>> list = new List<KeyValuePair<int, string>>();
 		list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial35_dialogue1_1")));
 		list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial35_dialogue1_2")));
-		list.Add(new KeyValuePair<int, string>(stepId, LanguageManager.Instance.GetTextValue("tutorial35_dialogue1_3")));
+		list.Add(new KeyValuePair<int, string>(1, LanguageManager.Instance.GetTextValue("tutorial35_dialogue1_3")));
 		
 		ShowDialog(stepId, leftHeroId, rightHeroId, list);
 			
