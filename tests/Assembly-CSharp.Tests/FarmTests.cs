@@ -112,7 +112,7 @@ public class FarmTests
 
         // every bed the level allows is sown and growing: the first advice asked is none (not an endless search)
         SeedConfiguration seed = GameConfiguration.seedConfiguration.list.First();
-        List<BedBuilding> beds = state.GetBuildingsByGroupType(1).Select(Place<BedBuilding>).ToList();
+        List<BedBuilding> beds = state.GetBuildingsByGroupType(BuildingConfiguration.BUILDING_GROUP_TYPE_BED).Select(Place<BedBuilding>).ToList();
         beds.ForEach(bed => bed.startGrow(seed.id));
         Task<Adviser.AdviceHolder> first = Task.Run(adviser.GetAdvice);
         Assert.True(first.Wait(5000));
