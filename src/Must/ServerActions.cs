@@ -357,8 +357,6 @@ public class ServerActions : MonoBehaviour
     {
         if (www.isError || www.downloadHandler.text == SERVER_FAIL_MESSAGE)
         {
-            waitForResponse = false;
-
             if (firstResendTime == 0)
             {
                 firstResendTime = Helpers.GetCurrentTime();
@@ -374,6 +372,7 @@ public class ServerActions : MonoBehaviour
             }
 
             firstResendTime = 0;
+            waitForResponse = false;
 
             Debug.Log("CRASH");
 

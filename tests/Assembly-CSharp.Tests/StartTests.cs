@@ -66,4 +66,23 @@ public class StartTests
         Assert.False(added);
         Assert.Contains("serverTime", versions);
     }
+
+    [Fact]
+    public void RequestAddedWhileAFailedOneWaitsToBeResentGoesAfterIt()
+    {
+        ServerActions serverActions = new GameObject("ServerActions").AddComponent<ServerActions>();
+        var answered = new List<string>();
+        int port = ((System.Net.IPEndPoint)TestServer.Listener.LocalEndpoint).Port;
+        TestServer.Listener.Stop(); // the server can't be reached: the request is resent for a while
+        serverActions.GetVersions(handler => answered.Add("versions"));
+        System.Threading.Thread.Sleep(500);
+        EngineLoop.RunFrame(1f / 30f);
+        EngineLoop.RunFrame(1f / 30f);
+        serverActions.GetUserLocation("-1", handler => answered.Add("location"));
+        TestServer.Listener = GameServer.Program.Start(port, TestServer.Data);
+
+        Assert.True(TestGame.RunUntil(() => answered.Count == 2));
+        UnityEngine.Object.Destroy(serverActions.gameObject);
+        Assert.Equal(new List<string> { "versions", "location" }, answered);
+    }
 }

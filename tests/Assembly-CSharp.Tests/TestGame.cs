@@ -17,6 +17,7 @@ using Xunit;
 static class TestServer
 {
     public static GameServer.GameData Data;
+    public static TcpListener Listener;
 
     [ModuleInitializer]
     internal static void Start()
@@ -25,8 +26,8 @@ static class TestServer
         if (Directory.Exists(dir))
             Directory.Delete(dir, true);
         Data = new GameServer.GameData(dir, Path.Combine(AppContext.BaseDirectory, "Data", "configuration.json"));
-        TcpListener listener = GameServer.Program.Start(0, Data);
-        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+        Listener = GameServer.Program.Start(0, Data);
+        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)Listener.LocalEndpoint).Port);
     }
 
     public static string Ask(string action, string key = null, string value = null)

@@ -21,11 +21,11 @@ public class ZzzIndicator : MonoBehaviour {
 		}
 
 		InitAnimation();
+		gameObject.SetActive(true);
 
 		animation.skeleton.SetToSetupPose();
 		animation.state.ClearTracks();
 
-		gameObject.SetActive(true);
 		zzzIsRunning = true;
 		animation.state.SetAnimation(0, "Zzz", true);
 	}
