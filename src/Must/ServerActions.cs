@@ -42,10 +42,10 @@ public class ServerActions : MonoBehaviour
 
 
 
-    public const string SERVER_1_NAME = "http://game-api.example/mobile_one/";
-    public const string SERVER_2_NAME = "http://game-api.example/mobile_two/";
+    public const string SERVER_1_NAME = "https://game-api.example/mobile_one/";
+    public const string SERVER_2_NAME = "https://game-api.example/mobile_two/";
 
-    public const string SERVER_TEST_NAME = "http://game-api.example/mobile_test/";
+    public const string SERVER_TEST_NAME = "https://game-api.example/mobile_test/";
 
     public const string SERVER_FAIL_MESSAGE = "fail";
 

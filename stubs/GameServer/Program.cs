@@ -1,11 +1,13 @@
-// Stands in for the game's server: a plain HTTP server on one port (any Host, proxy requests too) that answers
+// Stands in for the game's server: a plain HTTP(S) server on one port (any Host, proxy requests too) that answers
 // ServerActions' actions (see GameData.cs). Settings: --port N (or GAME_SERVER_PORT, default 8080),
 // --data DIR (or GAME_SERVER_DATA, default ~/.local/share/SuperFarmServer), --config FILE (configuration.json).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -52,15 +54,28 @@ public static class Program
         return Environment.GetEnvironmentVariable(env) ?? fallback;
     }
 
+    // The https certificate for the game's host (game-api.example); a run trusts it through SSL_CERT_FILE (see README).
+    static readonly X509Certificate2 Certificate = X509Certificate2.CreateFromPemFile(
+        Path.Combine(AppContext.BaseDirectory, "game-api.example.crt"), Path.Combine(AppContext.BaseDirectory, "game-api.example.key"));
+
     // One request a connection: request line, headers, a Content-Length body; the answer closes the connection.
+    // An https request comes through the proxy as CONNECT, then TLS with the request inside.
     static void Serve(TcpClient client, GameData data)
     {
         using (client)
-        using (NetworkStream stream = client.GetStream())
         {
+            Stream stream = client.GetStream();
             try
             {
                 string head = ReadHead(stream);
+                if (head != null && head.StartsWith("CONNECT "))
+                {
+                    stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n"));
+                    var tls = new SslStream(stream);
+                    stream = tls;
+                    tls.AuthenticateAsServer(Certificate);
+                    head = ReadHead(stream);
+                }
                 if (head == null)
                     return;
 
@@ -114,6 +129,10 @@ public static class Program
             catch (Exception e)
             {
                 Console.WriteLine("Request failed: " + e.Message);
+            }
+            finally
+            {
+                stream.Dispose();
             }
         }
     }

@@ -27,7 +27,8 @@ public class StartTests
         foreach (JSONObject item in config["start_inventory_10"].list)
             Assert.Equal(item["item_count"].i, state.getItemCount((int)item["item_id"].i));
 
-        // The first frame's save reaches the server.
+        // The first frame's save reaches the server, over https.
+        Assert.Equal("https", new Uri(ServerActions.GetServerMainUrl()).Scheme);
         Assert.True(TestGame.RunUntil(() => new JSONObject(TestServer.Ask("pick_save"))["save"].str != ""));
 
         // The local save is newer (more experience) than the server's...
