@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -73,10 +75,10 @@ public class StartTests
     {
         ServerActions serverActions = new GameObject("ServerActions").AddComponent<ServerActions>();
         var answered = new List<string>();
-        int port = ((System.Net.IPEndPoint)TestServer.Listener.LocalEndpoint).Port;
+        int port = ((IPEndPoint)TestServer.Listener.LocalEndpoint).Port;
         TestServer.Listener.Stop(); // the server can't be reached: the request is resent for a while
         serverActions.GetVersions(handler => answered.Add("versions"));
-        System.Threading.Thread.Sleep(500);
+        Thread.Sleep(500);
         EngineLoop.RunFrame(1f / 30f);
         EngineLoop.RunFrame(1f / 30f);
         serverActions.GetUserLocation("-1", handler => answered.Add("location"));

@@ -1,6 +1,6 @@
 // Stands in for Unity's UnityEngine.Networking.UnityWebRequest: real HTTP(S) through .NET's HttpClient (so the
-// http_proxy, https_proxy and SSL_CERT_FILE environment variables apply). The call runs off the frame loop; Send() gives an AsyncOperation
-// that a coroutine can yield on, done when the call ends. Errors carry Unity's texts.
+// http_proxy, https_proxy and SSL_CERT_FILE environment variables apply). The call runs off the frame loop; Send()
+// gives an AsyncOperation that a coroutine can yield on, done when the call ends. Errors carry Unity's texts.
 using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
